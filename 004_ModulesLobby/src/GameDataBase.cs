@@ -1,0 +1,29 @@
+using LitJson;
+
+namespace Modules_Lobby
+{
+    public class GameDataBase
+    {
+        private JsonWriter write = new JsonWriter();
+        public virtual Packet Encode()
+        {
+            Packet packet = new Packet();
+            return packet;
+        }
+        public virtual void Decode(Packet packet)
+        {
+        }
+        public override string ToString()
+        {
+            if (CDebug.enabled)
+            {
+                write.PrettyPrint = true;
+                JsonMapper.ToJson(this, write);
+                return write.TextWriter.ToString();
+            }
+            return "";
+        }
+
+
+    }
+}
