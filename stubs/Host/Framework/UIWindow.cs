@@ -1,0 +1,185 @@
+// Stand-in for the main app's UI framework (not the app's code): windows, the window manager and the canvas layers.
+// Missing art: loading a window's Bundle gives a blank prefab object named after the bundle's last part.
+// Lifecycle: Open(param) -> first time: load Bundle, OnStart, AddEventListeners -> OnShow -> OnShowComplete;
+// Close -> OnClose; Destroy -> RemoveEventListeners, OnDestroy.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DummyWorld
+{
+    public enum WinType
+    {
+        Normal, TipWindow, Small, Page, LockingWin, Popup, UIWindow, FadeLarge, POPUP, FullScreen, UICommon, PopUp, NORMAL,
+        Hor, Mask, ShowNextAfterClose, Bigger, SomethingNotice, NormalPopDown, lockWidth, popup, WIDGET, Mid, Fullscreen,
+        Global, NonFullScreen, Window, AboveLobby, None, main, Window_1_0, center, Interupt, ShowOverOthers, Middle,
+        Transparent, Middel, Big, TOP, Scene
+    }
+
+    /// <summary>The show animation of a popup window; its callback runs when the window has been shown.</summary>
+    public class UIPopup
+    {
+        public Action OnShowComplete;
+    }
+
+    public class UIWindow
+    {
+        public virtual string Bundle => null;
+        public virtual WinType WinType => WinType.Normal;
+        public virtual string Name => GetType().Name;
+        public GameObject gameObject { get; private set; }
+        public Transform transform => gameObject == null ? null : gameObject.transform;
+        public object param { get; set; }
+        public bool isPlayCloseAudio { get; set; } = true;
+        public bool isEnabledUpate { get; set; }
+        public bool IsOpened { get; private set; }
+        public bool IsDone => gameObject != null;
+        public UIPopup popup { get; } = new UIPopup();
+
+        public void Open() { Show(null); }
+        public virtual void Open(object param) { Show(param); }
+
+        void Show(object p)
+        {
+            param = p;
+            if (gameObject == null)
+            {
+                gameObject = EngineLoop.NewPrefabObject(LastPart(Bundle) ?? GetType().Name);
+                gameObject.transform.SetParent(UIManager.Instance.LayerOf(WinType), false);
+                OnStart();
+                AddEventListeners();
+            }
+            gameObject.SetActive(true);
+            transform.SetAsLastSibling();
+            IsOpened = true;
+            UIManager.Instance.Opened(this);
+            OnShow();
+            OnShowComplete();
+            popup.OnShowComplete?.Invoke();
+        }
+
+        static string LastPart(string bundle) => string.IsNullOrEmpty(bundle) ? null : bundle.Split('/').Last();
+
+        public virtual void Close()
+        {
+            if (!IsOpened) return;
+            IsOpened = false;
+            if (gameObject != null) gameObject.SetActive(false);
+            UIManager.Instance.Closed(this);
+            OnClose();
+        }
+
+        public void Destroy()
+        {
+            if (IsOpened) Close();
+            if (gameObject == null) return;
+            RemoveEventListeners();
+            OnDestroy();
+            UnityEngine.Object.Destroy(gameObject);
+            gameObject = null;
+        }
+
+        public void Active(bool active) { if (gameObject != null) gameObject.SetActive(active); }
+
+        public GameObject Instantiate(GameObject original) => UnityEngine.Object.Instantiate(original, original.transform.parent, false);
+        public Transform Instantiate(Transform original, Transform parent) => UnityEngine.Object.Instantiate(original, parent, false);
+
+        protected virtual void OnStart() { }
+        protected virtual void OnShow() { }
+        protected virtual void OnShowComplete() { }
+        protected virtual void OnClose() { }
+        protected virtual void OnDestroy() { }
+        protected virtual void AddEventListeners() { }
+        protected virtual void RemoveEventListeners() { }
+        protected virtual void OnUpdate() { }
+        protected virtual void OnClickMask() { Close(); }
+
+        internal void Update() { if (isEnabledUpate) OnUpdate(); }
+    }
+
+    public class UIManager
+    {
+        static UIManager s_instance;
+        public static UIManager Instance => s_instance ?? (s_instance = new UIManager());
+
+        readonly List<UIWindow> _open = new List<UIWindow>();
+        /// <summary>The open popup windows, the newest on top.</summary>
+        public Stack<UIWindow> PopupStsck { get; } = new Stack<UIWindow>();
+        /// <summary>Open windows in the order they were opened (the host's screen reads it).</summary>
+        public IReadOnlyList<UIWindow> OpenWindows => _open;
+
+        UIManager() { EngineLoop.OnFrame += () => { foreach (var w in _open.ToArray()) w.Update(); }; }
+
+        static bool IsPopup(WinType t) => t == WinType.Popup || t == WinType.PopUp || t == WinType.POPUP || t == WinType.popup
+            || t == WinType.TipWindow || t == WinType.NormalPopDown || t == WinType.Small || t == WinType.Mid || t == WinType.Middle || t == WinType.Middel;
+
+        internal Transform LayerOf(WinType t)
+        {
+            var canvas = CanvasSingleton.GetCanvas();
+            if (t == WinType.Global || t == WinType.TOP || t == WinType.ShowOverOthers) return canvas.TopPopup.transform;
+            return (IsPopup(t) ? canvas.Popup : canvas.Content).transform;
+        }
+
+        internal void Opened(UIWindow w)
+        {
+            _open.Remove(w);
+            _open.Add(w);
+            if (IsPopup(w.WinType) && !PopupStsck.Contains(w)) PopupStsck.Push(w);
+        }
+
+        internal void Closed(UIWindow w)
+        {
+            _open.Remove(w);
+            if (PopupStsck.Contains(w))
+            {
+                var rest = PopupStsck.Where(x => x != w).Reverse().ToList();
+                PopupStsck.Clear();
+                foreach (var x in rest) PopupStsck.Push(x);
+            }
+        }
+
+        public void ClosePopupWindows() { foreach (var w in PopupStsck.ToArray()) w.Close(); }
+
+        public void CloseAllWinNotBottom()
+        {
+            foreach (var w in _open.ToArray()) if (w.WinType != WinType.Global) w.Close();
+        }
+    }
+
+    /// <summary>The app's canvas layers, bottom to top.</summary>
+    public class CanvasSingleton
+    {
+        static CanvasSingleton s_canvas;
+        public GameObject Bottom { get; private set; }
+        public GameObject Content { get; private set; }
+        public GameObject Popup { get; private set; }
+        public GameObject TopPopup { get; private set; }
+
+        public static CanvasSingleton GetCanvas()
+        {
+            if (s_canvas != null && s_canvas.Content != null) return s_canvas;
+            var root = new GameObject("Canvas");
+            s_canvas = new CanvasSingleton { Bottom = Layer(root, "Bottom"), Content = Layer(root, "Content"), Popup = Layer(root, "Popup"), TopPopup = Layer(root, "TopPopup") };
+            return s_canvas;
+        }
+
+        static GameObject Layer(GameObject root, string name)
+        {
+            var go = new GameObject(name, typeof(Canvas), typeof(CanvasScaler));
+            go.transform.SetParent(root.transform, false);
+            return go;
+        }
+
+        public static Camera GetContentCanvasCamera() => null;
+    }
+}
+
+// The app imports this namespace; its types are not used by the modules.
+namespace DummyWorld.UI { internal class ImportedOnly { } }
+
+namespace ValleZo
+{
+    public class CanvasSingleton : DummyWorld.CanvasSingleton { }
+}
