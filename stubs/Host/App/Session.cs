@@ -1,0 +1,194 @@
+// Stand-in for the main app (not the app's code): one run of the app. It boots the engine stand-in, enters
+// Modules_HotFix as the app does, ticks the frames, and stands in for the screen and the touch screen:
+// screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS. PATH is the object path from the window,
+// e.g. UILogin/login_bg/LoginButtonPanel/login_guest_btn; Name#n picks the n-th child of that name.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using DummyWorld;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public class Session
+    {
+        readonly HostSettings _settings;
+        readonly StreamWriter _log;
+        public float FrameTime => 1f / _settings.frameRate;
+        public bool Quit => Application.QuitRequested;
+
+        public Session(string settingsPath)
+        {
+            _settings = HostSettings.Load(settingsPath);
+            HostSettings.Current = _settings;
+            var persistent = Path.GetFullPath(_settings.persistentDataPath);
+            Application.Configure(persistent, _settings.streamingAssetsPath,
+                Enum.TryParse<RuntimePlatform>(_settings.platform, out var p) ? p : RuntimePlatform.Android, _settings.packageName, _settings.appVersion);
+            PlayerPrefs.Reload();
+            _log = new StreamWriter(Path.Combine(persistent, _settings.logFile), true) { AutoFlush = true };
+            UnityEngine.Debug.Sink = (type, text) =>
+            {
+                _log.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " " + type + " " + text);
+                if (type == LogType.Error || type == LogType.Exception) Console.Error.WriteLine(text);
+            };
+            Line.LineSDK.LineSDK.StandInToken = _settings.lineToken;
+        }
+
+        /// <summary>Enters the updater module as the app does, then shows it.</summary>
+        public void Start()
+        {
+            EventCenter.AddListener(EventNames.EnterModule, module => EventCenter.Invoke(EventNames.OpenSubModule, module));
+            CoroutineProxy.StartWithoutStop(Boot());
+            Tick();
+        }
+
+        static IEnumerator Boot()
+        {
+            yield return ILRuntimeManager.Instance.EnterModule("Modules_HotFix", "Modules_HotFix.Main", "Initialize");
+            EventCenter.Invoke(EventNames.OpenSubModule, "Modules_HotFix");
+        }
+
+        public void Tick() { EngineLoop.Tick(FrameTime); }
+
+        /// <summary>Runs the frames of the given time as fast as they go, giving the network a moment each frame.</summary>
+        public void Wait(double seconds)
+        {
+            var end = Time.time + seconds;
+            while (Time.time < end && !Quit)
+            {
+                Tick();
+                Thread.Sleep(1);
+            }
+        }
+
+        /// <summary>Runs one command line and returns what it prints.</summary>
+        public string Execute(string line)
+        {
+            var parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return "";
+            try
+            {
+                switch (parts[0])
+                {
+                    case "screen": return Screen();
+                    case "click": return Click(parts[1]);
+                    case "toggle": return Toggle(parts[1]);
+                    case "input": return Input(parts[1], parts.Length > 2 ? parts[2] : "");
+                    case "wait": Wait(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); return "";
+                    case "quit": Application.Quit(); return "";
+                    default: return "unknown command: " + parts[0] + " (screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS, quit)";
+                }
+            }
+            catch (IndexOutOfRangeException) { return "missing argument: " + line; }
+        }
+
+        public string Screen()
+        {
+            var sb = new StringBuilder();
+            foreach (var w in UIManager.Instance.OpenWindows)
+            {
+                if (w.gameObject == null || !w.gameObject.activeInHierarchy) continue;
+                sb.AppendLine("== " + w.gameObject.name + " ==");
+                Print(w.transform, w.gameObject.name, sb);
+            }
+            return sb.ToString();
+        }
+
+        static void Print(Transform t, string path, StringBuilder sb)
+        {
+            var items = new List<string>();
+            foreach (var c in t.gameObject.GetComponents<Component>())
+            {
+                if (c is Behaviour b && !b.enabled) continue;
+                switch (c)
+                {
+                    case InputField f: items.Add("[input \"" + f.text + "\"" + (f.interactable ? "" : ", disabled") + "]"); break;
+                    case Text x when x.text.Length > 0: items.Add("\"" + x.text.Replace("\n", "\\n") + "\""); break;
+                    case Button btn: items.Add(btn.interactable ? "[button]" : "[button, disabled]"); break;
+                    case UnityEngine.UI.Toggle tg: items.Add("[toggle " + (tg.isOn ? "on" : "off") + (tg.interactable ? "" : ", disabled") + "]"); break;
+                    case Slider s: items.Add("[slider " + s.value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "]"); break;
+                }
+            }
+            if (items.Count > 0) sb.AppendLine(path + " " + string.Join(" ", items));
+            var seen = new Dictionary<string, int>();
+            foreach (Transform child in t)
+            {
+                seen.TryGetValue(child.name, out var n);
+                seen[child.name] = n + 1;
+                if (!child.gameObject.activeSelf) continue;
+                bool many = t.Cast<Transform>().Count(x => x.name == child.name) > 1;
+                Print(child, path + "/" + child.name + (many ? "#" + n : ""), sb);
+            }
+        }
+
+        /// <summary>Finds an object by its path from a window, without creating anything.</summary>
+        public static GameObject Find(string path)
+        {
+            var parts = path.Split('/');
+            var window = UIManager.Instance.OpenWindows.LastOrDefault(w => w.gameObject != null && w.gameObject.name == parts[0]);
+            if (window == null) return null;
+            Transform cur = window.transform;
+            foreach (var part in parts.Skip(1))
+            {
+                var name = part;
+                int index = 0, hash = part.LastIndexOf('#');
+                if (hash > 0 && int.TryParse(part.Substring(hash + 1), out index)) name = part.Substring(0, hash);
+                cur = cur.Cast<Transform>().Where(c => c.name == name).ElementAtOrDefault(index);
+                if (cur == null) return null;
+            }
+            return cur.gameObject;
+        }
+
+        static GameObject Target(string path, out string error)
+        {
+            var go = Find(path);
+            error = go == null ? "no such object: " + path : !go.activeInHierarchy ? "not shown: " + path : null;
+            return error == null ? go : null;
+        }
+
+        string Click(string path)
+        {
+            var go = Target(path, out var error);
+            if (go == null) return error;
+            var button = go.GetComponents<Button>().FirstOrDefault();
+            if (button != null)
+            {
+                if (!button.enabled || !button.interactable) return "disabled: " + path;
+                button.onClick.Invoke();
+                Tick();
+                return "";
+            }
+            if (go.GetComponents<UnityEngine.UI.Toggle>().Any()) return Toggle(path);
+            return "not clickable: " + path;
+        }
+
+        string Toggle(string path)
+        {
+            var go = Target(path, out var error);
+            if (go == null) return error;
+            var toggle = go.GetComponents<UnityEngine.UI.Toggle>().FirstOrDefault();
+            if (toggle == null) return "not a toggle: " + path;
+            if (!toggle.enabled || !toggle.interactable) return "disabled: " + path;
+            toggle.isOn = !toggle.isOn;
+            Tick();
+            return "";
+        }
+
+        string Input(string path, string text)
+        {
+            var go = Target(path, out var error);
+            if (go == null) return error;
+            var field = go.GetComponents<InputField>().FirstOrDefault();
+            if (field == null) return "not an input field: " + path;
+            if (!field.interactable) return "disabled: " + path;
+            field.Type(text);
+            Tick();
+            return "";
+        }
+    }
+}
