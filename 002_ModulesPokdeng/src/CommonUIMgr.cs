@@ -29,7 +29,7 @@ namespace Modules_Pokdeng
         /// </summary>
         public static void ShowDialogNormal(UIDialogNormalData data)
         {
-            EventCenter.Invoke(CommonUIEvent.OpenDialogNormal, data);
+            EventCenter.Invoke(CommonUIEvent.OPEN_DIALOG_NORMAL, data);
         }
 
         /// <summary>
@@ -44,34 +44,34 @@ namespace Modules_Pokdeng
 
         public static void ShowTopTip(TopTipData data)
         {
-            EventCenter.Invoke(CommonUIEvent.OpenTopTip, data);
+            EventCenter.Invoke(CommonUIEvent.OPEN_TOP_TIP, data);
         }
 
         public static void ShowPayment(PaymentOpenData data)
         {
-            EventCenter.Invoke(CommonUIEvent.OpenPayment, data);
+            EventCenter.Invoke(CommonUIEvent.OPEN_PAYMENT, data);
         }
 
         public static void ShowSetting()
         {
             // The true argument is the event payload for the settings window.
-            EventCenter.Invoke(CommonUIEvent.OpenSetting, true);
+            EventCenter.Invoke(CommonUIEvent.OPEN_SETTING, true);
         }
 
         public static void ShowRoomProfile(RoomProfileOpenData data)
         {
-            EventCenter.Invoke(CommonUIEvent.OpenRoomProfile, data);
+            EventCenter.Invoke(CommonUIEvent.OPEN_ROOM_PROFILE, data);
         }
 
         public static void ShowRoomChat(UIRoomChatData data)
         {
-            EventCenter.Invoke(CommonUIEvent.OpenRoomChat, data);
+            EventCenter.Invoke(CommonUIEvent.OPEN_ROOM_CHAT, data);
         }
 
         public static void CloseRoomChat()
         {
             // Null payload: the close event needs no data.
-            EventCenter.Invoke(CommonUIEvent.CloseRoomChat, null);
+            EventCenter.Invoke(CommonUIEvent.CLOSE_ROOM_CHAT, null);
         }
     }
 }

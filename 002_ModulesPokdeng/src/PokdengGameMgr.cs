@@ -55,15 +55,15 @@ namespace Modules_Pokdeng
         private void AddEventListener()
         {
             EventCenter.AddListener(EventNames.EnterPokdeng, OnEnterPokdeng);
-            EventCenter.AddListener(SocketEvent.OnGamePacketsReceived, OnPacketsReceived);
+            EventCenter.AddListener(SocketEvent.GAME_PACKETS_RECEVIED, OnPacketsReceived);
 
-            EventCenter.AddListener(SocketEvent.ConnectProxySuccess, OnProxyConnectSuccess);
-            EventCenter.AddListener(SocketEvent.ConnectGameSuccess, OnConnectGameSucc);
-            EventCenter.AddListener(SocketEvent.BackendClose, OnBackendClosed);
-            EventCenter.AddListener(SocketEvent.ConnectBackendFailed, OnConnectGameFail);
+            EventCenter.AddListener(SocketEvent.CONNECT_PROXY_SUCC, OnProxyConnectSuccess);
+            EventCenter.AddListener(SocketEvent.CONNECT_GAME_SUCCESS, OnConnectGameSucc);
+            EventCenter.AddListener(SocketEvent.BACKEND_CLOSE, OnBackendClosed);
+            EventCenter.AddListener(SocketEvent.CONNECT_BANKEND_FAILED, OnConnectGameFail);
 
-            EventCenter.AddListener(LobbyEventNames.EvtBankruptChangeTable, SwitchTable);
-            EventCenter.AddListener(LobbyEventNames.EvtBankruptQuitGame, Logout);
+            EventCenter.AddListener(LobbyEventNames.EVT_BANKRUPT_CHANGE_TABLE, SwitchTable);
+            EventCenter.AddListener(LobbyEventNames.EVT_BANKRUPT_QUIT_GAME, Logout);
 
             AppManager.Instance.AddGamePauseEvent(OnGamePauseEvent);
         }
@@ -78,7 +78,7 @@ namespace Modules_Pokdeng
             // A table switch skips the scene-switch animation because the table UI stays open.
             if (this._switchTableReqData == null)
             {
-                EventCenter.Invoke(CommonUIEvent.OpenSceneSwitchAnim);
+                EventCenter.Invoke(CommonUIEvent.OPEN_SCENE_SWITCH_ANIM);
             }
 
             // An existing request is reused, so a repeated entry keeps the endpoint and table
@@ -133,7 +133,7 @@ namespace Modules_Pokdeng
             // The chosen server is stored so that a later proxy reconnect dials the same one.
             this._enterReqData.svrInfo = svrInfo;
 
-            EventCenter.Invoke(SocketEvent.ConnectGame, svrInfo);
+            EventCenter.Invoke(SocketEvent.CONNECT_GAME, svrInfo);
         }
 
         private void OnPacketsReceived(object data)
@@ -147,12 +147,12 @@ namespace Modules_Pokdeng
             // If both requests are set, ConnectGame is raised twice, once for each endpoint.
             if (this._enterReqData != null)
             {
-                EventCenter.Invoke(SocketEvent.ConnectGame, this._enterReqData.svrInfo);
+                EventCenter.Invoke(SocketEvent.CONNECT_GAME, this._enterReqData.svrInfo);
             }
 
             if (this._loginReqData != null)
             {
-                EventCenter.Invoke(SocketEvent.ConnectGame, this._loginReqData.svrInfo);
+                EventCenter.Invoke(SocketEvent.CONNECT_GAME, this._loginReqData.svrInfo);
             }
         }
 
@@ -293,13 +293,13 @@ namespace Modules_Pokdeng
 
             // Self-removal keeps this handler from firing twice when the next login adds it again.
             EventCenter.RemoveListener(PokdengEvent.LoginSuccess, OnLoginSuccess);
-            EventCenter.Invoke(LobbyEventNames.EvtAutoReconnectTableSucc);
+            EventCenter.Invoke(LobbyEventNames.EVT_AUTO_RECONNECT_TABLE_SUCC);
         }
 
         IEnumerator LoginTableScene()
         {
             HotFixAudioPlayer.Instance.DownMusic(0.2f);
-            EventCenter.Invoke(LobbyEventNames.EvtChangeBackgroundMusic, "PokdengAudios/pd_background_music2.ogg");
+            EventCenter.Invoke(LobbyEventNames.EVT_CHANGE_BACKGROUND_MUSIC, "PokdengAudios/pd_background_music2.ogg");
 
             // If the table window is already open, it is refreshed in place rather than reopened.
             if (UISingletonWindow<UIPokdeng>.Instance.IsOpened)
@@ -319,8 +319,8 @@ namespace Modules_Pokdeng
                 return UISingletonWindow<UIPokdeng>.Instance.IsOpened;
             });
 
-            EventCenter.Invoke(CommonUIEvent.CloseSceneSwitchAnim);
-            EventCenter.Invoke(CommonUIEvent.CloseLobby);
+            EventCenter.Invoke(CommonUIEvent.CLOSE_SCENE_SWITCH_ANIM);
+            EventCenter.Invoke(CommonUIEvent.CLOSE_LOBBY);
             UISingletonWindow<UIPokdengRoomList>.Instance.Close();
         }
 
@@ -335,15 +335,15 @@ namespace Modules_Pokdeng
             else
             {
                 HotFixAudioPlayer.Instance.UpMusic(1.0f);
-                EventCenter.Invoke(LobbyEventNames.EvtChangeBackgroundMusic, "CommonAudios/lobby_bgm.mp3");
-                EventCenter.Invoke(CommonUIEvent.OpenLobby);
+                EventCenter.Invoke(LobbyEventNames.EVT_CHANGE_BACKGROUND_MUSIC, "CommonAudios/lobby_bgm.mp3");
+                EventCenter.Invoke(CommonUIEvent.OPEN_LOBBY);
                 yield return new WaitUntil(CommonUIMgr.CheckLobbyIsOpened);
             }
-            EventCenter.Invoke(CommonUIEvent.CloseRoomCommonWin);
+            EventCenter.Invoke(CommonUIEvent.CLOSE_ROOM_COMMON_WIN);
             UISingletonWindow<UIPokdeng>.Instance.Close();
             UISingletonWindow<UIPokdeng>.Instance.Destroy();
 
-            EventCenter.Invoke(CommonUIEvent.CloseSceneSwitchAnim);
+            EventCenter.Invoke(CommonUIEvent.CLOSE_SCENE_SWITCH_ANIM);
             Global.ExitFromSceneType = SceneType.Pokdeng;
             Global.CurrentSceneType = SceneType.Lobby;
         }
@@ -351,7 +351,7 @@ namespace Modules_Pokdeng
         public void OnLoginFail(object recvData)
         {
             CDebug.Log("[PokdengGameMgr OnLoginFail] ");
-            EventCenter.Invoke(CommonUIEvent.CloseSceneSwitchAnim);
+            EventCenter.Invoke(CommonUIEvent.CLOSE_SCENE_SWITCH_ANIM);
             PokdengRequestFailData data = recvData as PokdengRequestFailData;
             // Both requests are dropped so that a later connect does not retry a failed login.
             _enterReqData = null;
@@ -398,7 +398,7 @@ namespace Modules_Pokdeng
                 ExitGame();
             }
 
-            EventCenter.Invoke(LobbyEventNames.EvtAutoReconnectTableFail);
+            EventCenter.Invoke(LobbyEventNames.EVT_AUTO_RECONNECT_TABLE_FAIL);
         }
 
         void ExitGame()
@@ -441,20 +441,20 @@ namespace Modules_Pokdeng
                             Global.user.isDuplicatedLogin = true;
                             break;
                         case LogoutErrorCode.ServerUpdated:
-                            EventCenter.Invoke(CommonUIEvent.OpenDialogNormal, new UIDialogNormalData(Language.GetText("Common.serverUpdate")));
+                            EventCenter.Invoke(CommonUIEvent.OPEN_DIALOG_NORMAL, new UIDialogNormalData(Language.GetText("Common.serverUpdate")));
                             break;
                         case LogoutErrorCode.ServerStopped:
-                            EventCenter.Invoke(CommonUIEvent.OpenDialogNormal, new UIDialogNormalData(Language.GetText("Common.serverStop")));
+                            EventCenter.Invoke(CommonUIEvent.OPEN_DIALOG_NORMAL, new UIDialogNormalData(Language.GetText("Common.serverStop")));
                             break;
                         case LogoutErrorCode.Kicked:
                         case LogoutErrorCode.DuplicatedPokdeng:
-                            EventCenter.Invoke(CommonUIEvent.OpenDialogNormal, new UIDialogNormalData(Language.GetText("Common.loginKicked")));
+                            EventCenter.Invoke(CommonUIEvent.OPEN_DIALOG_NORMAL, new UIDialogNormalData(Language.GetText("Common.loginKicked")));
                             break;
                         case LogoutErrorCode.NotEnoughChips:
-                            EventCenter.Invoke(CommonUIEvent.OpenDialogNormal, new UIDialogNormalData(Language.GetText("Common.notEnoughChips")));
+                            EventCenter.Invoke(CommonUIEvent.OPEN_DIALOG_NORMAL, new UIDialogNormalData(Language.GetText("Common.notEnoughChips")));
                             break;
                         case LogoutErrorCode.TimeOutBet:
-                            EventCenter.Invoke(CommonUIEvent.OpenDialogNormal, new UIDialogNormalData(Language.GetText("Common.logoutForTimeUpBet")));
+                            EventCenter.Invoke(CommonUIEvent.OPEN_DIALOG_NORMAL, new UIDialogNormalData(Language.GetText("Common.logoutForTimeUpBet")));
                             break;
                         case LogoutErrorCode.Active:
                         case LogoutErrorCode.TimeOutPlay:

@@ -273,8 +273,8 @@ namespace Modules_Lobby
 
         public void AddListener()
         {
-            DummyWorld.EventCenter.AddListener(LobbyEventNames.EvtStopBackgroundMusic, StopBackgroundMusic);
-            DummyWorld.EventCenter.AddListener(LobbyEventNames.EvtChangeBackgroundMusic, ChangeBackgroundMusic);
+            DummyWorld.EventCenter.AddListener(LobbyEventNames.EVT_STOP_BACKGROUND_MUSIC, StopBackgroundMusic);
+            DummyWorld.EventCenter.AddListener(LobbyEventNames.EVT_CHANGE_BACKGROUND_MUSIC, ChangeBackgroundMusic);
         }
 
         private void ChangeBackgroundMusic(object args)

@@ -101,7 +101,7 @@ namespace Modules_Lobby
             //创建奖池列表
             for (int i = 0; i < 22; i++) {
                 ChargeLotteryFrameItem item = new ChargeLotteryFrameItem(lotteryFrameTf.Find($"LotteryFrameItem{i}"));
-                ChargeLotteryFrameItemType itemType = (i == 0) ? ChargeLotteryFrameItemType.BigJackpot : ChargeLotteryFrameItemType.SmallChips;
+                ChargeLotteryFrameItemType itemType = (i == 0) ? ChargeLotteryFrameItemType.Jackpot : ChargeLotteryFrameItemType.Normal;
                 itemType = ((i == 3 || i == 8 || i == 14 || i == 19) ? ChargeLotteryFrameItemType.Entity : itemType);
                 itemType = (i == 11) ? ChargeLotteryFrameItemType.BigChips : itemType;
                 _lotteryFrameList.Add(item);

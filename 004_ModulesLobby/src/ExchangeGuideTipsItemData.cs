@@ -19,7 +19,7 @@ namespace Modules_Lobby
 
         public ExchangeGuideTipsItemData() { }
 
-        public ExchangeGuideTipsItemData(string contentText, bool showNextTips, Action nextCallback)
+        public ExchangeGuideTipsItemData(string contentText, bool showNextTips, Action nextCallback = null)
         {
             this.contentText = contentText;
             this.showNextTips = showNextTips;

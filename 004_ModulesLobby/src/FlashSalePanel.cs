@@ -119,7 +119,7 @@ namespace Modules_Lobby
 				yield return new WaitForSeconds(1);
 			}
 			// The end event closes the flash-sale window and refreshes the gift pack center.
-			EventCenter.Invoke(LobbyEventNames.EvtFlashSaleTimeEnd, null);
+			EventCenter.Invoke(LobbyEventNames.EVT_FLASE_SALE_TIME_END, null);
 		}
 
 		protected override void OnClose()

@@ -46,13 +46,13 @@ namespace Modules_Lobby
         {
             
             eventList.Add(EventNames.LoginSucce, OnLoginAppSuccess);
-            eventList.Add(SocketEvent.ConnectProxySuccess, OnProxyConnectSuccess);
-            eventList.Add(SocketEvent.ProxyClose, OnProxyConnectClose);
-            eventList.Add(SocketEvent.BroadcastClose, OnBroadcastConnectClose);
-            eventList.Add(SocketEvent.ConnectGameSuccess, OnConnectGameSuccess);
-            eventList.Add(SocketEvent.BroadcastLogoutSuccess, OnBroadcastLogoutSuccess);
+            eventList.Add(SocketEvent.CONNECT_PROXY_SUCC, OnProxyConnectSuccess);
+            eventList.Add(SocketEvent.PROXY_CLOSE, OnProxyConnectClose);
+            eventList.Add(SocketEvent.BROADCAST_CLOSE, OnBroadcastConnectClose);
+            eventList.Add(SocketEvent.CONNECT_GAME_SUCCESS, OnConnectGameSuccess);
+            eventList.Add(SocketEvent.BROADCAST_LOGOUT_SUCCESS, OnBroadcastLogoutSuccess);
             eventList.Add(EventNames.BackPressed, OnBackPressed);
-            eventList.Add(SocketEvent.BroadcastInfoUpdate, OnBroadcastInfoUpdate);
+            eventList.Add(SocketEvent.BROADCAST_INFO_UPDATE, OnBroadcastInfoUpdate);
             MonoSingleton<AppManager>.Instance.AddGamePauseEvent(OnGamePauseEvent);
             foreach (var pair in eventList)
             {
@@ -89,7 +89,7 @@ namespace Modules_Lobby
             {
                 CDebug.Log(DebugType.Log, "[GameController OnLoginAppSuccess] proxy  =  {0} {1}", data.ip, data.port);
                 NetWorkEndPoint ep = new NetWorkEndPoint(data.ip, data.port);
-                EventCenter.Invoke(SocketEvent.ConnectProxy, ep);
+                EventCenter.Invoke(SocketEvent.CONNECT_PROXY, ep);
             }
             CDebug.Log(DebugType.Log, "[GameController OnLoginAppSuccess] Global.user.popupSort  =  {0}", Global.user.popupSort);
             AutoPopupController.Instance.Init(Global.user.popupSort);
@@ -128,7 +128,7 @@ namespace Modules_Lobby
         }
         private void OnProxyConnectSuccess(object agr)
         {
-            EventCenter.Invoke(CommonUIEvent.CloseSceneLoading);
+            EventCenter.Invoke(CommonUIEvent.CLOSE_SCENE_LOADING);
             Global.IsProxyConnected = true;
             // Stops any running retry loop before chaining to the broadcast server, so a
             // successful connect does not keep retrying.
@@ -161,7 +161,7 @@ namespace Modules_Lobby
         {
             if (!Global.IsProxyConnected)
             {
-                EventCenter.Invoke(SocketEvent.ReConnectProxy);
+                EventCenter.Invoke(SocketEvent.RECONNECT_PROXY);
             }
             RemoveReconnectProxyTimer();
             _reconnectProxyHandle = CoroutineProxy.Start(ReconnectProxy());
@@ -179,7 +179,7 @@ namespace Modules_Lobby
                 CDebug.Log(DebugType.Log, "[GameController ReconnectProxy] reconnectGapTime = {0}", reconnectGapTime);
                 if (!Global.IsProxyConnected)
                 {
-                    EventCenter.Invoke(SocketEvent.ReConnectProxy);
+                    EventCenter.Invoke(SocketEvent.RECONNECT_PROXY);
                 }
             }
         }
@@ -211,7 +211,7 @@ namespace Modules_Lobby
                 // Random.Range with int arguments excludes the maximum, so the index is always
                 // valid for a non-empty list.
                 int index = UnityEngine.Random.Range(0, Global.serverBroadcastData.Count);
-                EventCenter.Invoke(SocketEvent.ConnectBroadcast, Global.serverBroadcastData[index]);
+                EventCenter.Invoke(SocketEvent.LOGIN_BROADCAST, Global.serverBroadcastData[index]);
                 CDebug.Log(DebugType.Log, "[GameController ConnectBroadcastSvr] broadcast  =  {0} {1}", Global.serverBroadcastData[index].ip, Global.serverBroadcastData[index].port);
             }
             else
@@ -221,7 +221,7 @@ namespace Modules_Lobby
                     // The callback indexes Global.serverBroadcastData, not the list argument, so
                     // it relies on the request filling that global before calling back.
                     int index = UnityEngine.Random.Range(0, Global.serverBroadcastData.Count);
-                    EventCenter.Invoke(SocketEvent.ConnectBroadcast, Global.serverBroadcastData[index]);
+                    EventCenter.Invoke(SocketEvent.LOGIN_BROADCAST, Global.serverBroadcastData[index]);
                     CDebug.Log(DebugType.Log, "[GameController ConnectBroadcastSvr] Requset broadcast  =  {0} {1}", Global.serverBroadcastData[index].ip, Global.serverBroadcastData[index].port);
                 });
             }
@@ -233,7 +233,7 @@ namespace Modules_Lobby
         
         private void OnBroadcastConnectClose(object agr = null)
         {
-            EventCenter.Invoke(SocketEvent.CloseBroadcast);
+            EventCenter.Invoke(SocketEvent.CLOSE_BROADCAST);
         }
         
         /// <summary>
@@ -252,7 +252,7 @@ namespace Modules_Lobby
         {
             // A broadcast-info update closes the current broadcast connection and reconnects,
             // possibly to a different server picked at random.
-            EventCenter.Invoke(SocketEvent.CloseBroadcast);
+            EventCenter.Invoke(SocketEvent.CLOSE_BROADCAST);
             ConnectBroadcastSvr();
         }
         
@@ -299,9 +299,9 @@ namespace Modules_Lobby
                 {
                     UIWindow win = UIManager.Instance.PopupStsck[UIManager.Instance.PopupStsck.Count - 1];
                     CDebug.Log(DebugType.Log,"[GameController OnBackPressed] NoviceGuideInfo.NeedShowGuide = {0}  NoviceGuideInfo.CurStep = {1}", NoviceGuideInfo.NeedShowGuide, NoviceGuideInfo.CurStep);
-                    // Between the BindFBSuccess and Finish steps of the novice guide, back is
+                    // Between the Start and Done steps of the novice guide, back is
                     // ignored completely.
-                    if (NoviceGuideInfo.CurStep > NoviceGuideStep.BindFBSuccess && NoviceGuideInfo.CurStep < NoviceGuideStep.Finish) return;
+                    if (NoviceGuideInfo.CurStep > NoviceGuideStep.Start && NoviceGuideInfo.CurStep < NoviceGuideStep.Done) return;
                     if (UISingletonWindow<UINoviceGuide>.Instance.IsOpened) return;
                     if (UISingletonWindow<UILuckyCardGuide>.Instance.IsOpened) return;
                     if (UISingletonWindow<UIPromoterGuide>.Instance.IsOpened) return;
@@ -321,7 +321,7 @@ namespace Modules_Lobby
                 UIDialogNormalData data = new UIDialogNormalData(Language.GetText("Common.logoutConfirmTip"), Logout);
                 data.cancelBtnStyle = NormalBtnStyle.GreenAndRed;
                 data.confirmBtnStyle = NormalBtnStyle.RedAndGreen;
-                EventCenter.Invoke(CommonUIEvent.OpenDialogNormal, data);
+                EventCenter.Invoke(CommonUIEvent.OPEN_DIALOG_NORMAL, data);
             }
         }
         
@@ -339,10 +339,10 @@ namespace Modules_Lobby
         {
             CDebug.Log(DebugType.Log, "[GameController Logout]");
             RemoveReconnectProxyTimer();
-            EventCenter.Invoke(SocketEvent.CloseBroadcast);
-            EventCenter.Invoke(SocketEvent.DisconnectProxy);
-            EventCenter.Invoke(CommonUIEvent.CloseLobby);
-            EventCenter.Invoke(LobbyEventNames.EVT_LogoutSucce);
+            EventCenter.Invoke(SocketEvent.CLOSE_BROADCAST);
+            EventCenter.Invoke(SocketEvent.DISCONNECT_PROXY);
+            EventCenter.Invoke(CommonUIEvent.CLOSE_LOBBY);
+            EventCenter.Invoke(LobbyEventNames.EVT_LOGOUT_SUCCE);
             CoroutineProxy.StopAll();
             LoginInfo.Instance.ResetStatus();
             UISingletonWindow<UILogin>.Instance.Open();

@@ -687,6 +687,7 @@ namespace Modules_Lobby
         Pokdeng = 0,
         Dummy = 2,
         Nineke = 4,
+        FlyShip = 6,
     }
 
     public enum RankActivityTimeType

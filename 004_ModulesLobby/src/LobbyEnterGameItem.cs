@@ -118,7 +118,7 @@ namespace Modules_Lobby
 
 		void OnEnterGameClick()
 		{
-			var hotFixMgr = Main.HotFixMgr;
+			var hotFixMgr = Modules_HotFix.Main.HotFixMgr;
 			hotFixMgr.DebugLogModuelVersion(_itemData.gameName);
 
 			Debug.Log($"[{nameof(LobbyEnterGameItem)} OnEnterGameClick] _isDownloadModule = {_isDownloadModule}");

@@ -40,7 +40,7 @@ namespace Modules_Lobby
 
         public void Init()
         {
-            HotFixManager hotFixManager = Main.HotFixMgr;
+            HotFixManager hotFixManager = Modules_HotFix.Main.HotFixMgr;
             List<ABMD5Module> modules = hotFixManager.GetGameModuleList(true);
             // Replaced rather than cleared, so a caller still holding the list from
             // GetEnterGameData keeps the old contents.

@@ -242,7 +242,7 @@ namespace Modules_Lobby
             CDebug.Log(DebugType.Temp, "[LoginMgr Login] loginType = {0}", loginType);
 
             // 游客登录
-            if (loginType == (int)ETYPE.GUEST_LOGIN)
+            if (loginType == (int)LoginType.Guest)
             {
                 ExecuteLoginProgress();
                 return;
@@ -261,20 +261,20 @@ namespace Modules_Lobby
             switch (loginType)
             {
                 // Fb
-                case (int)ETYPE.FaceBook_Login:
+                case (int)LoginType.Facebook:
                     FbManager.FBLogin(OnPlatformLoginSuccess, OnPlatformLoginFail);
                     break;
                 // Line
-                case (int)ETYPE.Line_Login:
+                case (int)LoginType.Line:
                     var scopes = new[] { "profile" };
                     LineSDK.Instance.Login(scopes, OnLineLoginCallback);
                     break;
                 // Google
-                case (int)ETYPE.Google_Login:
+                case (int)LoginType.Google:
                     GoogleLoginManager.GoogleLogin(true, OnGoogleLoginCallback);
                     break;
                 // iOS Apple登录
-                case (int)ETYPE.Apple_Login:
+                case (int)LoginType.Apple:
                     // No action here; the flow stays at PlatformAuth.
                     break;
             }
@@ -290,7 +290,7 @@ namespace Modules_Lobby
             if (errorCode == 0 && userId.Length > 2)
             {
                 WriteCacheFbOrLineAccessToken(userId);
-                AutoLoginType = (int)ETYPE.Apple_Login;
+                AutoLoginType = (int)LoginType.Apple;
                 ExecuteLoginProgress();
             }
             else
@@ -314,7 +314,7 @@ namespace Modules_Lobby
                     WriteCacheFbOrLineAccessToken(LineSDK.Instance.CurrentAccessToken.Value);
                     // Auto-login is stored only after a successful platform login, so a cancelled
                     // or failed attempt does not become the default next launch.
-                    AutoLoginType = (int)ETYPE.Line_Login;
+                    AutoLoginType = (int)LoginType.Line;
                     ExecuteLoginProgress();
                 },
                 (error) => {
@@ -335,7 +335,7 @@ namespace Modules_Lobby
             CDebug.Log(DebugType.Temp, "[LoginMgr OnPlatformLoginSuccess] hasToken = {0}", !string.IsNullOrEmpty(token));
             WriteCacheFbOrLineAccessToken(token);
             ExecuteLoginProgress();
-            AutoLoginType = (int)ETYPE.FaceBook_Login;
+            AutoLoginType = (int)LoginType.Facebook;
         }
 
         /// <summary>
@@ -363,7 +363,7 @@ namespace Modules_Lobby
                 return;
             }
             WriteCacheFbOrLineAccessToken(token);
-            AutoLoginType = (int)ETYPE.Google_Login;
+            AutoLoginType = (int)LoginType.Google;
             ExecuteLoginProgress();
         }
 
@@ -419,19 +419,19 @@ namespace Modules_Lobby
                 if (Global.user.isNewUser == 1)
                 {
                     UnityEngine.Debug.Log("Global.loginType======="+ Global.loginType);
-                    if (Global.loginType == (int)ETYPE.FaceBook_Login)
+                    if (Global.loginType == (int)LoginType.Facebook)
                     {
                         AdjustSDK.TrackEvent(AdjustSDK.FacebookRegister);
                     }
-                    else if (Global.loginType == (int)ETYPE.Line_Login)
+                    else if (Global.loginType == (int)LoginType.Line)
                     {
                         AdjustSDK.TrackEvent(AdjustSDK.LineRegister);
                     }
-                    else if (Global.loginType == (int)ETYPE.Google_Login)
+                    else if (Global.loginType == (int)LoginType.Google)
                     {
                         AdjustSDK.TrackEvent(AdjustSDK.GoogleRegister);
                     }
-                    else if (Global.loginType == (int)ETYPE.Apple_Login)
+                    else if (Global.loginType == (int)LoginType.Apple)
                     {
                         AdjustSDK.TrackEvent(AdjustSDK.AppleRegister);
                     }
@@ -555,7 +555,7 @@ namespace Modules_Lobby
             }
 
             // 发送Fb/Line信息
-            if (Global.loginType != (int)ETYPE.GUEST_LOGIN)
+            if (Global.loginType != (int)LoginType.Guest)
             {
                 var token = ReadCacheFbOrLineAccessToken();
                 var cacheId = ReadCacheFbOrLineId();
@@ -767,16 +767,16 @@ namespace Modules_Lobby
             string key = "";
             switch (Global.loginType)
             {
-                case (int)ETYPE.FaceBook_Login:
+                case (int)LoginType.Facebook:
                     key = "FbIdCache";
                     break;
-                case (int)ETYPE.Line_Login:
+                case (int)LoginType.Line:
                     key = "LineIdCache";
                     break;
-                case (int)ETYPE.Google_Login:
+                case (int)LoginType.Google:
                     key = "GoogleIdCache";
                     break;
-                case (int)ETYPE.Apple_Login:
+                case (int)LoginType.Apple:
                     key = "AppleIdCache";
                     break;
             }
@@ -799,16 +799,16 @@ namespace Modules_Lobby
             string key = "";
             switch (Global.loginType)
             {
-                case (int)ETYPE.FaceBook_Login:
+                case (int)LoginType.Facebook:
                     key = "FbAccessTokenCache";
                     break;
-                case (int)ETYPE.Line_Login:
+                case (int)LoginType.Line:
                     key = "LineAccessTokenCache";
                     break;
-                case (int)ETYPE.Google_Login:
+                case (int)LoginType.Google:
                     key = "GoogleAccessTokenCache";
                     break;
-                case (int)ETYPE.Apple_Login:
+                case (int)LoginType.Apple:
                     key = "AppleAccessTokenCache";
                     break;
             }
@@ -828,16 +828,16 @@ namespace Modules_Lobby
             string key = "";
             switch (Global.loginType)
             {
-                case (int)ETYPE.FaceBook_Login:
+                case (int)LoginType.Facebook:
                     key = "FbIdCache";
                     break;
-                case (int)ETYPE.Line_Login:
+                case (int)LoginType.Line:
                     key = "LineIdCache";
                     break;
-                case (int)ETYPE.Google_Login:
+                case (int)LoginType.Google:
                     key = "GoogleIdCache";
                     break;
-                case (int)ETYPE.Apple_Login:
+                case (int)LoginType.Apple:
                     key = "AppleIdCache";
                     break;
             }
@@ -862,16 +862,16 @@ namespace Modules_Lobby
             string key = "";
             switch (Global.loginType)
             {
-                case (int)ETYPE.FaceBook_Login:
+                case (int)LoginType.Facebook:
                     key = "FbAccessTokenCache";
                     break;
-                case (int)ETYPE.Line_Login:
+                case (int)LoginType.Line:
                     key = "LineAccessTokenCache";
                     break;
-                case (int)ETYPE.Google_Login:
+                case (int)LoginType.Google:
                     key = "GoogleAccessTokenCache";
                     break;
-                case (int)ETYPE.Apple_Login:
+                case (int)LoginType.Apple:
                     key = "AppleAccessTokenCache";
                     break;
             }
@@ -894,25 +894,25 @@ namespace Modules_Lobby
         public void ClecnFBAndLineTokenCache()
         {
             CDebug.Log(DebugType.Temp, "[LoginInfo ClecnFBAndLineTokenCache] _lastLoginType = {0}", _lastLoginType);
-            if (_lastLoginType == (int)ETYPE.FaceBook_Login)
+            if (_lastLoginType == (int)LoginType.Facebook)
             {
                 FbManager.FBLogout();
                 PlayerPrefs.SetString("FbAccessTokenCache", "");
                 PlayerPrefs.SetString("FbIdCache", "");
             }
-            else if (_lastLoginType == (int)ETYPE.Line_Login)
+            else if (_lastLoginType == (int)LoginType.Line)
             {
                 LineSDK.Instance.Logout(LineLogoutCallback);
                 PlayerPrefs.SetString("LineAccessTokenCache", "");
                 PlayerPrefs.SetString("LineIdCache", "");
             }
-            else if (_lastLoginType == (int)ETYPE.Google_Login)
+            else if (_lastLoginType == (int)LoginType.Google)
             {
                 GoogleLoginManager.GoogleLogout();
                 PlayerPrefs.SetString("GoogleAccessTokenCache", "");
                 PlayerPrefs.SetString("GoogleIdCache", "");
             }
-            else if (_lastLoginType == (int)ETYPE.Apple_Login)
+            else if (_lastLoginType == (int)LoginType.Apple)
             {
                 PlayerPrefs.SetString("AppleAccessTokenCache", "");
                 PlayerPrefs.SetString("AppleIdCache", "");

@@ -155,9 +155,9 @@ namespace Modules_Lobby
         public static void Init()
         {
             CurStep = (NoviceGuideStep)Global.user.guideStep;
-            // Any saved step other than None or Start but below MsgAppeared is treated as finished
+            // Any saved step other than None or Start but below Welcome is treated as finished
             // and reported as Done.
-            if (CurStep != NoviceGuideStep.None && CurStep != NoviceGuideStep.Start && CurStep < NoviceGuideStep.MsgAppeared)
+            if (CurStep != NoviceGuideStep.None && CurStep != NoviceGuideStep.Start && CurStep < NoviceGuideStep.Welcome)
             {
                 CurStep = NoviceGuideStep.Done;
                 ReportGuideStep(NoviceGuideStep.Done);

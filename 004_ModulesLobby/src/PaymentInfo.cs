@@ -520,7 +520,7 @@ namespace Modules_Lobby
                 agr.goodsName = Language.GetText("Shop.goodsLabel", data.name);
                 agr.goodsPrice = Language.GetText("Shop.priceLabel", Utils.FormatTHB(data.price)) + data.currency;
                 agr.channel = payType;
-                MolCashcardPaymentType type = goodsType == PaymentGoodsType.Chips ? MolCashcardPaymentType.Chips : MolCashcardPaymentType.Gem;
+                MolCashcardPaymentType type = goodsType == PaymentGoodsType.Chips ? MolCashcardPaymentType.shopChips : MolCashcardPaymentType.shopGem;
                 agr.paymentType = type;
                 agr.paymentId = data.paymentId;
                 UIPaymentCardInput.Instance.Open(agr);

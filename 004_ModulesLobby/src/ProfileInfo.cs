@@ -221,8 +221,8 @@ namespace Modules_Lobby
                     {
                         _profileCacheData[(uid)] = data;
                     }
-                    EventCenter.Invoke(LobbyEventNames.EvtUpdateProfileInfo, data);
-                    EventCenter.Invoke(LobbyEventNames.EvtUserAvatarChange, data);
+                    EventCenter.Invoke(LobbyEventNames.EVT_UPDATE_PROFILE_INFO, data);
+                    EventCenter.Invoke(LobbyEventNames.EVT_USER_AVATAR_CHANGE, data);
                     successCallback?.Invoke();
                 }
                 else
@@ -339,7 +339,7 @@ namespace Modules_Lobby
                         
                         ProfileData cacheData = _profileCacheData[StringUtils.ToLong(Global.user.uid)];
                         cacheData.phone = StringUtils.ToString(jsonData["info"]["phone"]);
-                        EventCenter.Invoke(LobbyEventNames.EvtUpdateProfileInfo, cacheData);
+                        EventCenter.Invoke(LobbyEventNames.EVT_UPDATE_PROFILE_INFO, cacheData);
                     }
 
                     // The reward is shown only when both "info" and its "reward" field are

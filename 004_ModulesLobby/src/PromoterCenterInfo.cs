@@ -46,7 +46,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     // On success the callers get the parsed "info" object. On any other code only
                     // failCallback runs, and no tip is shown here, unlike the other requests.
@@ -101,7 +101,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     // The raw "info" text is compared with the last applied text. An identical
                     // reply returns early without calling succeCallback, so the caller keeps
@@ -141,7 +141,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     if (!string.IsNullOrEmpty(_inviteActiveCacheStr) && _inviteActiveCacheStr == StringUtils.ToString(jsonData["info"])) // 数据与frame比对，防止执行多次逻辑赋值
                         return;
@@ -168,7 +168,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     // A success reply with an empty "reward" returns with neither callback called,
                     // so the caller gets no signal at all.
@@ -214,7 +214,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     if (!string.IsNullOrEmpty(_profitCacheStr) && _profitCacheStr == StringUtils.ToString(jsonData["info"])) // 数据与frame比对，防止执行多次逻辑赋值
                         return;
@@ -246,7 +246,7 @@ namespace Modules_Lobby
             // Only success is handled. On any error neither callback runs and no tip is shown.
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     PromoterEachEarningData _jdata = JsonMapper.ToObject<PromoterEachEarningData>(StringUtils.ToString(jsonData["info"]));
                     // Each type keeps its own list, created on its first successful reply. Pages
@@ -333,7 +333,7 @@ namespace Modules_Lobby
                 // Logs the return code before branching, so failures also show up under
                 // DebugType.Promoter.
                 CDebug.Log(DebugType.Promoter, "[RequestEverydayEarningData] retCode = {0}", retCode);
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     PromoterEverydayEarningData _jdata = JsonMapper.ToObject<PromoterEverydayEarningData>(StringUtils.ToString(jsonData["info"]));
                     // Daily rows are keyed by date when merging. A reply that repeats a date
@@ -399,7 +399,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     PromoterContributionRankData _jdata = JsonMapper.ToObject<PromoterContributionRankData>(StringUtils.ToString(jsonData["info"]));
                     // Rank pages are merged by uid into one shared list. The uid search below also
@@ -420,7 +420,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     PromoterContributionRankData _jdata = JsonMapper.ToObject<PromoterContributionRankData>(StringUtils.ToString(jsonData["info"]));
                     // An empty result only shows a tip and leaves the cached rank list untouched.
@@ -510,7 +510,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     PromoterEverydayEarningDetailData _jdata = JsonMapper.ToObject<PromoterEverydayEarningDetailData>(StringUtils.ToString(jsonData["info"]));
                     // The list for a date is created lazily, then pages are merged into it by id.
@@ -589,7 +589,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     PromoterTotalInivetHistoryData _jdata = JsonMapper.ToObject<PromoterTotalInivetHistoryData>(StringUtils.ToString(jsonData["info"]));
                     // Invite history is merged by id into one list shared across all pages.
@@ -650,7 +650,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     PromoterEverydayInivetHistoryData _jdata = JsonMapper.ToObject<PromoterEverydayInivetHistoryData>(StringUtils.ToString(jsonData["info"]));
                     // The first reply for a date stores the deserialized list object itself. Later
@@ -742,7 +742,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     // Each rank type keeps its own raw string, so an unchanged reply for one type
                     // is skipped without affecting the others.
@@ -789,7 +789,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     // This comparison uses the same _profitCacheStr field as
                     // RequestPromoterProfitInfo. Each of the two requests overwrites it for the
@@ -822,7 +822,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     // The reply's "info.list" is parsed straight into a list. Callers get only
                     // that page, not the merged cache.
@@ -972,7 +972,7 @@ namespace Modules_Lobby
             mHTTPReqData.wwwForm = req;
             mHTTPReqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == (int)ErrorCode.None)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     // Only info.url is read from the reply. Callers get that string or, on error,
                     // a tip plus failCallback.

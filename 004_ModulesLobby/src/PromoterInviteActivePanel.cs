@@ -89,7 +89,7 @@ namespace Modules_Lobby
         private void CheckInivteGuide()
         {
             // The invite guide only runs once the promoter guide has reached step10.
-            if(PromoterCenterInfo.CurStep < PromoterGuideStep.step10)
+            if(PromoterCenterInfo.CurStep < PromoterGuideStep.Done)
                 return;
 
             string friendCache = RemoteCacheInfo.GetCacheByKey("PROMOTER_INIVTE_FRIEND", "");
@@ -100,7 +100,7 @@ namespace Modules_Lobby
 
             // The friend step comes first; the reward step is shown only after the friend key is
             // stored.
-            PromoterCenterInfo.CurStep = string.IsNullOrEmpty(friendCache) ? PromoterGuideStep.step11 : PromoterGuideStep.step12;
+            PromoterCenterInfo.CurStep = string.IsNullOrEmpty(friendCache) ? PromoterGuideStep.InivetFriend : PromoterGuideStep.InivetReward;
             UISingletonWindow<UIPromoterGuide>.Instance.Open();
         }
 

@@ -170,7 +170,7 @@ namespace Modules_Lobby
             if(!string.IsNullOrEmpty(agr.promoter) && agr.isReceived == 0)
             {
                 LobbyMgr.Instance.UpdateLobbyRedDotValue("promoterProfile", true);
-                if(PromoterCenterInfo.CurStep < PromoterGuideStep.step10)
+                if(PromoterCenterInfo.CurStep < PromoterGuideStep.Done)
                     return;           
                 UISingletonWindow<UIPromoterBindInvite>.Instance.Open(new UIPromoterBindInviteShowData()
                 {

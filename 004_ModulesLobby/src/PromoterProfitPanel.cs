@@ -122,12 +122,12 @@ namespace Modules_Lobby
         /// keys empty it opens ProfitTask, and with only the task key set it opens ProfitExtra.
         /// </summary>
         private void CheckProfitGuide() {
-            if (PromoterCenterInfo.CurStep < PromoterGuideStep.Profit) { return; }
+            if (PromoterCenterInfo.CurStep < PromoterGuideStep.ProfitTab) { return; }
             var task = RemoteCacheInfo.GetCacheByKey("PROMOTER_TASK_REWARD", "");
             var more = RemoteCacheInfo.GetCacheByKey("PROMOTER_MORE_REWARD", "");
             if (!string.IsNullOrEmpty(task) && !string.IsNullOrEmpty(more)) { return; }
             PromoterCenterInfo.CurStep = string.IsNullOrEmpty(task) ?
-                PromoterGuideStep.ProfitTask : PromoterGuideStep.ProfitExtra;
+                PromoterGuideStep.TaskProfit : PromoterGuideStep.MoreProfit;
             UIPromoterGuide.Instance.Open();
         }
 

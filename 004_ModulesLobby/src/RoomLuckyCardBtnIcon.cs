@@ -25,7 +25,7 @@ namespace Modules_Lobby
       
             // The listener stays registered until Dispose is called. The owner must call Dispose
             // to drop it.
-            DummyWorld.EventCenter.AddListener(LobbyEventNames.EvtRefreshLobbyBtns, OnRefreshBtn);
+            DummyWorld.EventCenter.AddListener(LobbyEventNames.EVT_REFRESH_LOBBY_BTNS, OnRefreshBtn);
         }
 
         private void OnClickLuckyCardBtn()
@@ -44,7 +44,7 @@ namespace Modules_Lobby
 
         public void Dispose()
         {
-            DummyWorld.EventCenter.RemoveListener(LobbyEventNames.EvtRefreshLobbyBtns, OnRefreshBtn);
+            DummyWorld.EventCenter.RemoveListener(LobbyEventNames.EVT_REFRESH_LOBBY_BTNS, OnRefreshBtn);
      
         }
     }

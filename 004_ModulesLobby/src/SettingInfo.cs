@@ -22,7 +22,7 @@ namespace Modules_Lobby {
 					bool needUpdateApk = LobbyMgr.Instance.NeedUpdateApk();
 					// The red dot tracks whether an app update is needed, decided from the config
 					// just loaded.
-					LobbyMgr.Instance.UpdateLobbyRedDotValue(LobbyRedDotName.setting, needUpdateApk);
+					LobbyMgr.Instance.UpdateLobbyRedDotValue(RedDotType.Setting, needUpdateApk);
 					if (successCallback != null) {
 						successCallback();
 					}

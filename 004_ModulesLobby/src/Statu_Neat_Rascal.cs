@@ -130,13 +130,13 @@ namespace Modules_Lobby
         protected override void AddEventListeners()
         {
             base.AddEventListeners();
-            EventCenter.AddListener(LobbyEventNames.EvtOnPayDeliverd, OnPayDeliverd);
+            EventCenter.AddListener(LobbyEventNames.EVT_ON_PAY_DELIVERD, OnPayDeliverd);
         }
 
         protected override void RemoveEventListeners()
         {
             base.RemoveEventListeners();
-            EventCenter.RemoveListener(LobbyEventNames.EvtOnPayDeliverd, OnPayDeliverd);
+            EventCenter.RemoveListener(LobbyEventNames.EVT_ON_PAY_DELIVERD, OnPayDeliverd);
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace Modules_Lobby
         {
             if (_isBankrupt)
             {
-                EventCenter.Invoke(LobbyEventNames.EvtBankruptQuitGame);
+                EventCenter.Invoke(LobbyEventNames.EVT_BANKRUPT_QUIT_GAME);
             }
 
             // Clear the flag before Close so the bankrupt quit cannot fire twice.
@@ -414,13 +414,13 @@ namespace Modules_Lobby
         protected override void AddEventListeners()
         {
             base.AddEventListeners();
-            EventCenter.AddListener(LobbyEventNames.EvtSetNoviceItemHasGot, OnSetItemHasGot);
+            EventCenter.AddListener(LobbyEventNames.EVT_SET_NOVICE_ITEM_HAS_GOT, OnSetItemHasGot);
         }
 
         protected override void RemoveEventListeners()
         {
             base.RemoveEventListeners();
-            EventCenter.RemoveListener(LobbyEventNames.EvtSetNoviceItemHasGot, OnSetItemHasGot);
+            EventCenter.RemoveListener(LobbyEventNames.EVT_SET_NOVICE_ITEM_HAS_GOT, OnSetItemHasGot);
         }
 
         private void BindUI()

@@ -21,7 +21,7 @@ namespace Modules_Lobby
         /// </summary>
         public static void RequestNinekeTableList(bool isNormal, System.Action<JsonData, bool> successCallback = null, System.Action<JsonData> failCallback = null)
         {
-            TableListType type = isNormal ? TableListType.Nineke : TableListType.NinekeFast;
+            TableListType type = isNormal ? TableListType.Nineke : TableListType.Nineke4x100;
             bool isCache = false;
             if (s_tableCacheList.ContainsKey(type))
             {

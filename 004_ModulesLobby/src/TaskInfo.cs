@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine.Events;
-using Modules_Lobby.Jump;
 
 namespace Modules_Lobby
 {
@@ -52,7 +51,7 @@ namespace Modules_Lobby
             reqData.callback = (retCode, jsonData) =>
             {
                 CDebug.Log(DebugType.Zjl, "[TaskInfo RequsetNoviceTaskInfo] retCode = {0} _noviceTaskCacheStr = {1}", retCode, _noviceTaskCacheStr);
-                if (retCode == RetCodeType.Success)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     // An unchanged payload returns without invoking the callback, so a caller
                     // already served from cache is not redrawn with identical data.
@@ -70,7 +69,7 @@ namespace Modules_Lobby
                     CDebug.Log(DebugType.Zjl, "[TaskInfo RequsetNoviceTaskInfo] successCallback");
                     successCallback?.Invoke(_noviceTaskCacheData, isCache);
                 }
-                else if (retCode == RetCodeType.Task10025)
+                else if (retCode == (int)ErrorCode.Finish)
                 {
                     // Code 10025 turns the novice-task switch off in the lobby, so the novice task
                     // entry is hidden from then on.
@@ -110,7 +109,7 @@ namespace Modules_Lobby
             reqData.wwwForm = wwwForm;
             reqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == RetCodeType.Success)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     // The comparison uses the raw server string, before the filter below removes
                     // rows, so the filter itself never makes a reply look changed.
@@ -165,24 +164,24 @@ namespace Modules_Lobby
             reqData.wwwForm = wwwForm;
             reqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == RetCodeType.Success)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     var taskRewardData = JsonMapper.ToObject<TaskRewardData>(StringUtils.ToString(jsonData["info"]));
                     successCallback?.Invoke(taskRewardData);
                 }
-                else if (retCode == RetCodeType.Donate10035)
+                else if (retCode == (int)ErrorCode.TimeLimit)
                 {
                     UITopTip.Show(Language.GetText("Donate.transferFailTips_10035"));
                 }
-                else if (retCode == RetCodeType.Donate10014)
+                else if (retCode == (int)ErrorCode.NotFound)
                 {
                     UITopTip.Show(Language.GetText("Donate.receiveFailTips_10014"));
                 }
-                else if (retCode == RetCodeType.LuckCardRank10027)
+                else if (retCode == (int)ErrorCode.OverLimit)
                 {
                     UITopTip.Show(Language.GetText("LuckyCard.recordAlreadyReceive"));
                 }
-                else if (retCode == RetCodeType.Task10021)
+                else if (retCode == (int)ErrorCode.NotSatisfy)
                 {//任务尚未完成
                     UITopTip.Show(Language.GetText("Task.unfinishedTask"));
                 }
@@ -221,7 +220,7 @@ namespace Modules_Lobby
             reqData.wwwForm = wwwForm;
             reqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == RetCodeType.Success)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     if (!string.IsNullOrEmpty(_taskLotteryCacheStr) && StringUtils.ToString(jsonData["info"]) == _taskLotteryCacheStr)
                     {
@@ -249,7 +248,7 @@ namespace Modules_Lobby
             reqData.wwwForm = wwwForm;
             reqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == RetCodeType.Success)
+                if (retCode == (int)ErrorCode.Succ)
                 {
                     TaskLotteryEggReward taskLotteryEggReward = JsonMapper.ToObject<TaskLotteryEggReward>(StringUtils.ToString(jsonData["info"]));
 
@@ -267,15 +266,15 @@ namespace Modules_Lobby
                     
                     successCallback?.Invoke(taskLotteryEggReward);
                 }
-                else if (retCode == RetCodeType.Donate10035)
+                else if (retCode == (int)ErrorCode.TimeLimit)
                 {
                     UITopTip.Show(Language.GetText("Donate.transferFailTips_10035"));
                 }
-                else if (retCode == RetCodeType.Task10036)
+                else if (retCode == (int)ErrorCode.Closed)
                 {//[10036:錘子抽獎] 开奖时间的最后一个周日结束之后置0。
                     UITopTip.Show(Language.GetText("Task.lotteryOpenIsSunday"));
                 }
-                else if (retCode == RetCodeType.Box10008)
+                else if (retCode == (int)ErrorCode.NotEnough)
                 {//道具数量错误[10008:錘子抽獎] 開獎允許抽卡次數--錘子數量不足
                     UITopTip.Show(Language.GetText("Task.lotteryNotProp"));
                 }
@@ -301,7 +300,7 @@ namespace Modules_Lobby
             reqData.wwwForm = wwwForm;
             reqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == RetCodeType.Success)
+                if (retCode == (int)ErrorCode.Succ)
                 {
 
                     TaskWoldLotteryRecoreData taskLotteryRecordReward = JsonMapper.ToObject<TaskWoldLotteryRecoreData>(StringUtils.ToString(jsonData["info"]));
@@ -344,7 +343,7 @@ namespace Modules_Lobby
             reqData.wwwForm = wwwForm;
             reqData.callback = (retCode, jsonData) =>
             {
-                if (retCode == RetCodeType.Success)
+                if (retCode == (int)ErrorCode.Succ)
                 {
 
                     var _reward = JsonMapper.ToObject<List<TaskLotteryEggReward>>(StringUtils.ToString(jsonData["info"]["list"]));

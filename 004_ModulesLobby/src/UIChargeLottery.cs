@@ -1,5 +1,6 @@
 using UnityEngine.UI;
 using ValleZo;
+using WinType = DummyWorld.WinType;
 
 namespace Modules_Lobby
 {

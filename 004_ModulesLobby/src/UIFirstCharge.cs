@@ -31,13 +31,13 @@ namespace Modules_Lobby {
         {
             base.AddEventListeners();
             // Closes automatically once a payment is delivered.
-            DummyWorld.EventCenter.AddListener(LobbyEventNames.EvtOnPayDeliverd, OnPayDeliverd);
+            DummyWorld.EventCenter.AddListener(LobbyEventNames.EVT_ON_PAY_DELIVERD, OnPayDeliverd);
         }
 
         protected override void RemoveEventListeners()
         {
             base.RemoveEventListeners();
-            DummyWorld.EventCenter.RemoveListener(LobbyEventNames.EvtOnPayDeliverd, OnPayDeliverd);
+            DummyWorld.EventCenter.RemoveListener(LobbyEventNames.EVT_ON_PAY_DELIVERD, OnPayDeliverd);
         }
 
         private void OnPayDeliverd(object data)
@@ -66,7 +66,7 @@ namespace Modules_Lobby {
                 // Closing a bankrupt prompt without buying raises the quit-game event. Closing
                 // after a delivered payment skips this, because OnPayDeliverd calls Close
                 // directly.
-                DummyWorld.EventCenter.Invoke(LobbyEventNames.EvtBankruptQuitGame);
+                DummyWorld.EventCenter.Invoke(LobbyEventNames.EVT_BANKRUPT_QUIT_GAME);
             }
             _isBankrupt = false;
             Close();

@@ -28,15 +28,15 @@ namespace Modules_Lobby
 		protected override void AddEventListeners()
 		{
 			base.AddEventListeners();
-			EventCenter.AddListener(LobbyEventNames.EvtFlashSaleTimeEnd, OnFlashSaleTimeEnd);
-			EventCenter.AddListener(LobbyEventNames.EvtOnPayDeliverd, OnPayDeliverd);
+			EventCenter.AddListener(LobbyEventNames.EVT_FLASE_SALE_TIME_END, OnFlashSaleTimeEnd);
+			EventCenter.AddListener(LobbyEventNames.EVT_ON_PAY_DELIVERD, OnPayDeliverd);
 		}
 
 		protected override void RemoveEventListeners()
 		{
 			base.RemoveEventListeners();
-			EventCenter.RemoveListener(LobbyEventNames.EvtFlashSaleTimeEnd, OnFlashSaleTimeEnd);
-			EventCenter.RemoveListener(LobbyEventNames.EvtOnPayDeliverd, OnPayDeliverd);
+			EventCenter.RemoveListener(LobbyEventNames.EVT_FLASE_SALE_TIME_END, OnFlashSaleTimeEnd);
+			EventCenter.RemoveListener(LobbyEventNames.EVT_ON_PAY_DELIVERD, OnPayDeliverd);
 		}
 
 		void OnPayDeliverd(object data)
@@ -82,7 +82,7 @@ namespace Modules_Lobby
 		{
 			if (_isBankrupt)
 			{
-				EventCenter.Invoke(LobbyEventNames.EvtBankruptQuitGame);
+				EventCenter.Invoke(LobbyEventNames.EVT_BANKRUPT_QUIT_GAME);
 			}
 
 			// Reset so a later open without param does not inherit the bankrupt state.

@@ -85,15 +85,15 @@ namespace Modules_Lobby
 		protected override void AddEventListeners()
 		{
 			base.AddEventListeners();
-			EventCenter.AddListener(LobbyEventNames.EvtOnPayDeliverd, RefreshGiftPkgCenter);
-			EventCenter.AddListener(LobbyEventNames.EvtFlashSaleTimeEnd, RefreshGiftPkgCenter);
+			EventCenter.AddListener(LobbyEventNames.EVT_ON_PAY_DELIVERD, RefreshGiftPkgCenter);
+			EventCenter.AddListener(LobbyEventNames.EVT_FLASE_SALE_TIME_END, RefreshGiftPkgCenter);
 		}
 
 		protected override void RemoveEventListeners()
 		{
 			base.RemoveEventListeners();
-			EventCenter.RemoveListener(LobbyEventNames.EvtOnPayDeliverd, RefreshGiftPkgCenter);
-			EventCenter.RemoveListener(LobbyEventNames.EvtFlashSaleTimeEnd, RefreshGiftPkgCenter);
+			EventCenter.RemoveListener(LobbyEventNames.EVT_ON_PAY_DELIVERD, RefreshGiftPkgCenter);
+			EventCenter.RemoveListener(LobbyEventNames.EVT_FLASE_SALE_TIME_END, RefreshGiftPkgCenter);
 		}
 
 		void RefreshGiftPkgCenter(object data)
@@ -262,7 +262,7 @@ namespace Modules_Lobby
 		{
 			if (_isBankrupt)
 			{
-				EventCenter.Invoke(LobbyEventNames.EvtBankruptQuitGame);
+				EventCenter.Invoke(LobbyEventNames.EVT_BANKRUPT_QUIT_GAME);
 			}
 
 			_isBankrupt = false;

@@ -129,7 +129,7 @@ namespace Modules_Lobby {
             // Tips are cleared first. Phone cards show the PIN in place of the name, and other
             // goods show a waiting message that depends on the delivery status.
             _tipsText.text = "";
-            if (_data.reward.typ == GoodsRewardType.phoneCard) {
+            if (_data.reward.typ == (int)GoodsRewardType.phoneCard) {
                 _pinNode.gameObject.SetActive(true);
                 _rewardName.gameObject.SetActive(false);
             } else {
@@ -149,7 +149,7 @@ namespace Modules_Lobby {
         }
 
         private void OnClickCopyBtn() {
-            if (_data.reward.typ == GoodsRewardType.phoneCard) {
+            if (_data.reward.typ == (int)GoodsRewardType.phoneCard) {
                 NativeInterface.CopyText(_data.reward.cardPin);
                 UITopTip.Show(Language.GetText("Common.copySuccess", true));
                 // Copying the PIN moves the foca exchange guide from step 4_2 to 5_1.
@@ -172,7 +172,7 @@ namespace Modules_Lobby {
             _exchangeGuideTipsItem_4_2.Hide();
             // Closing a phone card won from the task lottery raises an event to restart that
             // lottery.
-            if (_data.reward.typ == GoodsRewardType.phoneCard &&
+            if (_data.reward.typ == (int)GoodsRewardType.phoneCard &&
                 _data.orderSrc == GoodsDeliverOrderSrc.taskLottery
                 ) {
                 EventCenter.Invoke("LobbyEventNames.EVT_TASK_LOTTERY_RESTART");

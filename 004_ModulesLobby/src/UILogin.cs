@@ -243,32 +243,32 @@ namespace Modules_Lobby
         //唤起facebook登陆
         private void OnFBBtnClick()
         {
-            LoginInfo.Instance.LoginByType(ELoginType.Facebook, true);
+            LoginInfo.Instance.LoginByType(LoginType.Facebook, true);
             UpdateLoginButtonStatus(false);
         }
 
         //唤起line登陆
         private void OnLineBtnClick()
         {
-            LoginInfo.Instance.LoginByType(ELoginType.Line, true);
+            LoginInfo.Instance.LoginByType(LoginType.Line, true);
             UpdateLoginButtonStatus(false);
         }
         //唤起google play登陆
         private void OnGoogleBtnClick()
         {
-            LoginInfo.Instance.LoginByType(ELoginType.GooglePlay, true);
+            LoginInfo.Instance.LoginByType(LoginType.Google, true);
             UpdateLoginButtonStatus(false);
         }
 
         private void OnAppleBtnClick()
         {
-            LoginInfo.Instance.LoginByType(ELoginType.Apple, true);
+            LoginInfo.Instance.LoginByType(LoginType.Apple, true);
             UpdateLoginButtonStatus(false);
         }
         //游客登陆
         private void OnGuestBtnClick()
         {
-            LoginInfo.Instance.LoginByType(ELoginType.Guest, true);
+            LoginInfo.Instance.LoginByType(LoginType.Guest, true);
             UpdateLoginButtonStatus(false);
         }
         

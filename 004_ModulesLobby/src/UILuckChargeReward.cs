@@ -172,11 +172,11 @@ public class UILuckChargeReward : UISingletonWindow<UILuckChargeReward>
             // The delivery state comes from the first entry, which holds for a lone physical prize
             // only if that entry is the one that gave it.
             LuckyChargeMyRecordData recordData = _data[0];
-            if(item.typ == (int)RewardTypeEnum.WinningCodeKuang){
+            if(item.typ == (int)GoodsRewardType.card){
                 _pinNode.gameObject.SetActive(true);
                 _pinNo.text = item.cardPin;
-            }else if(item.typ == (int)RewardTypeEnum.WinningCodeLaPai || item.typ == (int)RewardTypeEnum.WinningCodeXieYi){
-                if((GoodsDeliverStatus)recordData.DeliverStatus == GoodsDeliverStatus.pending || (GoodsDeliverStatus)recordData.DeliverStatus == GoodsDeliverStatus.claimable){
+            }else if(item.typ == (int)GoodsRewardType.goods || item.typ == (int)GoodsRewardType.phoneCard){
+                if((GoodsDeliverStatus)recordData.DeliverStatus == GoodsDeliverStatus.goods_waitContact || (GoodsDeliverStatus)recordData.DeliverStatus == GoodsDeliverStatus.phoneCard_waitPhone){
                     _optBtn.gameObject.SetActive(true);
                 }
             }
@@ -225,11 +225,11 @@ public class UILuckChargeReward : UISingletonWindow<UILuckChargeReward>
             data.deliverId = recordData.deliverId;
             data.orderSrc = GoodsDeliverOrderSrc.luckyCharge;
             data.status = (GoodsDeliverStatus)recordData.DeliverStatus;
-            if (goods.typ == (int)RewardTypeEnum.WinningCodeLaPai)
+            if (goods.typ == (int)GoodsRewardType.goods)
 			{
 				UISingletonWindow<UIDeliverEditAddress>.Instance.Open(data);
 			}
-			else if (goods.typ == (int)RewardTypeEnum.WinningCodeXieYi)
+			else if (goods.typ == (int)GoodsRewardType.phoneCard)
 			{
 				UISingletonWindow<UIDeliverEditPhone>.Instance.Open(data);
 			}
@@ -242,7 +242,7 @@ public class UILuckChargeReward : UISingletonWindow<UILuckChargeReward>
 		if (_goodsItems.Count == 1)
 		{
             GoodsRewardItem goods = _goodsItems[0];
-			if (goods.typ == (int)RewardTypeEnum.WinningCodeKuang)
+			if (goods.typ == (int)GoodsRewardType.card)
 			{
 				DummyWorld.NativeInterface.CopyText(goods.cardPin);
 				UITopTip.Show(Language.GetText("Common.copySuccess"));

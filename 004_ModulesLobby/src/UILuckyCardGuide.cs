@@ -1,6 +1,7 @@
 using System.Collections;
 using DG.Tweening;
 using ValleZo;
+using WinType = DummyWorld.WinType;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,5 @@
 using ValleZo;
+using WinType = DummyWorld.WinType;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ValleZo;
+using WinType = DummyWorld.WinType;
 using UnityEngine;
 using Spine.Unity;
 using UnityEngine.UI;
@@ -49,7 +50,7 @@ namespace Modules_Lobby
 			get { return "Modules_Lobby/LuckyChargeModule/LuckyChargePrefab/UILuckyCharge"; }
 		}
 
-		public override ValleZo.WinType WinType
+		public override WinType WinType
 		{
 			get { return WinType.Bigger; }
 		}
@@ -240,7 +241,7 @@ namespace Modules_Lobby
 			NormalButton normalBtn = _buyBtn.GetComponent<NormalButton>();
 			Text btnText = _buyBtn.GetComponentInChildren<Text>();
 			// Any status other than Opening shows a disabled "wait start" button.
-			if (data.status != (int)LuckyChargeStatus.Opening) {
+			if (data.status != (int)LuckyChargeStatus.Running) {
 				normalBtn.ButtonType = NormalBtnStyle.GrayWithShadow;
 				btnText.text = Language.GetText("LuckyCharge.waitStart", true);
 				_buyBtn.interactable = false;
@@ -272,7 +273,7 @@ namespace Modules_Lobby
 			// The "drawing" overlay is hidden by default and shown only while Opening with no time
 			// left.
 			_inLotteryNode.SetActive(false);
-			if (data.status == (int)LuckyChargeStatus.Opening) {
+			if (data.status == (int)LuckyChargeStatus.Running) {
 				// The lobby is given the same remaining time that this window counts down from.
 				LobbyMgr.Instance.SetLuckyChargeTime(data.remainTime);
 				if (data.remainTime > 0) {
@@ -291,7 +292,7 @@ namespace Modules_Lobby
 					UISingletonWindow<UIPaymentSelect>.Instance.Close();
 				}
 			}
-			else if (data.status == (int)(LuckyChargeStatus.Waiting)) {
+			else if (data.status == (int)(LuckyChargeStatus.WaitingNextPeriodes)) {
 				LobbyMgr.Instance.SetLuckyChargeTime(data.startRemainTime);
 				if (data.startRemainTime > 0) {
 					_remainTimeLb.StartDownTime(data.startRemainTime, Language.GetText("LuckyCharge.startRemainTime", true), () =>
@@ -309,7 +310,7 @@ namespace Modules_Lobby
 				_remainTimeLb.SetText("");
 			}
 
-			_sellCountLb.gameObject.SetActive(data.status == (int)LuckyChargeStatus.Opening);
+			_sellCountLb.gameObject.SetActive(data.status == (int)LuckyChargeStatus.Running);
 			_sellCountLb.text = Language.GetText("LuckyCharge.sellCount", data.sellCount);
 			_lotteryRewardIcon.ShowImage(data.lotteryRewardUrl);
 		}

@@ -1,4 +1,5 @@
 using ValleZo;
+using WinType = DummyWorld.WinType;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,7 +18,7 @@ namespace Modules_Lobby
 			get { return "Modules_Lobby/LuckyChargeModule/LuckyChargePrefab/UILuckyChargeRule"; }
 		}
 
-		public override ValleZo.WinType WinType
+		public override WinType WinType
 		{
 			get { return WinType.Bigger; }
 		}

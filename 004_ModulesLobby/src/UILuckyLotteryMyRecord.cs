@@ -1,6 +1,7 @@
 using System;
 using DG.Tweening;
 using ValleZo;
+using WinType = DummyWorld.WinType;
 using UnityEngine;
 using UnityEngine.UI;
 using SuperScrollView;

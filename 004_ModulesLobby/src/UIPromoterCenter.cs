@@ -157,7 +157,7 @@ namespace Modules_Lobby
         void CheckPromoterGuide()
         {
             // Opens the guide only for steps from NewUser up to but not including MAX.
-            if (PromoterCenterInfo.CurStep >= PromoterGuideType.NewUser && PromoterCenterInfo.CurStep < PromoterGuideType.MAX)
+            if (PromoterCenterInfo.CurStep >= PromoterGuideStep.PromoterBind && PromoterCenterInfo.CurStep < PromoterGuideStep.Done)
                 UIPromoterGuide.Instance.Open();
         }
 

@@ -209,14 +209,14 @@ namespace Modules_Lobby
             CDebug.Log(DebugType.Lobby, "[UIRoomLuckyCardTaskParam ReqTaskFail] retCode = {0}", retCode);
             // These codes mean no task is available, so the panel hides and further refreshes are
             // skipped until the next day; GameServerDown hides the panel but still allows retries.
-            if (retCode == (int)RetCode.LuckyCardTaskAllFinish ||
-                retCode == (int)RetCode.LuckyCardTaskNotExist ||
-                retCode == (int)RetCode.MemcSaveFail)
+            if (retCode == (int)ErrorCode.Finish ||
+                retCode == (int)ErrorCode.NotExist ||
+                retCode == (int)ErrorCode.Inner)
             {
                 isFishAllTask = true;
                 HideTaskPanel();
             }
-            else if (retCode == (int)RetCode.GameServerDown)
+            else if (retCode == (int)ErrorCode.ServerStop)
             {
             	HideTaskPanel();
             }

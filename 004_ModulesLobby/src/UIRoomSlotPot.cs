@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System;
 using DG.Tweening;
 using ValleZo;
+using WinType = DummyWorld.WinType;
 using MarSlot;
 using SuperScrollView;
 using UnityEngine;

@@ -40,7 +40,7 @@ namespace Modules_Lobby
         {
             base.OnClose();
             param = null;
-            DummyWorld.EventCenter.Invoke(LobbyEventNames.EvtOnLobbyWindowClose);
+            DummyWorld.EventCenter.Invoke(LobbyEventNames.EVT_ON_LOBBY_WINDOW_CLOSE);
             // Unfreezes only once the popup stack is empty, so closing one window over another
             // keeps the freeze.
             if (DummyWorld.UIManager.Instance.PopupStsck.Count <= 0)

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using ValleZo;
+using WinType = DummyWorld.WinType;
 
 namespace Modules_Lobby
 {

@@ -143,7 +143,7 @@ namespace Modules_Lobby
                 {
                     vipLuckyPkgs = JsonMapper.ToObject<List<VipLuckyPkgData>>(DummyWorld.StringUtils.ToString(jsonData["info"]["list"]));
                     // Lets the gift tab re-check its state once the pack list changes.
-                    DummyWorld.EventCenter.Invoke(LobbyEventNames.EvtCheckVipGiftTab, null);
+                    DummyWorld.EventCenter.Invoke(LobbyEventNames.EVT_CHECK_VIP_GIFT_TAB, null);
                     succeCallback?.Invoke();
                 }
                 else
@@ -245,7 +245,7 @@ namespace Modules_Lobby
                     // the open shop panel's totals.
                     vipShopInfo.curCrystal = rewardData.curCrystal;
                     ShowShopRward(rewardData);
-                    DummyWorld.EventCenter.Invoke(LobbyEventNames.EvtRefreshVipShopBaseInfo,null);
+                    DummyWorld.EventCenter.Invoke(LobbyEventNames.EVT_REFRESH_VIP_SHOP_BASE_INFO,null);
                     succeCallback?.Invoke();
                 }
                 else
@@ -571,7 +571,7 @@ namespace Modules_Lobby
                     // Assigned again for the case where the level is equal or lower, and the
                     // change event is raised even when the value is unchanged.
                     Global.user.vipLevel = level;
-                    DummyWorld.EventCenter.Invoke(LobbyEventNames.EvtUserVipLevelChange, null);
+                    DummyWorld.EventCenter.Invoke(LobbyEventNames.EVT_USER_VIP_LEVEL_CHANGE, null);
                 }
             }
         }

@@ -85,13 +85,13 @@ namespace Modules_Lobby
             base.AddEventListeners();
             // Exchanging goods elsewhere raises this event so the star and crystal totals here
             // refresh.
-            DummyWorld.EventCenter.AddListener(LobbyEventNames.EvtRefreshVipShopBaseInfo, ShowBaseInfo);
+            DummyWorld.EventCenter.AddListener(LobbyEventNames.EVT_REFRESH_VIP_SHOP_BASE_INFO, ShowBaseInfo);
         }
 
         protected override void RemoveEventListeners()
         {
             base.RemoveEventListeners();
-            DummyWorld.EventCenter.RemoveListener(LobbyEventNames.EvtRefreshVipShopBaseInfo, ShowBaseInfo);
+            DummyWorld.EventCenter.RemoveListener(LobbyEventNames.EVT_REFRESH_VIP_SHOP_BASE_INFO, ShowBaseInfo);
         }
 
         protected override void OnShow()
