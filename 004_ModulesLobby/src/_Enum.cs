@@ -287,4 +287,21 @@ namespace Modules_Lobby
         Sound    = 0,
         Music    = 1,
     }
+
+    /// <summary>
+    /// UserData.promoterBinding: 0 while the player is bound to no promoter.
+    /// </summary>
+    public enum ePromoterBindState
+    {
+        ePromoterUnbind = 0,
+    }
+
+    /// <summary>
+    /// DonateUserInfo.identity: 1 is an ordinary player, the only kind whose Line and Messenger
+    /// contacts are shown (as UIDonateDetail also checks).
+    /// </summary>
+    public enum UserIdentity
+    {
+        Normal = 1,
+    }
 }
