@@ -12,7 +12,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InQuart, OutQuart, InQuint, InOutQuint, InCirc, OutCirc, InBack, OutBack }
+    public enum Ease { Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, OutCubic, InOutCubic, InQuart, OutQuart, InOutQuint, InCirc, OutCirc, InBack, OutBack }
     public enum LoopType { Restart }
     public enum RotateMode { Fast, FastBeyond360 }
     public enum PathType { Linear, CatmullRom, CubicBezier }
@@ -225,12 +225,10 @@ namespace DG.Tweening
                 case Ease.InQuad: return t * t;
                 case Ease.OutQuad: return 1f - u * u;
                 case Ease.InOutQuad: return InOut(t, 2);
-                case Ease.InCubic: return t * t * t;
                 case Ease.OutCubic: return 1f - u * u * u;
                 case Ease.InOutCubic: return InOut(t, 3);
                 case Ease.InQuart: return t * t * t * t;
                 case Ease.OutQuart: return 1f - u * u * u * u;
-                case Ease.InQuint: return t * t * t * t * t;
                 case Ease.InOutQuint: return InOut(t, 5);
                 case Ease.InCirc: return 1f - (float)Math.Sqrt(1 - t * t);
                 case Ease.OutCirc: return (float)Math.Sqrt(1 - u * u);
