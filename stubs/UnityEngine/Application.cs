@@ -181,6 +181,11 @@ namespace UnityEngine
         public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
     }
 
+    public static class QualitySettings
+    {
+        public static int vSyncCount { get; set; } = 1;
+    }
+
     public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public static class SystemInfo

@@ -199,6 +199,7 @@ namespace UnityEngine
             {
                 if (c is Transform) continue;
                 var nc = (Component)typeof(Object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, null);
+                nc.OnCreated();
                 nc.gameObject = go;
                 nc.OnCloned(c);
                 go.Components.Add(nc);

@@ -206,9 +206,10 @@ namespace UnityEngine
         public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
     }
 
-    public struct RectOffset
+    public class RectOffset
     {
         public int left, right, top, bottom;
+        public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
         public int horizontal => left + right;
         public int vertical => top + bottom;

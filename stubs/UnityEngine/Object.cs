@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -14,11 +15,17 @@ namespace UnityEngine
     public class Object
     {
         static int s_nextId;
-        readonly int _id = ++s_nextId;
+        static readonly ConditionalWeakTable<Object, object> s_live = new ConditionalWeakTable<Object, object>();
+        int _id;
         internal bool Destroyed;
         string _name;
         public virtual string name { get => _name; set => _name = value; }
         public HideFlags hideFlags { get; set; }
+        public Object() { OnCreated(); }
+        /// <summary>Gives a new object (or a copy made by MemberwiseClone) its own id and counts it as live.</summary>
+        internal void OnCreated() { _id = System.Threading.Interlocked.Increment(ref s_nextId); s_live.AddOrUpdate(this, null); }
+        /// <summary>The objects not destroyed and not yet collected.</summary>
+        internal static IEnumerable<Object> Live() => s_live.Select(kv => kv.Key).Where(o => !o.Destroyed).ToArray();
         public int GetInstanceID() => _id;
         public override int GetHashCode() => _id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && Destroyed;
@@ -65,6 +72,7 @@ namespace UnityEngine
                 return copy.Components[index];
             }
             var o = (Object)original.MemberwiseClone();
+            o.OnCreated();
             o.name = original.name + "(Clone)";
             return o;
         }

@@ -187,6 +187,23 @@ namespace UnityEngine
         public void ForceUpdateRectTransforms() { }
     }
 
+    public static class RectTransformUtility
+    {
+        /// <summary>The stand-in camera maps screen points to world points one to one, so the screen point is cast
+        /// along the view axis (z) onto the rectangle's plane; false when that plane is edge-on.</summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = Vector2.zero;
+            var origin = new Vector3(screenPoint.x, screenPoint.y, 0);
+            if (cam != null) origin = cam.ScreenToWorldPoint(origin);
+            var normal = rect.rotation * Vector3.forward;
+            if (Math.Abs(normal.z) < 1e-6f) return false;
+            var t = Vector3.Dot(normal, rect.position - origin) / normal.z;
+            localPoint = rect.InverseTransformPoint(origin + Vector3.forward * t);
+            return true;
+        }
+    }
+
     public class UnityException : Exception
     {
         public UnityException() { }

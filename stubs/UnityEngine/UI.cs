@@ -71,6 +71,9 @@ namespace UnityEngine
         public Canvas rootCanvas => this;
         public static void ForceUpdateCanvases() { }
     }
+
+    /// <summary>Missing art: a particle effect is an empty component (nothing is emitted or drawn).</summary>
+    public sealed class ParticleSystem : Component { }
 }
 
 namespace UnityEngine.UI
@@ -343,8 +346,12 @@ namespace UnityEngine.UI
 
     public abstract class LayoutGroup : Behaviour
     {
-        public RectOffset padding { get; set; }
+        public RectOffset padding { get; set; } = new RectOffset();
         public TextAnchor childAlignment { get; set; }
+        internal protected override void OnCloned(Component source)
+        {
+            if (padding != null) padding = new RectOffset(padding.left, padding.right, padding.top, padding.bottom);
+        }
     }
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
