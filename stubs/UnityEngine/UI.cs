@@ -14,6 +14,16 @@ namespace UnityEngine
         public FilterMode filterMode { get; set; }
         public TextureWrapMode wrapMode { get; set; }
         public static long desiredTextureMemory => 0;
+        Color32[] _pixels;
+        /// <summary>The texels, bottom row first. Nothing is drawn into them: only camera clears, copies and SetPixel.</summary>
+        internal Color32[] Pixels
+        {
+            get
+            {
+                if (_pixels == null || _pixels.Length != width * height) _pixels = new Color32[width * height];
+                return _pixels;
+            }
+        }
     }
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp }
@@ -421,7 +431,14 @@ namespace UnityEngine
         public CameraClearFlags clearFlags { get; set; }
         public Color backgroundColor { get; set; }
         public float orthographicSize { get; set; }
-        public void Render() { }
+        /// <summary>Nothing is drawn here: a camera that clears to a solid colour fills its target texture with its background colour.</summary>
+        public void Render()
+        {
+            if (targetTexture == null || clearFlags != CameraClearFlags.SolidColor) return;
+            var pixels = targetTexture.Pixels;
+            Color32 c = backgroundColor;
+            for (int i = 0; i < pixels.Length; i++) pixels[i] = c;
+        }
         public Vector3 WorldToScreenPoint(Vector3 p) => p;
         public Vector3 ScreenToWorldPoint(Vector3 p) => p;
     }
@@ -430,12 +447,27 @@ namespace UnityEngine
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-        public void ReadPixels(Rect source, int destX, int destY) { }
+        /// <summary>Copies from the active render texture; with none active (the screen) nothing is copied.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            var src = RenderTexture.active;
+            if (src == null) return;
+            var from = src.Pixels;
+            for (int y = 0; y < (int)source.height; y++)
+                for (int x = 0; x < (int)source.width; x++)
+                {
+                    int sx = (int)source.x + x, sy = (int)source.y + y;
+                    if (sx >= 0 && sy >= 0 && sx < src.width && sy < src.height) SetPixel(destX + x, destY + y, from[sy * src.width + sx]);
+                }
+        }
         public void Apply() { }
         public byte[] EncodeToPNG() => new byte[0];
-        public byte[] EncodeToJPG() => new byte[0];
+        public byte[] EncodeToJPG() => JpegEncoder.Encode(Pixels, width, height);
         public bool LoadImage(byte[] data) => data != null;
-        public void SetPixel(int x, int y, Color c) { }
+        public void SetPixel(int x, int y, Color c)
+        {
+            if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = c;
+        }
     }
     public class RenderTexture : Texture
     {
