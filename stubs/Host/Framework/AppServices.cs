@@ -1,5 +1,6 @@
 // Stand-in for the main app's services (not the app's code): the coroutine runner, language texts, app state and
-// settings, module loading by assembly name, and native bridges that only log.
+// settings, module loading by assembly name, popups that wait their turn, the pause and focus events, and native
+// bridges that only log.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -107,9 +108,11 @@ namespace DummyWorld
         readonly Dictionary<string, Sprite> _sprites = new Dictionary<string, Sprite>();
         public Sprite Get(string name)
         {
-            if (!_sprites.TryGetValue(name, out var s)) _sprites[name] = s = Sprite.Create(new Texture2D(4, 4) { name = name }, new Rect(0, 0, 4, 4), Vector2.zero);
+            if (!_sprites.TryGetValue(name, out var s)) _sprites[name] = s = Blank(name);
             return s;
         }
+
+        internal static Sprite Blank(string name) => Sprite.Create(new Texture2D(4, 4) { name = name }, new Rect(0, 0, 4, 4), Vector2.zero);
     }
 
     public class GameGlobal
@@ -131,6 +134,8 @@ namespace DummyWorld
         public static GameSettings Instance { get; } = new GameSettings();
         public int versionCode => HostSettings.Current.versionCode;
         public bool IsUsingProductionHost => HostSettings.Current.productionHost;
+        /// <summary>A release build talks to the production host: the same setting.</summary>
+        public bool IsReleaseEnv => HostSettings.Current.productionHost;
         // The app's switches between its server hosts; here there is one server, the settings' CGI base.
         public void SetupInnerCgi() { Debug.Log("[GameSettings] inner CGI: " + GameGlobal.CgiBaseUrl); }
         public void SetupHkCgi() { Debug.Log("[GameSettings] HK CGI: " + GameGlobal.CgiBaseUrl); }
@@ -181,5 +186,84 @@ namespace DummyWorld
     public class AndroidNative
     {
         public static void RestartAPP() { Debug.Log("[AndroidNative] RestartAPP"); Application.Quit(); }
+        /// <summary>There is no SMS app here: logs the message it would open.</summary>
+        public static void OpenSMS(string number, string text) { Debug.Log("[AndroidNative] OpenSMS to " + number + ": " + text); }
+    }
+
+    /// <summary>Asset bundles that a hot fix brought sit under the persistent folder, in AssetBundles/&lt;platform&gt;/.</summary>
+    public class AssetBundleManager
+    {
+        public static string GetLocalAssetBundlePath(string path)
+            => (FileUtil.GetHotFixPath() + "/AssetBundles/" + Utils.GetPlatformFolder() + "/" + path).Replace("\\", "/");
+    }
+
+    /// <summary>Windows that wait until no popup window is open; each then opens with its param, one a frame.</summary>
+    public class PopupMgr
+    {
+        public static PopupMgr Instance { get; } = new PopupMgr();
+        readonly Queue<(UIWindow window, object param)> _pending = new Queue<(UIWindow, object)>();
+
+        PopupMgr() { EngineLoop.OnFrame += OpenNext; }
+
+        public bool IsPopupActive() => UIManager.Instance.PopupStsck.Count > 0;
+
+        public void AddToPendingQueue(UIWindow window, object param) { _pending.Enqueue((window, param)); }
+
+        void OpenNext()
+        {
+            if (_pending.Count == 0 || IsPopupActive()) return;
+            var (window, param) = _pending.Dequeue();
+            window.Open(param);
+        }
     }
 }
+
+/// <summary>A component that exists once, on its own object, made at the first use.</summary>
+public class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
+{
+    static T s_instance;
+    public static T Instance
+    {
+        get
+        {
+            if (s_instance == null)
+            {
+                var go = new GameObject(typeof(T).Name);
+                DontDestroyOnLoad(go);
+                s_instance = go.AddComponent<T>();
+            }
+            return s_instance;
+        }
+    }
+}
+
+/// <summary>The app's pause and focus events. The engine calls OnApplicationPause/OnApplicationFocus when the app goes
+/// to or comes back from the background; the host (or a test) may call them the same way.</summary>
+public class AppManager : MonoSingleton<AppManager>
+{
+    event Action<bool> _pause, _focus;
+
+    public void AddGamePauseEvent(Action<bool> handler) { _pause += handler; }
+    public void RemoveGamePauseEvent(Action<bool> handler) { _pause -= handler; }
+    public void AddGameFocusEvent(Action<bool> handler) { _focus += handler; }
+    public void RemoveGameFocusEvent(Action<bool> handler) { _focus -= handler; }
+
+    public void OnApplicationPause(bool paused) { _pause?.Invoke(paused); }
+    public void OnApplicationFocus(bool focused) { _focus?.Invoke(focused); }
+}
+
+namespace ValleZo
+{
+    public class CoroutineBehaviour : DummyWorld.CoroutineBehaviour { }
+    public class CoroutineProxy : DummyWorld.CoroutineProxy { }
+    public class Yielders : DummyWorld.Yielders { }
+    public class GameAssets : DummyWorld.GameAssets { }
+    public class SpriteCache : DummyWorld.SpriteCache { }
+    public class Language : DummyWorld.Language { }
+    public class GameGlobal : DummyWorld.GameGlobal { }
+    public class GameSettings : DummyWorld.GameSettings { }
+    public class ModuleSettings : DummyWorld.ModuleSettings { }
+}
+
+// Some module files use it without importing either namespace; the same texts, globally.
+public class Language : DummyWorld.Language { }

@@ -63,10 +63,28 @@ namespace DummyWorld
         public const string BackPressed = "EventNames.BackPressed";
         public const string CloseWindow = "EventNames.CloseWindow";
     }
+
+    /// <summary>The host's room broadcast events; each value is "RoomBeanEvent.&lt;Member&gt;".</summary>
+    public class RoomBeanEvent
+    {
+        public const string EvtSendChatMessageClick = "RoomBeanEvent.EvtSendChatMessageClick";
+        public const string EvtBroadcastUserChat = "RoomBeanEvent.EvtBroadcastUserChat";
+        public const string EvtBroadcastUserEmoji = "RoomBeanEvent.EvtBroadcastUserEmoji";
+        public const string EvtBroadcastMagicUse = "RoomBeanEvent.EvtBroadcastMagicUse";
+        public const string EvtBroadcastUserSendChips = "RoomBeanEvent.EvtBroadcastUserSendChips";
+        public const string EvtBroadcastTableUserChipsUpdate = "RoomBeanEvent.EvtBroadcastTableUserChipsUpdate";
+        public const string EvtSvrTrumpet = "RoomBeanEvent.EvtSvrTrumpet";
+        public const string EvtSystemBroadcast = "RoomBeanEvent.EvtSystemBroadcast";
+    }
 }
 
 namespace ValleZo
 {
     public class EventCenter : DummyWorld.EventCenter { }
     public class EventNames : DummyWorld.EventNames { }
+    public class RoomBeanEvent : DummyWorld.RoomBeanEvent { }
 }
+
+// Some module files use these names without importing either namespace; the same bus and names, globally.
+public class EventCenter : DummyWorld.EventCenter { }
+public class EventNames : DummyWorld.EventNames { }

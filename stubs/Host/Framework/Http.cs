@@ -1,11 +1,15 @@
 // Stand-in for the main app's HTTP layer (not the app's code): real HTTP POSTs of a WWWForm to the CGI base URL
-// of the settings. An HTTPOperation is yielded by a coroutine until the reply arrives.
+// of the settings (an HTTPOperation is yielded by a coroutine until the reply arrives), image uploads to the
+// upload CDN and picture downloads from the CDN.
 using System;
+using System.Collections;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using LitJson;
 using UnityEngine;
+using UnityEngine.Networking;
 
 namespace DummyWorld
 {
@@ -77,5 +81,73 @@ namespace DummyWorld
                 ? url : GameGlobal.CgiBaseUrl.TrimEnd('/') + "/" + url.TrimStart('/');
 
         public static HTTPOperation Submit(string url, WWWForm form, bool showWaiting = true) => new HTTPOperation(FullUrl(url), form ?? new WWWForm());
+
+        /// <summary>Posts the form (with its file) to the URL, with the session's uid and loginKey when signed in, and calls
+        /// back with the JSON reply; a failed request or a reply that is not JSON gives {"ret": -1}.</summary>
+        public static IEnumerator UploadImage(string url, WWWForm form, HTTPCallback callback)
+        {
+            if (GameGlobal.uid > 0 && !string.IsNullOrEmpty(GameGlobal.loginKey))
+            {
+                form.AddField("uid", GameGlobal.uid);
+                form.AddField("loginKey", GameGlobal.loginKey);
+            }
+            var request = UnityWebRequest.Post(FullUrl(url), form);
+            yield return request.SendWebRequest();
+            JsonData reply = null;
+            if (NetUtils.IsWebRequestSuccess(request))
+            {
+                try { reply = JsonMapper.ToObject(request.downloadHandler.text); }
+                catch (LitJson.JsonException) { }
+            }
+            if (reply == null)
+            {
+                Debug.Log("[HTTP] upload to " + url + " failed: " + (request.error ?? "the reply is not JSON"));
+                reply = new JsonData();
+                reply["ret"] = -1;
+            }
+            callback?.Invoke(reply);
+        }
+    }
+
+    public delegate void HTTPCallback(JsonData data);
+
+    /// <summary>Downloads pictures with a real GET. Missing art: whatever the server answers (a picture, or a 404 for art
+    /// that is not shipped) gives a blank texture named after the address; only a failed connection gives null.</summary>
+    public class DownloadHelper
+    {
+        public static DownloadHelper Instance { get; } = new DownloadHelper();
+
+        public void DownloadTexture(string url, Action<Texture2D, string> callback, int timeoutSeconds = 30)
+        {
+            CoroutineProxy.StartWithoutStop(Download(url, callback, timeoutSeconds));
+        }
+
+        static IEnumerator Download(string url, Action<Texture2D, string> callback, int timeoutSeconds)
+        {
+            var request = UnityWebRequest.Get(url);
+            request.timeout = timeoutSeconds;
+            yield return request.SendWebRequest();
+            Texture2D texture = null;
+            if (request.isNetworkError) Debug.Log("[DownloadHelper] " + url + " failed: " + request.error);
+            else
+            {
+                texture = new Texture2D(4, 4) { name = url.Split('/').Last() };
+                if (request.downloadHandler.data != null) texture.LoadImage(request.downloadHandler.data);
+            }
+            callback?.Invoke(texture, url);
+        }
+    }
+}
+
+namespace ValleZo
+{
+    public delegate void HTTPCallback(JsonData data);
+
+    public class DownloadHelper : DummyWorld.DownloadHelper { }
+
+    public class HTTP : DummyWorld.HTTP
+    {
+        public static IEnumerator UploadImage(string url, WWWForm form, HTTPCallback callback)
+            => DummyWorld.HTTP.UploadImage(url, form, callback == null ? null : new DummyWorld.HTTPCallback(callback));
     }
 }

@@ -24,6 +24,8 @@ public static class CDebug
     }
 
     public static void Log(string format, params object[] args) { UnityEngine.Debug.Log(Format(format, args)); }
+    public static void Log(object message) { UnityEngine.Debug.Log(message); }
+    public static void Log(DebugType type, object message) { UnityEngine.Debug.Log("[" + type + "] " + message); }
     public static void Log(DebugType type, string format, params object[] args) { UnityEngine.Debug.Log("[" + type + "] " + Format(format, args)); }
     public static void LogError(string format, params object[] args) { UnityEngine.Debug.LogError(Format(format, args)); }
 }

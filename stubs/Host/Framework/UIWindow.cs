@@ -82,6 +82,7 @@ namespace DummyWorld
         }
 
         public void Active(bool active) { if (gameObject != null) gameObject.SetActive(active); }
+        public T GetComponent<T>() => gameObject.GetComponent<T>();
 
         public GameObject Instantiate(GameObject original) => UnityEngine.Object.Instantiate(original, original.transform.parent, false);
         public Transform Instantiate(Transform original, Transform parent) => UnityEngine.Object.Instantiate(original, parent, false);
@@ -105,12 +106,12 @@ namespace DummyWorld
         public static UIManager Instance => s_instance ?? (s_instance = new UIManager());
 
         readonly List<UIWindow> _open = new List<UIWindow>();
-        /// <summary>The open popup windows, the newest on top.</summary>
-        public Stack<UIWindow> PopupStsck { get; } = new Stack<UIWindow>();
+        /// <summary>The open popup windows, the newest last (on top).</summary>
+        public List<UIWindow> PopupStsck { get; } = new List<UIWindow>();
         /// <summary>Open windows in the order they were opened (the host's screen reads it).</summary>
         public IReadOnlyList<UIWindow> OpenWindows => _open;
 
-        UIManager() { EngineLoop.OnFrame += () => { foreach (var w in _open.ToArray()) w.Update(); }; }
+        protected UIManager() { EngineLoop.OnFrame += () => { foreach (var w in _open.ToArray()) w.Update(); }; }
 
         static bool IsPopup(WinType t) => t == WinType.Popup || t == WinType.PopUp || t == WinType.POPUP || t == WinType.popup
             || t == WinType.TipWindow || t == WinType.NormalPopDown || t == WinType.Small || t == WinType.Mid || t == WinType.Middle || t == WinType.Middel;
@@ -126,21 +127,20 @@ namespace DummyWorld
         {
             _open.Remove(w);
             _open.Add(w);
-            if (IsPopup(w.WinType) && !PopupStsck.Contains(w)) PopupStsck.Push(w);
+            if (IsPopup(w.WinType))
+            {
+                PopupStsck.Remove(w);
+                PopupStsck.Add(w);
+            }
         }
 
         internal void Closed(UIWindow w)
         {
             _open.Remove(w);
-            if (PopupStsck.Contains(w))
-            {
-                var rest = PopupStsck.Where(x => x != w).Reverse().ToList();
-                PopupStsck.Clear();
-                foreach (var x in rest) PopupStsck.Push(x);
-            }
+            PopupStsck.Remove(w);
         }
 
-        public void ClosePopupWindows() { foreach (var w in PopupStsck.ToArray()) w.Close(); }
+        public void ClosePopupWindows() { foreach (var w in Enumerable.Reverse(PopupStsck.ToArray())) w.Close(); }
 
         public void CloseAllWinNotBottom()
         {
@@ -148,31 +148,41 @@ namespace DummyWorld
         }
     }
 
-    /// <summary>The app's canvas layers, bottom to top.</summary>
-    public class CanvasSingleton
+    /// <summary>The app's canvas root: the canvas layers, bottom to top, drawn by one UI camera.</summary>
+    public class CanvasSingleton : MonoBehaviour
     {
         static CanvasSingleton s_canvas;
         public GameObject Bottom { get; private set; }
         public GameObject Content { get; private set; }
         public GameObject Popup { get; private set; }
         public GameObject TopPopup { get; private set; }
+        Camera _camera;
 
         public static CanvasSingleton GetCanvas()
         {
             if (s_canvas != null && s_canvas.Content != null) return s_canvas;
             var root = new GameObject("Canvas");
-            s_canvas = new CanvasSingleton { Bottom = Layer(root, "Bottom"), Content = Layer(root, "Content"), Popup = Layer(root, "Popup"), TopPopup = Layer(root, "TopPopup") };
+            s_canvas = root.AddComponent<CanvasSingleton>();
+            s_canvas._camera = new GameObject("UICamera", typeof(Camera)).GetComponent<Camera>();
+            s_canvas._camera.transform.SetParent(root.transform, false);
+            s_canvas.Bottom = s_canvas.Layer("Bottom");
+            s_canvas.Content = s_canvas.Layer("Content");
+            s_canvas.Popup = s_canvas.Layer("Popup");
+            s_canvas.TopPopup = s_canvas.Layer("TopPopup");
             return s_canvas;
         }
 
-        static GameObject Layer(GameObject root, string name)
+        GameObject Layer(string name)
         {
             var go = new GameObject(name, typeof(Canvas), typeof(CanvasScaler));
-            go.transform.SetParent(root.transform, false);
+            go.transform.SetParent(transform, false);
+            var canvas = go.GetComponent<Canvas>();
+            canvas.renderMode = RenderMode.ScreenSpaceCamera;
+            canvas.worldCamera = _camera;
             return go;
         }
 
-        public static Camera GetContentCanvasCamera() => null;
+        public static Camera GetContentCanvasCamera() => GetCanvas().Content.GetComponent<Canvas>().worldCamera;
     }
 }
 
@@ -181,5 +191,6 @@ namespace DummyWorld.UI { internal class ImportedOnly { } }
 
 namespace ValleZo
 {
+    public class UIManager : DummyWorld.UIManager { }
     public class CanvasSingleton : DummyWorld.CanvasSingleton { }
 }
