@@ -297,7 +297,7 @@ namespace Modules_Lobby
                 CDebug.Log(DebugType.Log, "[GameController OnBackPressed] PopupStsck.Count = {0} ", UIManager.Instance.PopupStsck.Count);
                 if (UIManager.Instance.PopupStsck.Count > 0)
                 {
-                    UIWindow win = UIManager.Instance.PopupStsck[UIManager.Instance.PopupStsck.Count - 1];
+                    DummyWorld.UIWindow win = UIManager.Instance.PopupStsck[UIManager.Instance.PopupStsck.Count - 1];
                     CDebug.Log(DebugType.Log,"[GameController OnBackPressed] NoviceGuideInfo.NeedShowGuide = {0}  NoviceGuideInfo.CurStep = {1}", NoviceGuideInfo.NeedShowGuide, NoviceGuideInfo.CurStep);
                     // Between the Start and Done steps of the novice guide, back is
                     // ignored completely.

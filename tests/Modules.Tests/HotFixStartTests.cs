@@ -18,11 +18,13 @@ namespace Modules.Tests
         }
 
         [Fact]
-        public void With_hot_fix_disabled_the_updater_hands_over_to_the_lobby()
+        public void With_hot_fix_disabled_the_updater_hands_over_to_the_lobby_login()
         {
             using var app = new HostRunner(NoServer(), s => s["hotFixEnable"] = false);
-            app.WaitUntil(() => app.Log.Contains("Modules_Lobby"), 30, "the lobby module to be entered");
-            Assert.DoesNotContain("== UIHotFix ==", app.Screen());
+            var screen = app.WaitFor("== UILogin ==");
+            Assert.Contains("UILogin/login_bg/version_label \"V10_1.0.0\"", screen);
+            Assert.Contains("UILogin/login_bg/LoginButtonPanel/login_guest_btn [button]", screen);
+            Assert.DoesNotContain("== UIHotFix ==", app.WaitUntil(() => !app.Screen().Contains("UIHotFix"), 10, "the updater to close"));
         }
 
         [Fact]

@@ -186,6 +186,14 @@ namespace DummyWorld
     }
 }
 
+namespace DummyWorld
+{
+    /// <summary>The app's render layers (its engine project settings): UI is the engine's built-in UI layer, Capture
+    /// the layer that only the share-capture camera draws.</summary>
+    public enum LayerType { Capture = 8 }
+    public class Layers { public const int UI = 5; }
+}
+
 // The app imports this namespace; its types are not used by the modules.
 namespace DummyWorld.UI { internal class ImportedOnly { } }
 

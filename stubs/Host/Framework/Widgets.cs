@@ -36,11 +36,41 @@ namespace DummyWorld
         public SkeletonDataAsset GetSkeletonData(string name) => new SkeletonDataAsset { name = name };
     }
 
-    public enum NormalBtnStyle
+    /// <summary>The styles of NormalButton. A class of named values rather than an enum, so that the ValleZo name of
+    /// the framework gives the same values (ValleZo.NormalBtnStyle.Red is a DummyWorld.NormalBtnStyle).</summary>
+    public class NormalBtnStyle
     {
-        Red, Highlight, Normal, ImportantHighlight, Purple, Gray, WarningNormalStyle, NormalNormalStyle, Blue, Green, green,
-        Middle, Violet, Yellow, GrayWithShadow, Special, GreenAndRed, RedAndGreen, yellow, multColor3, grey, ORANGE, YELLOW,
-        Orange, Disabled, Active3, Shrink
+        readonly string _name;
+        protected NormalBtnStyle() { }
+        NormalBtnStyle(string name) { _name = name; }
+        public override string ToString() => _name;
+        public static readonly NormalBtnStyle Red = new NormalBtnStyle("Red");
+        public static readonly NormalBtnStyle Highlight = new NormalBtnStyle("Highlight");
+        public static readonly NormalBtnStyle Normal = new NormalBtnStyle("Normal");
+        public static readonly NormalBtnStyle ImportantHighlight = new NormalBtnStyle("ImportantHighlight");
+        public static readonly NormalBtnStyle Purple = new NormalBtnStyle("Purple");
+        public static readonly NormalBtnStyle Gray = new NormalBtnStyle("Gray");
+        public static readonly NormalBtnStyle WarningNormalStyle = new NormalBtnStyle("WarningNormalStyle");
+        public static readonly NormalBtnStyle NormalNormalStyle = new NormalBtnStyle("NormalNormalStyle");
+        public static readonly NormalBtnStyle Blue = new NormalBtnStyle("Blue");
+        public static readonly NormalBtnStyle Green = new NormalBtnStyle("Green");
+        public static readonly NormalBtnStyle green = new NormalBtnStyle("green");
+        public static readonly NormalBtnStyle Middle = new NormalBtnStyle("Middle");
+        public static readonly NormalBtnStyle Violet = new NormalBtnStyle("Violet");
+        public static readonly NormalBtnStyle Yellow = new NormalBtnStyle("Yellow");
+        public static readonly NormalBtnStyle GrayWithShadow = new NormalBtnStyle("GrayWithShadow");
+        public static readonly NormalBtnStyle Special = new NormalBtnStyle("Special");
+        public static readonly NormalBtnStyle GreenAndRed = new NormalBtnStyle("GreenAndRed");
+        public static readonly NormalBtnStyle RedAndGreen = new NormalBtnStyle("RedAndGreen");
+        public static readonly NormalBtnStyle yellow = new NormalBtnStyle("yellow");
+        public static readonly NormalBtnStyle multColor3 = new NormalBtnStyle("multColor3");
+        public static readonly NormalBtnStyle grey = new NormalBtnStyle("grey");
+        public static readonly NormalBtnStyle ORANGE = new NormalBtnStyle("ORANGE");
+        public static readonly NormalBtnStyle YELLOW = new NormalBtnStyle("YELLOW");
+        public static readonly NormalBtnStyle Orange = new NormalBtnStyle("Orange");
+        public static readonly NormalBtnStyle Disabled = new NormalBtnStyle("Disabled");
+        public static readonly NormalBtnStyle Active3 = new NormalBtnStyle("Active3");
+        public static readonly NormalBtnStyle Shrink = new NormalBtnStyle("Shrink");
     }
 
     /// <summary>The app's standard button: its label is the child Text, its state the Button's interactable.
@@ -282,6 +312,7 @@ namespace ValleZo
 {
     public class ObjectCache : DummyWorld.ObjectCache { }
     public class NormalButton : DummyWorld.NormalButton { }
+    public class NormalBtnStyle : DummyWorld.NormalBtnStyle { }
     public class EventListener : DummyWorld.EventListener { }
     public class DragEventListener : DummyWorld.DragEventListener { }
     public class UIDownTimeLabel : DummyWorld.UIDownTimeLabel { }
