@@ -190,11 +190,12 @@ namespace DummyWorld
         public static void OpenSMS(string number, string text) { Debug.Log("[AndroidNative] OpenSMS to " + number + ": " + text); }
     }
 
-    /// <summary>Asset bundles that a hot fix brought sit under the persistent folder, in AssetBundles/&lt;platform&gt;/.</summary>
+    /// <summary>The app's asset bundles: its own in StreamingAssets/AssetBundles/&lt;platform&gt;/ (missing art: blank placeholder
+    /// files), hot-fixed ones in the same layout under the persistent folder.</summary>
     public class AssetBundleManager
     {
         public static string GetLocalAssetBundlePath(string path)
-            => (FileUtil.GetHotFixPath() + "/AssetBundles/" + Utils.GetPlatformFolder() + "/" + path).Replace("\\", "/");
+            => (Application.streamingAssetsPath + "/AssetBundles/" + Utils.GetPlatformFolder() + "/" + path).Replace("\\", "/");
     }
 
     /// <summary>Windows that wait until no popup window is open; each then opens with its param, one a frame.</summary>
