@@ -47,7 +47,9 @@ namespace Modules.Tests
             File.WriteAllText(file, "shipped");
             var manifest = listed == null ? new ABMD5() : Manifest(listed, MD5Manager.BuildFileMd5(file));
             File.WriteAllText(file, content);
-            Assert.Equal(passes, HotFixUtils.MD5Check(manifest, "lobby.ab", file));
+            var result = HotFixUtils.MD5Check(manifest, "lobby.ab", file);
+            File.Delete(file);
+            Assert.Equal(passes, result);
         }
 
         [Theory]
