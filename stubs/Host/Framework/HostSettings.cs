@@ -17,7 +17,7 @@ namespace DummyWorld
         public bool hotFixEnable { get; set; } = true;
         /// <summary>The app's writable folder; relative paths are taken from the current folder.</summary>
         public string persistentDataPath { get; set; } = ".run/persistent";
-        /// <summary>The app's shipped read-only files (shipped asset manifest, language file).</summary>
+        /// <summary>The app's shipped read-only files (asset manifest, language file); relative to the app's folder.</summary>
         public string streamingAssetsPath { get; set; } = "StreamingAssets";
         public bool productionHost { get; set; }
         public string language { get; set; } = "en";
@@ -38,8 +38,7 @@ namespace DummyWorld
         public static HostSettings Load(string path)
         {
             var settings = JsonSerializer.Deserialize<HostSettings>(File.ReadAllText(path));
-            var dir = Path.GetDirectoryName(Path.GetFullPath(path));
-            if (!Path.IsPathRooted(settings.streamingAssetsPath)) settings.streamingAssetsPath = Path.Combine(dir, settings.streamingAssetsPath);
+            if (!Path.IsPathRooted(settings.streamingAssetsPath)) settings.streamingAssetsPath = Path.Combine(System.AppContext.BaseDirectory, settings.streamingAssetsPath);
             return settings;
         }
     }
