@@ -1,6 +1,6 @@
 // Stand-in for the game's servers (not their code): the command line.
 //   GameServer [--data DIR] [--http-port N] [--tcp-port N]     (defaults: data/ next to the executable, 8620, 8621)
-// Commands on stdin: "push <file.json>" (a path, or a name in DIR/push/), "quit".
+// Commands on stdin: "push <file.json>" (a path, or a name in DIR/push/, ".json" optional), "quit".
 using System;
 using System.Threading;
 

@@ -75,12 +75,13 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Sends the packets of a push file (a path, or a name in data/push/) to every connected client:
+        /// Sends the packets of a push file (a path, or a name in data/push/, ".json" optional) to every connected client:
         /// 0x600A and 0x600C on its broadcast link, the rest on its latest game link. Returns the number of clients.
         /// </summary>
         public int Push(string file)
         {
             var path = File.Exists(file) ? file : Path.Combine(DataDir, "push", file);
+            if (!File.Exists(path) && File.Exists(path + ".json")) path += ".json";
             if (!File.Exists(path))
                 throw new FileNotFoundException("no push file " + file, path);
             var packets = Script.Parse(Fill(File.ReadAllText(path)));
