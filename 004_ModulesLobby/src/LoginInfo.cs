@@ -275,7 +275,7 @@ namespace Modules_Lobby
                     break;
                 // iOS Apple登录
                 case (int)LoginType.Apple:
-                    // No action here; the flow stays at PlatformAuth.
+                    AppleLoginManager.AppleLogin(OnAppleGetTokenCallback);
                     break;
             }
         }

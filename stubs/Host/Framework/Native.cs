@@ -110,6 +110,16 @@ public class GoogleLoginManager
     public static void GoogleLogout() { }
 }
 
+/// <summary>Apple sign-in: the user id is HostSettings.appleToken; error code 1 when there is none.</summary>
+public class AppleLoginManager
+{
+    public static void AppleLogin(Action<int, string> callback)
+    {
+        var token = DummyWorld.HostSettings.Current.appleToken;
+        EngineLoop.Post(() => callback?.Invoke(string.IsNullOrEmpty(token) ? 1 : 0, token ?? ""));
+    }
+}
+
 /// <summary>Google Play billing: unsupported unless a test says otherwise; a purchase is never paid, the inventory is
 /// empty and nothing is there to consume.</summary>
 public class GooglePayManager
