@@ -66,7 +66,7 @@ namespace Modules_Lobby
             if (_data.action != null)
             {
                 CDebug.Log(DebugType.Success, "[LobbySlideShowItem OnSlideshowClick] _data.action.typ = {0}", _data.action.typ);
-                JumpToActionMgr.JumpTo(_data.action.typ);
+                JumpToActionMgr.JumpTo(_data.action);
             }
         }
 
