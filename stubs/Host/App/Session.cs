@@ -115,6 +115,7 @@ namespace Host
                 }
             }
             if (items.Count > 0) sb.AppendLine(path + " " + string.Join(" ", items));
+            else if (t.childCount == 0) sb.AppendLine(path);
             var seen = new Dictionary<string, int>();
             foreach (Transform child in t)
             {
