@@ -14,6 +14,7 @@ namespace DummyWorld
         readonly Transform _parent;
         bool _started;
 
+        protected UIPanel() { }
         public UIPanel(Transform parent) { _parent = parent; }
         public UIPanel(GameObject go, Transform parent) { gameObject = go; _parent = parent; }
         public UIPanel(GameObject go) : this(go, go == null ? null : go.transform.parent) { }
@@ -28,6 +29,12 @@ namespace DummyWorld
         public void Open() { Show(null); }
         public virtual void Open(object param) { Show(param); }
 
+        /// <summary>Where a loaded Bundle goes.</summary>
+        internal virtual Transform LoadParent => _parent;
+        internal virtual void Shown() { }
+        internal virtual void ShowCompleted() { }
+        internal virtual void Closed() { }
+
         void Show(object p)
         {
             param = p;
@@ -37,7 +44,7 @@ namespace DummyWorld
                 {
                     var bundle = Bundle;
                     gameObject = EngineLoop.NewPrefabObject(string.IsNullOrEmpty(bundle) ? GetType().Name : bundle.Split('/').Last());
-                    gameObject.transform.SetParent(_parent, false);
+                    gameObject.transform.SetParent(LoadParent, false);
                 }
                 _started = true;
                 OnStart();
@@ -45,8 +52,10 @@ namespace DummyWorld
             }
             gameObject.SetActive(true);
             IsOpened = true;
+            Shown();
             OnShow();
             OnShowComplete();
+            ShowCompleted();
         }
 
         public virtual void Close()
@@ -54,6 +63,7 @@ namespace DummyWorld
             if (!IsOpened) return;
             IsOpened = false;
             if (gameObject != null) gameObject.SetActive(false);
+            Closed();
             OnClose();
         }
 

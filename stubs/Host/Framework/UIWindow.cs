@@ -1,7 +1,5 @@
 // Stand-in for the main app's UI framework (not the app's code): windows, the window manager and the canvas layers.
-// Missing art: loading a window's Bundle gives a blank prefab object named after the bundle's last part.
-// Lifecycle: Open(param) -> first time: load Bundle, OnStart, AddEventListeners -> OnShow -> OnShowComplete;
-// Close -> OnClose; Destroy -> RemoveEventListeners, OnDestroy.
+// A window has a panel's lifecycle (UIPanel.cs); its Bundle loads under the canvas layer of its WinType.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,76 +22,29 @@ namespace DummyWorld
         public Action OnShowComplete;
     }
 
-    public class UIWindow
+    /// <summary>A window: a panel that the window manager shows on a canvas layer by its WinType.</summary>
+    public class UIWindow : UIPanel
     {
-        public virtual string Bundle => null;
         public virtual WinType WinType => WinType.Normal;
-        public virtual string Name => GetType().Name;
-        public GameObject gameObject { get; private set; }
-        public Transform transform => gameObject == null ? null : gameObject.transform;
-        public object param { get; set; }
         public bool isPlayCloseAudio { get; set; } = true;
         public bool isEnabledUpate { get; set; }
-        public bool IsOpened { get; private set; }
         public bool IsDone => gameObject != null;
         public UIPopup popup { get; } = new UIPopup();
 
-        public void Open() { Show(null); }
-        public virtual void Open(object param) { Show(param); }
-
-        void Show(object p)
+        internal override Transform LoadParent => UIManager.Instance.LayerOf(WinType);
+        internal override void Shown()
         {
-            param = p;
-            if (gameObject == null)
-            {
-                gameObject = EngineLoop.NewPrefabObject(LastPart(Bundle) ?? GetType().Name);
-                gameObject.transform.SetParent(UIManager.Instance.LayerOf(WinType), false);
-                OnStart();
-                AddEventListeners();
-            }
-            gameObject.SetActive(true);
             transform.SetAsLastSibling();
-            IsOpened = true;
             UIManager.Instance.Opened(this);
-            OnShow();
-            OnShowComplete();
-            popup.OnShowComplete?.Invoke();
         }
+        internal override void ShowCompleted() { popup.OnShowComplete?.Invoke(); }
+        internal override void Closed() { UIManager.Instance.Closed(this); }
 
-        static string LastPart(string bundle) => string.IsNullOrEmpty(bundle) ? null : bundle.Split('/').Last();
-
-        public virtual void Close()
-        {
-            if (!IsOpened) return;
-            IsOpened = false;
-            if (gameObject != null) gameObject.SetActive(false);
-            UIManager.Instance.Closed(this);
-            OnClose();
-        }
-
-        public void Destroy()
-        {
-            if (IsOpened) Close();
-            if (gameObject == null) return;
-            RemoveEventListeners();
-            OnDestroy();
-            UnityEngine.Object.Destroy(gameObject);
-            gameObject = null;
-        }
-
-        public void Active(bool active) { if (gameObject != null) gameObject.SetActive(active); }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
         public GameObject Instantiate(GameObject original) => UnityEngine.Object.Instantiate(original, original.transform.parent, false);
         public Transform Instantiate(Transform original, Transform parent) => UnityEngine.Object.Instantiate(original, parent, false);
 
-        protected virtual void OnStart() { }
-        protected virtual void OnShow() { }
-        protected virtual void OnShowComplete() { }
-        protected virtual void OnClose() { }
-        protected virtual void OnDestroy() { }
-        protected virtual void AddEventListeners() { }
-        protected virtual void RemoveEventListeners() { }
         protected virtual void OnUpdate() { }
         protected virtual void OnClickMask() { Close(); }
 
