@@ -56,6 +56,7 @@ namespace Modules_Dummy
     /// not used); keep each code as it is when adding members.
     /// </summary>
     public enum DummyAwardPackageCause : uint {
+        None = 0,
         GetHeadCard = 0x2001,//奖励大牌
         WinDummy = 0x2002,//获得虎牌
         Win2 = 0x2008,//获得2

@@ -206,27 +206,27 @@ namespace Modules_Dummy
 
             switch ((ErrorCode)resultData.errorCode)
             {
-                case ErrorCode.Errcode_ServerUpdating:
+                case ErrorCode.ServerUpdate:
                     UITopTip.Show(DummyWorld.Language.GetText("Common.serverUpdating"));
                     break;
-                case ErrorCode.Errcode_ServerStop:
+                case ErrorCode.ServerStop:
                     UITopTip.Show(DummyWorld.Language.GetText("Common.serverStop"));
                     break;
-                case ErrorCode.Errcode_NotFoundTable:
+                case ErrorCode.NotFound:
                     UITopTip.Show(DummyWorld.Language.GetText("Common.notFoundTable"));
                     break;
-                case ErrorCode.Errcode_BroadcastError:
+                case ErrorCode.IsFull:
                     UITopTip.Show(DummyWorld.Language.GetText("Common.fullError"));
                     break;
-                case ErrorCode.Errcode_UserGoldNotEnoughReqInGame:
-                case ErrorCode.Errcode_CarryGoldNotEnough:
-                case ErrorCode.Errcode_UserGoldNotEnoughByLogin:
+                case ErrorCode.ChipsNotEnough:
+                case ErrorCode.NotEnough:
+                case ErrorCode.ERR_NOT_ENOUGH_THIS_CLASS:
                     BankruptInfo.ShowGoChargeTips();
                     break;
-                case ErrorCode.Errcode_TableLocked:
+                case ErrorCode.Locked:
                     UITopTip.Show(DummyWorld.Language.GetText("Common.lockTip"));
                     break;
-                case ErrorCode.Errcode_LoginTableFailLimit:
+                case ErrorCode.OverLimit:
                     UITopTip.Show(DummyWorld.Language.GetText("Common.loginTableFailOverLimit"));
                     break;
                 default:
@@ -320,7 +320,7 @@ namespace Modules_Dummy
             DummyWorld.EventCenter.Invoke("CommonUIEvent.CloseSceneSwitchAnim", null);
 
             Global.ExitFromSceneType = SceneType.Dummy;
-            Global.CurrentSceneType = SceneType.Hall;
+            Global.CurrentSceneType = SceneType.Lobby;
         }
 
         public void SetSwitchTableReqData(DummySwitchTableReqData switchTableReqData)

@@ -220,9 +220,9 @@ namespace Modules_Dummy
                         data.selfHandCard.cards[j] = packet.ReadUByte();
                     }
 
-                    // The speak timer byte is present only for statuses from WaitCreateCard up to,
-                    // but not including, OutCard.
-                    if (data.playStatus >= DummyPlayerStatus.WaitCreateCard && data.playStatus < DummyPlayerStatus.OutCard)
+                    // The speak timer byte is present only for statuses from SpeakFirstPhrase up to,
+                    // but not including, SpeakLastPhrase.
+                    if (data.playStatus >= DummyPlayerStatus.SpeakFirstPhrase && data.playStatus < DummyPlayerStatus.SpeakLastPhrase)
                     {
                         data.leftSpeadTime = packet.ReadUByte();
                     }

@@ -189,7 +189,7 @@ namespace Modules_Dummy
             _shopBtn = _operateLayer.Find("shopBtn").GetComponent<Button>();
             _giftPackBtn = new RoomGiftPackBtnIcon(_operateLayer.Find("ActivityEnterNode/RoomGiftPackBtnIcon"));
             _luckyCardShopBtn = new RoomLuckyCardBtnIcon(_operateLayer.Find("ActivityEnterNode/RoomLuckyCardBtnIcon"));
-            _roomRankActiviyEnterBtn = new RoomRankActivityEnter(_operateLayer.Find("ActivityEnterNode/RoomRankActivityEnter"), RankActivityType.RoomCourseRanking);
+            _roomRankActiviyEnterBtn = new RoomRankActivityEnter(_operateLayer.Find("ActivityEnterNode/RoomRankActivityEnter"), RankActivityType.Dummy);
             _luckyCardRoomTask = new UIRoomLuckyCardTask(_operateLayer.Find("UIRoomLuckyCardTask").gameObject, _operateLayer);
             _luckyCardRoomTask.Open();
             _tableBlindLabel = _bgLayer.Find("romm_table/table_blind_label").GetComponent<Text>();
@@ -367,7 +367,7 @@ namespace Modules_Dummy
             reqData.loginKey = Global.user.loginKey;
             // The table class is kept only when chips are at least the current buy-in. Otherwise
             // classId is left unset on the request.
-            if (_dummyLoginResponseData != null && !(Global.user.chips < _dummyLoginResponseData.buyin))
+            if (_dummyLoginResponseData != null && !(Global.user.chips < (long)_dummyLoginResponseData.buyin))
             {
                 reqData.classId = _dummyLoginResponseData.classId;
             }
@@ -1193,9 +1193,9 @@ namespace Modules_Dummy
                 tempSeat.ShowAllReadyStateMark();
             }
             else {
-                // The status values between SpeakFirstPhrase and SpeakFinalPhrase are treated as
+                // The status values between SpeakFirstPhrase and SpeakLastPhrase are treated as
                 // the turn range, so their order matters.
-                if (playerStatus >= DummyPlayerStatus.SpeakFirstPhrase && playerStatus < DummyPlayerStatus.SpeakFinalPhrase)
+                if (playerStatus >= DummyPlayerStatus.SpeakFirstPhrase && playerStatus < DummyPlayerStatus.SpeakLastPhrase)
                 {
                     CDebug.Log(DebugType.Info, "[SetSelfStatusAfterReconnect] playerStatus = {0} {1} {2} {3}", playerStatus, tempSeat.GetSeatUid(), _speakTime, leftTime);
                     tempSeat.RunTimer((int)_speakTime, (int)leftTime);
@@ -1991,7 +1991,7 @@ namespace Modules_Dummy
                 // player needs the result view. Spectators never set the flag.
                 if (IsSelfUid(item.uid))
                 {
-                    Global.user.chips = item.userChips;
+                    Global.user.chips = (long)item.userChips;
                     _needShowGameResultView = true;
                 }
                 DummyResultItemData tempData = new DummyResultItemData { uid = item.uid, userName = userName, pic = pic, handCardId = _headCardId, deltaChips = item.deltaChips, score = item.score, vid = vid, seatId = sid, plusScore = item.plusScore, settleScore = item.settleScore, totalAwardScore = item.totalAwardScore, totalPunishScore = item.totalPunishScore, gender = gender, vipLevel = vipLevel };
@@ -2232,23 +2232,23 @@ namespace Modules_Dummy
             // A normal leave clears the table, then shows a message that depends on the reason
             // before returning to the lobby.
             ClearTable();
-            if (data.reason == LogoutErrorCode.DuplicatedLogin)
+            if (data.reason == LogoutErrorCode.LOGOUT_DUPLICATED)
             {
                 Global.user.isDuplicatedLogin = true;
             }
-            else if (data.reason == LogoutErrorCode.ClubLogout)
+            else if (data.reason == LogoutErrorCode.LOGOUT_SVR_UPDATE)
             {
                 EventCenter.Invoke("CommonUIEvent.OpenDialogNormal", new UIDialogNormalData(Language.GetText("Common.serverUpdate"), true, null));
             }
-            else if (data.reason == LogoutErrorCode.Maintaining)
+            else if (data.reason == LogoutErrorCode.LOGOUT_SVR_STOP)
             {
                 EventCenter.Invoke("CommonUIEvent.OpenDialogNormal", new UIDialogNormalData(Language.GetText("Common.serverStop"), true, null));
             }
-            else if (data.reason == LogoutErrorCode.NotEnoughChips)
+            else if (data.reason == LogoutErrorCode.LOGOUT_NOT_ENOUGH)
             {
                 EventCenter.Invoke("CommonUIEvent.OpenDialogNormal", new UIDialogNormalData(Language.GetText("Common.notEnoughChips"), true, null));
             }
-            else if (data.reason == LogoutErrorCode.TimeUpLogout)
+            else if (data.reason == LogoutErrorCode.LOGOUT_TIMEOUT_OP)
             {
                 UITopTip.Show(Language.GetText("Common.logoutForTimeUpBet"), null, 2f, true);
             }
@@ -2753,7 +2753,7 @@ namespace Modules_Dummy
             obj.transform.SetParent(_animLayer, false);
             obj.Init();
             ChatEmojiData tempEmojiData = new ChatEmojiData();
-            tempEmojiData.emojiType = ChatEmojiType.Bonus;
+            tempEmojiData.emojiType = ChatEmojiType.Bubble;
             tempEmojiData.emojiId = message.emojiIndex;
             tempEmojiData.targetPos = dest;
             obj.PlayEmojiAnimation(tempEmojiData);

@@ -85,7 +85,7 @@ namespace Modules_Dummy {
             _scrollView = transform.Find("table_list_item_scroll").GetComponent<ScrollRect>();
             _tableListScrollCantenr = transform.Find("table_list_item_scroll/Viewport/Content");
             _listContentLayout = _tableListScrollCantenr.GetComponent<GridLayoutGroup>();
-            _rankEnter = new TableListRankActivtyEnter(transform.Find("TableListRankActivtyEnter"),RankActivityType.DUMMY);
+            _rankEnter = new TableListRankActivtyEnter(transform.Find("TableListRankActivtyEnter"),RankActivityType.Dummy);
             _tableItemPrefab = transform.Find("DummyTableListItem").gameObject;
             _returnBtn.onClick.AddListener(OnReturnClick);
             
@@ -119,8 +119,8 @@ namespace Modules_Dummy {
         protected override void OnShow() {
             
             base.OnShow();
-            // Marks this list as current; OnClose sets it back to NONE.
-            Global.CurrentTableListType = TableListType.SICBO_DUMMY;
+            // Marks this list as current; OnClose sets it back to None.
+            Global.CurrentTableListType = TableListType.Dummy;
             // Music is lowered here; OnReturnClick raises it again with UpMusic(1f).
             Singleton<HotFixAudioPlayer>.Instance.DownMusic(0.5f);
             DummyWorld.EventCenter.Invoke("LobbyEventNames.EvtChangeBackgroundMusic", "DummyAudios/dummy_bg.ogg");
@@ -257,7 +257,7 @@ namespace Modules_Dummy {
         private void OnReturnClick() {
             Singleton<HotFixAudioPlayer>.Instance.UpMusic(1f);
             DummyWorld.EventCenter.Invoke("LobbyEventNames.EvtChangeBackgroundMusic","CommonAudios/lobby_bgm.mp3");
-            DummyWorld.EventCenter.Invoke("CommonUIEvent.OnTableListClose",TableListType.SICBO_DUMMY);
+            DummyWorld.EventCenter.Invoke("CommonUIEvent.OnTableListClose",TableListType.Dummy);
             // Closes only once the lobby reports it is open; until then this window stays on
             // screen.
             CoroutineProxy.Start(WaitLobbyOpen());
@@ -301,7 +301,7 @@ namespace Modules_Dummy {
             base.OnClose();
             _miniLoading.StopLoadingAnim();
             DummyWorld.EventCenter.Invoke("LobbyEventNames.EvtOnLobbyWindowClose",null);
-            Global.CurrentTableListType = TableListType.NONE;
+            Global.CurrentTableListType = TableListType.None;
             // Cancels the table list request issued in OnShow.
             TableListInfo.CancelTableListReq();
         }
