@@ -179,6 +179,11 @@ namespace Modules_Lobby
                         break;
                 }
             }
+            // A read that ends right after a packet's "Y" or "YH" keeps those bytes for the next read.
+            if (cacheIndex == 0 && (step == 1 || (step == 2 && writerStream.Length == 2)))
+            {
+                CacheUnreadByte(cacheByte, (ushort)(totalDataLen - step), (ushort)totalDataLen);
+            }
 
             return listPackets;
         }

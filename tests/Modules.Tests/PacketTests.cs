@@ -38,9 +38,13 @@ namespace Modules.Tests
             Assert.Equal(0u, read.ReadUInt()); // past the end: 0, not an exception
         }
 
-        /// <summary>Two packets arrive in two reads, cut inside the first header, inside its body, between them and inside
-        /// the second header; both come out whole, in order, once.</summary>
+        /// <summary>Two packets arrive in two reads, cut inside the first header (also right after its "Y" and its "YH"),
+        /// inside its body, between them and inside the second header; both come out whole, in order, once.</summary>
         [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        [InlineData(42)]
+        [InlineData(43)]
         [InlineData(9)]
         [InlineData(30)]
         [InlineData(41)]
