@@ -102,7 +102,7 @@ namespace UnityEngine
                 if (!includeInactive && !go.activeInHierarchy) continue;
                 foreach (var c in go.Components) if (c is T t) return t;
             }
-            return default;
+            return Lenient ? GetComponent<T>() : default; // missing art: the prefab would have held one
         }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (not Unity's code): Object, GameObject and Component.
 // The scene is an in-memory tree. Objects that came from a prefab (the host's bundle loader makes them
-// with EngineLoop.NewPrefabObject) are lenient: Find creates a missing child and GetComponent adds a
-// missing component, as the missing art would have held them. Objects made with new GameObject() are strict.
+// with EngineLoop.NewPrefabObject) are lenient: Find creates a missing child and GetComponent (or
+// GetComponentInChildren, finding none) adds a missing component, as the missing art would have held them. Objects made with new GameObject() are strict.
 using System;
 using System.Collections.Generic;
 using System.Linq;
