@@ -1,5 +1,6 @@
 // Stand-in for the game's servers (not their code): the HTTP API and the CDN.
-//   POST /<path>      -> data/http/<path>.json (placeholders filled), 404 if missing
+//   POST /<path>      -> data/http/<path>/<field>=<value>.json for the first form field that has such a file
+//                        (e.g. http/table/lobby/type=9.json), else data/http/<path>.json (placeholders filled), 404 if missing
 //   GET  /cdn/<rest>  -> the bytes of data/cdn/<rest>, 404 if missing
 // The form (url-encoded or multipart, as the client's WWWForm sends it) is decoded and recorded.
 using System;
@@ -78,10 +79,17 @@ namespace GameServer
 
                 if (request.HttpMethod == "POST")
                 {
-                    var file = _server.DataFile("http", path + ".json");
-                    StandInServer.Log("POST /" + path + (file == null ? " -> 404 (no http/" + path + ".json)" : " -> http/" + path + ".json"));
+                    string name = path + ".json";
+                    foreach (var field in form)
+                        if (_server.DataFile("http", path + "/" + field.Key + "=" + field.Value + ".json") != null)
+                        {
+                            name = path + "/" + field.Key + "=" + field.Value + ".json";
+                            break;
+                        }
+                    var file = _server.DataFile("http", name);
+                    StandInServer.Log("POST /" + path + (file == null ? " -> 404 (no http/" + name + ")" : " -> http/" + name));
                     if (file == null)
-                        Reply(context, 404, "text/plain", Encoding.UTF8.GetBytes("no http/" + path + ".json"));
+                        Reply(context, 404, "text/plain", Encoding.UTF8.GetBytes("no http/" + name));
                     else
                         Reply(context, 200, "application/json; charset=utf-8", Encoding.UTF8.GetBytes(_server.Fill(File.ReadAllText(file))));
                 }

@@ -1,5 +1,6 @@
 // Stand-in for the game's servers (not their code): one object that serves a data folder on 127.0.0.1.
 //   http/<path>.json   answers POST /<path>            cdn/<rest>   is served for GET /cdn/<rest>
+//   http/<path>/<field>=<value>.json   answers POST /<path> with that form field, before http/<path>.json
 //   tcp/0x<cmd>.json   answers game request <cmd>      push/*.json  is sent by Push
 // In served JSON text ${HTTP}, ${HOST} and ${TCP_PORT} become this server's addresses.
 // No game logic: the proxy commands are answered by the protocol, everything else comes from the files.
