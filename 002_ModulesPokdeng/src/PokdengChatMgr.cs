@@ -337,7 +337,7 @@ namespace Modules_Pokdeng
         static List<MagicType> s_dealerLikeMagic = new List<MagicType>
         {
             MagicType.MAGIC_TYPE_TULIP,
-            MagicType.MAGIC_TYPE_KISS,
+            MagicType.Kiss,
             MagicType.MAGIC_TYPE_VIRGIN,
             MagicType.MAGIC_TYPE_WIND,
             MagicType.MAGIC_TYPE_THUNDERBOLT,
@@ -360,7 +360,7 @@ namespace Modules_Pokdeng
             if (s_dealerLikeMagic.Contains(dealerRecvMagicId))
             {
                 //爱心和亲亲，庄家有特殊回应
-                if (dealerRecvMagicId == MagicType.MAGIC_TYPE_KISS || dealerRecvMagicId == MagicType.MAGIC_TYPE_TULIP)
+                if (dealerRecvMagicId == MagicType.Kiss || dealerRecvMagicId == MagicType.MAGIC_TYPE_TULIP)
                 {
                     //找出被亲的那个玩家位置
                     var player = UISingletonWindow<UIPokdeng>.Instance.GetPlayerByUid(scrUid);
@@ -380,7 +380,7 @@ namespace Modules_Pokdeng
                     magicEmoji.Init();
 
                     var endPoint = new Vector2(player.Seat.rectTransform.localPosition.x, player.Seat.rectTransform.localPosition.y + 40);
-                    magicEmoji.PlayMagicAnimation(PokdengConfig.BankerSeatPos, endPoint, (int)MagicType.MAGIC_TYPE_KISS);
+                    magicEmoji.PlayMagicAnimation(PokdengConfig.BankerSeatPos, endPoint, (int)MagicType.Kiss);
                 }
                 else
                 {
@@ -491,7 +491,7 @@ namespace Modules_Pokdeng
             var magic = new MagicEmoji(prefab.transform);
             magic.transform.SetParent(_animLayer, false);
             magic.Init();
-            magic.PlayMagicAnimation(fromPoint, endPoint, (int)MagicType.MAGIC_TYPE_KISS);
+            magic.PlayMagicAnimation(fromPoint, endPoint, (int)MagicType.Kiss);
         }
 
         public void OnChatBtnClicked()
@@ -512,7 +512,7 @@ namespace Modules_Pokdeng
             if (UISingletonWindow<UIPokdeng>.Instance.PlayerSelf == null)
             {
                 // The seat check runs before the null check, so a null message here throws.
-                if (chatMsg.msgType == RoomChatBroadcastType.EMOJI)
+                if (chatMsg.msgType == RoomChatBroadcastType.Emoji)
                 {
                     CommonUIMgr.ShowTopTip(Language.GetText("Pokdeng.sendEmojiMustSitDown", true), 2.0f, true);
                 }

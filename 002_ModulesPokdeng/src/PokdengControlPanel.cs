@@ -189,14 +189,14 @@ namespace Modules_Pokdeng
             Singleton<PokdengSocket>.Instance.SendPacket("PokdengEvent.ReqBet", reqData);
         }
 
-        public void ShowBetBtn(bool isShow)
+        public void ShowBetBtn(bool show)
         {
-            _betBtnsPanel.gameObject.SetActive(isShow);
+            _betBtnsPanel.gameObject.SetActive(show);
         }
 
-        public void ShowAskPokerBtns(bool isShow)
+        public void ShowAskPokerBtns(bool show)
         {
-            _askPokerBtnsPanel.gameObject.SetActive(isShow);
+            _askPokerBtnsPanel.gameObject.SetActive(show);
         }
 
         IEnumerator DelayAutoCallback(System.Action callback, float delay)
@@ -237,23 +237,23 @@ namespace Modules_Pokdeng
             return result1 || result2;
         }
 
-        public void ShowAutoAskPokerBtns(bool isShow)
+        public void ShowAutoAskPokerBtns(bool show)
         {
             // Reset before showing or hiding so that a choice from the last round never triggers
             // automatically.
             _autoAskPokerToggle.isOn = false;
             _autoNotAskPokerToggle.isOn = false;
-            _autoBtnsPanel.gameObject.SetActive(isShow);
+            _autoBtnsPanel.gameObject.SetActive(show);
         }
 
-        public void ShowSwitchTable(bool isShow)
+        public void ShowSwitchTable(bool show)
         {
-            _switchTablePanel.gameObject.SetActive(isShow);
+            _switchTablePanel.gameObject.SetActive(show);
         }
 
-        public void ShowSitDownTips(bool isShow)
+        public void ShowSitDownTips(bool show)
         {
-            _sitDownPanle.gameObject.SetActive(isShow);
+            _sitDownPanle.gameObject.SetActive(show);
         }
 
         public void Hide()

@@ -337,7 +337,7 @@ namespace Modules_Pokdeng
                 HotFixAudioPlayer.Instance.UpMusic(1.0f);
                 EventCenter.Invoke(LobbyEventNames.EVT_CHANGE_BACKGROUND_MUSIC, "CommonAudios/lobby_bgm.mp3");
                 EventCenter.Invoke(CommonUIEvent.OPEN_LOBBY);
-                yield return new WaitUntil(CommonUIMgr.CheckLobbyIsOpened);
+                yield return new WaitUntil(Modules_Lobby.CommonUIMgr.CheckLobbyIsOpened);
             }
             EventCenter.Invoke(CommonUIEvent.CLOSE_ROOM_COMMON_WIN);
             UISingletonWindow<UIPokdeng>.Instance.Close();
@@ -362,29 +362,29 @@ namespace Modules_Pokdeng
 
             switch ((ErrorCode)data.errorCode)
             {
-                case ErrorCode.ServerCheckUpdating:
+                case ErrorCode.ServerUpdate:
                     CommonUIMgr.ShowTopTip(Language.GetText("Common.serverUpdating"), 2f, true);
                     break;
-                case ErrorCode.ServerStopped:
+                case ErrorCode.ServerStop:
                 case ErrorCode.ServerRedisError:
                 case ErrorCode.ServerSqlError:
                     CommonUIMgr.ShowTopTip(Language.GetText("Common.serverStop"), 2f, true);
                     break;
-                case ErrorCode.NotRelatedTable:
+                case ErrorCode.NotFound:
                     CommonUIMgr.ShowTopTip(Language.GetText("Common.notFoundTable"), 2f, true);
                     break;
-                case ErrorCode.RoomIsFull:
+                case ErrorCode.IsFull:
                     CommonUIMgr.ShowTopTip(Language.GetText("Common.fullError"), 2f, true);
                     break;
-                case ErrorCode.BearNotEnoughChip:
-                case ErrorCode.EnterFailBalanceLessThanBuyIn:
-                case ErrorCode.ExceedAccountLimit:
+                case ErrorCode.ChipsNotEnough:
+                case ErrorCode.TotalChipsNotEnough:
+                case ErrorCode.OverLimitMaxChips:
                     BankruptInfo.ShowGoChargeTips();
                     break;
-                case ErrorCode.LockGameFailed:
+                case ErrorCode.Locked:
                     CommonUIMgr.ShowTopTip(Language.GetText("Common.lockTip"), 2f, true);
                     break;
-                case ErrorCode.FailOverLimit:
+                case ErrorCode.OverLimit:
                     UITopTip.Show(Language.GetText("Common.loginTableFailOverLimit"));
                     break;
                 default:
@@ -435,28 +435,28 @@ namespace Modules_Pokdeng
                 {
                     switch (data.reason)
                     {
-                        case LogoutErrorCode.Duplicated:
+                        case LogoutErrorCode.LOGOUT_DUPLICATED:
                             // A duplicate login shows no dialog here. The flag makes
                             // ExitToLobbyScene open the lobby instead of the room list.
                             Global.user.isDuplicatedLogin = true;
                             break;
-                        case LogoutErrorCode.ServerUpdated:
+                        case LogoutErrorCode.LOGOUT_SVR_UPDATE:
                             EventCenter.Invoke(CommonUIEvent.OPEN_DIALOG_NORMAL, new UIDialogNormalData(Language.GetText("Common.serverUpdate")));
                             break;
-                        case LogoutErrorCode.ServerStopped:
+                        case LogoutErrorCode.LOGOUT_SVR_STOP:
                             EventCenter.Invoke(CommonUIEvent.OPEN_DIALOG_NORMAL, new UIDialogNormalData(Language.GetText("Common.serverStop")));
                             break;
-                        case LogoutErrorCode.Kicked:
+                        case LogoutErrorCode.LOGOUT_KICK_OUT:
                         case LogoutErrorCode.DuplicatedPokdeng:
                             EventCenter.Invoke(CommonUIEvent.OPEN_DIALOG_NORMAL, new UIDialogNormalData(Language.GetText("Common.loginKicked")));
                             break;
-                        case LogoutErrorCode.NotEnoughChips:
+                        case LogoutErrorCode.LOGOUT_NOT_ENOUGH:
                             EventCenter.Invoke(CommonUIEvent.OPEN_DIALOG_NORMAL, new UIDialogNormalData(Language.GetText("Common.notEnoughChips")));
                             break;
-                        case LogoutErrorCode.TimeOutBet:
+                        case LogoutErrorCode.LOGOUT_TIMEOUT_OP:
                             EventCenter.Invoke(CommonUIEvent.OPEN_DIALOG_NORMAL, new UIDialogNormalData(Language.GetText("Common.logoutForTimeUpBet")));
                             break;
-                        case LogoutErrorCode.Active:
+                        case LogoutErrorCode.LOGOUT_DISMISS:
                         case LogoutErrorCode.TimeOutPlay:
                         default:
                             break;

@@ -73,9 +73,9 @@ namespace Modules_Pokdeng
             }
         }
 
-        public void ShowAskCardFlag(bool isAskCard)
+        public void ShowAskCardFlag(bool show)
         {
-            Seat.ShowAskCardFlag(isAskCard);
+            Seat.ShowAskCardFlag(show);
         }
 
         public void HideAskCardFlag()
@@ -257,7 +257,7 @@ namespace Modules_Pokdeng
         /// 展示牌型
         /// </summary>
         /// <param name="handPoker"></param>
-        public void ShowCardType(PokdengHandPokerData handPoker, bool playAudio)
+        public void ShowCardType(PokdengHandPokerData handPoker, bool playAudio = false)
         {
             _seat.ShowCardType(handPoker, playAudio);
         }

@@ -178,7 +178,7 @@ namespace Modules_Pokdeng
         /// other value shows the plain badge and picks its sound by taem. For special rank 90, a
         /// sound is chosen only when taem is 8 or 9.
         /// </summary>
-        public void ShowCardType(PokdengHandPokerData handPoker, bool playAudio)
+        public void ShowCardType(PokdengHandPokerData handPoker, bool playAudio = false)
         {
             string audioPath = "";
             if (handPoker.cardType > 40)

@@ -68,11 +68,11 @@ namespace Modules_Pokdeng
             }
         }
 
-        public void SetLeaveTableBtnEnabled(bool enable)
+        public void SetLeaveTableBtnEnabled(bool enabled)
         {
-            _returnBtn.SetBtnEnable(enable);
-            _switchBtn.SetBtnEnable(enable);
-            _standUpBtn.SetBtnEnable(enable);
+            _returnBtn.SetBtnEnable(enabled);
+            _switchBtn.SetBtnEnable(enabled);
+            _standUpBtn.SetBtnEnable(enabled);
         }
 
         public void SetHideCallback(Action callback)

@@ -281,7 +281,7 @@ namespace Modules_Pokdeng
 			_shopBtn = _operateLayer.Find("shopBtn").GetComponent<Button>();
 			_giftPackBtn = new RoomGiftPackBtnIcon(_btnLayer.Find("ActivityEnterNode/RoomGiftPackBtnIcon"));
 			_luckyCardShopBtn = new RoomLuckyCardBtnIcon(_btnLayer.Find("ActivityEnterNode/RoomLuckyCardBtnIcon"));
-			_roomRankActiviyEnterBtn = new RoomRankActivityEnter(_btnLayer.Find("ActivityEnterNode/RoomRankActivityEnter"), RankActivityType.PokDeng);
+			_roomRankActiviyEnterBtn = new RoomRankActivityEnter(_btnLayer.Find("ActivityEnterNode/RoomRankActivityEnter"), RankActivityType.Pokdeng);
 			_preemptBankerMgr = new PokdengPreemptBankerMgr();
 			_preemptBankerMgr.Init(controlPanelNode);
 			_autoOperateIcon = _operateLayer.Find("AutoOperateIcon").GetComponent<Image>();
@@ -523,7 +523,7 @@ namespace Modules_Pokdeng
 			_controlPanel.ShowSwitchTable(show: false);
 			_controlPanel.ShowSitDownTips(show: false);
 			// A gameStatus of 4 or more is taken to mean a hand is in progress.
-			_isGamePlaying = (_loginResponseData.gameStatus >= 4);
+			_isGamePlaying = ((int)_loginResponseData.gameStatus >= 4);
 			if (IsSelfInGame)
 			{
 				SelfSitDown(isInit: true);
@@ -545,7 +545,7 @@ namespace Modules_Pokdeng
 				_seatMgr.ShowEmptySeat();
 				_preemptBankerMgr.HidePreemptBankerBtn();
 				_controlPanel.Hide();
-				_seatMgr.RotateSeatNotAnim(0, animSeat: false, null);
+				_seatMgr.RotateSeatNotAnim(0, isSitDown: false, null);
 				_controlPanel.ShowSitDownTips(_seatMgr.GetEmptySeat() != null);
 			}
 			GetUserExtInfo(list);
@@ -561,7 +561,7 @@ namespace Modules_Pokdeng
 			}
 			else
 			{
-				_seatMgr.RotateSeatNotAnim(SelfSeatId, animSeat: true, RotateSeatEnd);
+				_seatMgr.RotateSeatNotAnim(SelfSeatId, isSitDown: true, RotateSeatEnd);
 				if (IsSelfInGame)
 				{
 					ShowPreemptBankerBtn();
@@ -779,13 +779,13 @@ namespace Modules_Pokdeng
 		{
 			PokdengRequestFailData obj = recvData as PokdengRequestFailData;
 			ErrorCode errorCode = (ErrorCode)obj.errorCode;
-			// NotEnoughChips triggers the bankrupt flow. NoEnoughChips is handled as having too
+			// ChipsNotEnough triggers the bankrupt flow. NotEnough is handled as having too
 			// many chips for this room.
-			if (errorCode == ErrorCode.NotEnoughChips)
+			if (errorCode == ErrorCode.ChipsNotEnough)
 			{
 				EventCenter.Invoke("LobbyEventNames.EvtCheckBankrupt", true);
 			}
-			else if (errorCode == ErrorCode.NoEnoughChips)
+			else if (errorCode == ErrorCode.NotEnough)
 			{
 				ShowToomuchDialog();
 			}
@@ -844,7 +844,7 @@ namespace Modules_Pokdeng
 					selfSeat.Hide();
 					_seatMgr.ShowEmptySeat();
 					_preemptBankerMgr.HidePreemptBankerBtn();
-					_seatMgr.StartRotateSeat(0, animSeat: false, null);
+					_seatMgr.StartRotateSeat(0, isSitDown: false, null);
 					ResetUI();
 					StandUpReason(pokdengPlayerStandUpData.reason);
 					SetSlotIsSitDown(isSit: false);
@@ -877,7 +877,7 @@ namespace Modules_Pokdeng
 				selfSeat.MoveToSelfPos();
 				selfSeat.HideEmptyNode();
 				selfSeat.Hide();
-				_seatMgr.StartRotateSeat(pokdengUserLoginData.player.seatId, animSeat: true, RotateSeatEnd);
+				_seatMgr.StartRotateSeat(pokdengUserLoginData.player.seatId, isSitDown: true, RotateSeatEnd);
 				_seatMgr.HideEmptySeat();
 				if (!IsSelfBanker)
 				{

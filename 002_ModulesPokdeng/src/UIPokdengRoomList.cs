@@ -116,7 +116,7 @@ namespace Modules_Pokdeng
             // longer reused.
             _roomItems = new List<RoomItem>();
 
-            _rankEnter = new TableListRankActivtyEnter(content.Find("TableListRankActivtyEnter"), RankActivityType.GAME);
+            _rankEnter = new TableListRankActivtyEnter(content.Find("TableListRankActivtyEnter"), RankActivityType.Pokdeng);
         }
 
         protected override void OnShow()
@@ -375,7 +375,7 @@ namespace Modules_Pokdeng
             base.OnClose();
             // Clears the current table-list type that OnShow set, so other code no longer treats
             // this list as active.
-            Global.CurrentTableListType = TableListType.Invalid;
+            Global.CurrentTableListType = TableListType.None;
             EventCenter.Invoke("LobbyEventNames.EvtOnLobbyWindowClose", null);
             TableListInfo.CancelTableListReq();
         }

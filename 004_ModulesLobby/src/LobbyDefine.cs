@@ -43,6 +43,9 @@ namespace Modules_Lobby
         LOGOUT_BANKRUPT = 28,   //筹码低于破产线踢出桌子$
         LOGOUT_FORBIDDEN = 29,   //账号被禁止$
         LOGOUT_CAPTAIN_KICKOUT = 30,   //队长将玩家踢出训练营$
+        // Named by Pokdeng with no member of the same role above; their numbers are not known from the client.
+        DuplicatedPokdeng = 31,
+        TimeOutPlay = 32,
     }
 
     /// <summary>
@@ -149,6 +152,13 @@ namespace Modules_Lobby
         Applause = 14, // 鼓掌
         Slipper = 19,
         Knife = 20,
+        // Dealer gifts named by Pokdeng (PokdengChatMgr); their numbers are not known from the client.
+        MAGIC_TYPE_TULIP = 21,
+        MAGIC_TYPE_VIRGIN = 22,
+        MAGIC_TYPE_WIND = 23,
+        MAGIC_TYPE_THUNDERBOLT = 24,
+        MAGIC_TYPE_BEMENDPOT = 25,
+        MAGIC_TYPE_EGG = 26,
     }
 
     public static class MagicAudioNames

@@ -170,7 +170,10 @@ namespace Modules_Lobby
         ERR_NOT_ENOUGH_STOCK = 10076,
         ERR_NOT_ENOUGH_THIS_BET = 10077,
         ERR_NOT_ENOUGH_MIN_BET = 10078,
-        ERR_NOT_ENOUGH_THIS_CLASS = 10078
+        ERR_NOT_ENOUGH_THIS_CLASS = 10078,
+        // Named by Pokdeng's table login with no member of the same role above; their numbers are not known from the client.
+        ServerRedisError = 10079,
+        ServerSqlError = 10080,
     }
 
     /// <summary>
