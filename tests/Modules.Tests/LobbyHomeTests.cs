@@ -47,5 +47,21 @@ namespace Modules.Tests
             Assert.Equal(1, server.Push(file));
             app.WaitFor(shown, 10);
         }
+
+        [Fact]
+        public void The_world_chat_keeps_the_marquee_as_a_system_trumpet()
+        {
+            using var server = LoginTests.Server();
+            File.WriteAllText(Path.Combine(server.DataDir, "http/hall/info.json"), "{\"ret\":0,\"info\":{\"switchInfo\":{\"chat\":true},\"enableLocalPay\":true}}");
+            using var app = LoginTests.LogIn(server);
+            app.WaitFor("CenterNode/WoldChatBtn [button]");
+            app.WaitUntil(() => server.Packets.Any(p => p.Cmd == 0x5000), 10, "the broadcast login");
+            server.Push("marquee");
+            app.WaitFor("== UIBroadcastTip ==");
+
+            app.Click("UILobby/content/CenterNode/WoldChatBtn");
+            var chat = app.WaitFor("== UIGlobalChat ==");
+            Assert.Contains("UIGlobalChat/WorldNode/ChatList/Content/GlobalChatItem/system_msg/bubble/content_label \"Marquee from the server stand-in", chat);
+        }
     }
 }
