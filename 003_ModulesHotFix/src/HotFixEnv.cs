@@ -401,7 +401,7 @@ namespace Modules_HotFix
             {
                 var module = originAbmd5.ModuleABMD5List[i];
 
-                if (originModuleABMD5Dict.ContainsKey(module.ModuleName)&& originModleABMD5DStoragePathDict.ContainsKey(module.ModuleName))
+                if (originModuleABMD5Dict.ContainsKey(module.ModuleName)&& originModleABMD5DStoragePathDict.ContainsKey(module.ModuleName) && System.IO.File.Exists(originModleABMD5DStoragePathDict[module.ModuleName]))
                 {
                     continue;
                 }
