@@ -76,9 +76,7 @@ namespace DummyWorld
 
     public class HTTP
     {
-        static string FullUrl(string url)
-            => url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)
-                ? url : GameGlobal.CgiBaseUrl.TrimEnd('/') + "/" + url.TrimStart('/');
+        static string FullUrl(string url) => NetUtils.Join(GameGlobal.CgiBaseUrl, url);
 
         public static HTTPOperation Submit(string url, WWWForm form, bool showWaiting = true) => new HTTPOperation(FullUrl(url), form ?? new WWWForm());
 

@@ -235,7 +235,8 @@ namespace DummyWorld
     /// <summary>Addresses on the CDN (GameGlobal.cdn) and the upload CDN (GameGlobal.cdnUpload) that the login reply gives.</summary>
     public class NetUtils
     {
-        static string Join(string baseUrl, string path)
+        /// <summary>The path on the base URL; an absolute URL stays as it is.</summary>
+        internal static string Join(string baseUrl, string path)
         {
             if (string.IsNullOrEmpty(path) || path.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || path.StartsWith("https://", StringComparison.OrdinalIgnoreCase)
                 || string.IsNullOrEmpty(baseUrl)) return path;
