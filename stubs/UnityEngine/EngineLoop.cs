@@ -19,8 +19,9 @@ namespace UnityEngine
         /// <summary>Runs an action on the frame thread at the next tick.</summary>
         public static void Post(Action action) { s_posted.Enqueue(action); }
 
-        /// <summary>An object loaded from a prefab whose art is missing: lenient, see Object.cs.</summary>
-        public static GameObject NewPrefabObject(string name) => new GameObject(name, true);
+        /// <summary>An object loaded from a prefab whose art is missing: lenient, see Object.cs. nodeMade is told of
+        /// each node that Find makes in it (or in a copy of it), with the node's path in the prefab.</summary>
+        public static GameObject NewPrefabObject(string name, Action<GameObject, string> nodeMade = null) => new GameObject(name, true) { NodeMade = nodeMade };
 
         public static void Tick(float deltaTime)
         {

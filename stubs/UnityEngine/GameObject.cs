@@ -11,6 +11,10 @@ namespace UnityEngine
         internal static readonly List<GameObject> All = new List<GameObject>();
         internal readonly List<Component> Components = new List<Component>();
         internal bool Lenient;
+        /// <summary>On a prefab object: its path in the prefab ("" for the root; a copy keeps the original's), and
+        /// what the prefab's loader is told of each node that Find makes on first use in it or in a copy of it.</summary>
+        internal string PrefabPath = "";
+        internal Action<GameObject, string> NodeMade;
         bool _active = true;
         RectTransform _transform;
 
@@ -191,7 +195,7 @@ namespace UnityEngine
 
         static GameObject CopyNode(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name, src.Lenient) { layer = src.layer, tag = src.tag, _active = src._active };
+            var go = new GameObject(src.name, src.Lenient) { layer = src.layer, tag = src.tag, _active = src._active, PrefabPath = src.PrefabPath, NodeMade = src.NodeMade };
             map[src] = go;
             go._transform.CopyValues(src._transform);
             map[src._transform] = go._transform;

@@ -62,8 +62,11 @@ namespace UnityEngine
                 if (next == null)
                 {
                     if (!cur.gameObject.Lenient) return null;
-                    next = new GameObject(part, true).transform;
+                    var parentObject = cur.gameObject;
+                    var made = new GameObject(part, true) { NodeMade = parentObject.NodeMade, PrefabPath = parentObject.PrefabPath.Length == 0 ? part : parentObject.PrefabPath + "/" + part };
+                    next = made.transform;
                     next.SetParent(cur, false);
+                    made.NodeMade?.Invoke(made, made.PrefabPath);
                 }
                 cur = next;
             }

@@ -1,7 +1,7 @@
 // Stand-in for the main app's UI panels (not the app's code): a part of a window with the window's lifecycle.
 // A panel made with a GameObject uses that object as it is (a child that the window's prefab holds); a panel
 // made with only a parent loads its Bundle under that parent at the first Open, which, as the art is missing,
-// gives a blank prefab object named after the bundle's last part.
+// gives a blank prefab object named after the bundle's last part, holding what its placeholder gives (Placeholders.cs).
 // Lifecycle: Open(param) -> first time: load Bundle, OnStart, AddEventListeners -> OnShow -> OnShowComplete;
 // Close -> OnClose; Destroy -> RemoveEventListeners, OnDestroy.
 using System.Linq;
@@ -42,8 +42,8 @@ namespace DummyWorld
             {
                 if (gameObject == null)
                 {
-                    var bundle = Bundle;
-                    gameObject = EngineLoop.NewPrefabObject(string.IsNullOrEmpty(bundle) ? GetType().Name : bundle.Split('/').Last());
+                    var bundle = string.IsNullOrEmpty(Bundle) ? GetType().Name : Bundle;
+                    gameObject = EngineLoop.NewPrefabObject(bundle.Split('/').Last(), Placeholders.For(bundle));
                     gameObject.transform.SetParent(LoadParent, false);
                 }
                 _started = true;

@@ -2,9 +2,11 @@
 // There is no skeleton data (the art is not shipped), so every animation has the same nominal length of one
 // second of frame clock. A non-looping entry completes once that time has passed on its SkeletonGraphic
 // (counting from the frame after it was set): its own Complete, then the state's. A looping entry never
-// completes. Spine events (Event, keyed by name in the data) are never raised.
+// completes. The events that the skeleton data keys to an animation (SkeletonDataAsset.Events, from a placeholder
+// prefab) are raised at its end, just before its Complete; without data none are raised.
 using System.Collections.Generic;
 using System.Linq;
+using Spine.Unity;
 using UnityEngine;
 
 namespace Spine
@@ -16,9 +18,12 @@ namespace Spine
 
         internal const float NominalLength = 1f;
         readonly Dictionary<int, TrackEntry> _tracks = new Dictionary<int, TrackEntry>();
+        readonly System.Func<SkeletonDataAsset> _data;
+
+        internal AnimationState(System.Func<SkeletonDataAsset> data) { _data = data; }
 
         public event TrackEntryDelegate Complete;
-        /// <summary>Never raised: the events are in the skeleton data, which is missing.</summary>
+        /// <summary>Raised at an animation's end for each event that the skeleton data keys to it.</summary>
         public event TrackEntryEventDelegate Event;
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
@@ -41,6 +46,8 @@ namespace Spine
                 entry.trackTime += delta;
                 if (entry.trackTime < NominalLength) continue;
                 entry.completed = true;
+                foreach (var name in _data()?.EventsOf(entry.Animation.Name) ?? new string[0])
+                    Event?.Invoke(entry, new Event(new EventData(name)));
                 entry.RaiseComplete();
                 Complete?.Invoke(entry);
             }

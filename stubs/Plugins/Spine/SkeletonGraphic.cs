@@ -1,7 +1,9 @@
 // Stand-in for the Spine runtime's engine component (not its code): SkeletonGraphic, a UI component that
 // plays a skeleton's animations. Its AnimationState is always there (the prefab's skeleton would have been
 // set up on load) and advances on the frame clock in Update, so only while the object is active and not frozen.
+// Its skeletonDataAsset holds only the event names that a placeholder prefab gives (see SkeletonDataAsset).
 // Also the DOFade shortcut of DOTween on it (the alpha of its colour).
+using System.Collections.Generic;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
@@ -15,14 +17,15 @@ namespace Spine.Unity
 
         public Color color { get; set; } = Color.white;
         public bool freeze { get; set; }
-        public AnimationState AnimationState => _state ?? (_state = new AnimationState());
+        public SkeletonDataAsset skeletonDataAsset { get; set; }
+        public AnimationState AnimationState => _state ?? (_state = new AnimationState(() => skeletonDataAsset));
         public Skeleton Skeleton => _skeleton ?? (_skeleton = new Skeleton());
 
         /// <summary>Sets up the skeleton and a new animation state, if not yet done or if overwrite.</summary>
         public void Initialize(bool overwrite)
         {
             if (!overwrite && _state != null) return;
-            _state = new AnimationState();
+            _state = new AnimationState(() => skeletonDataAsset);
             _skeleton = new Skeleton();
         }
 
@@ -30,6 +33,7 @@ namespace Spine.Unity
         public static SkeletonGraphic AddSkeletonGraphicComponent(GameObject gameObject, SkeletonDataAsset skeletonDataAsset, Material material)
         {
             var graphic = gameObject.AddComponent<SkeletonGraphic>();
+            graphic.skeletonDataAsset = skeletonDataAsset;
             graphic.Initialize(false);
             return graphic;
         }
@@ -47,8 +51,15 @@ namespace Spine.Unity
         }
     }
 
-    /// <summary>The skeleton data of an animation (not shipped).</summary>
-    public class SkeletonDataAsset : Object { }
+    /// <summary>The skeleton data of an animation (not shipped). Of the data it holds only what a placeholder prefab
+    /// gives: the names of the events of each animation ("*" for any animation not named).</summary>
+    public class SkeletonDataAsset : Object
+    {
+        public Dictionary<string, string[]> Events { get; } = new Dictionary<string, string[]>();
+
+        internal string[] EventsOf(string animation)
+            => Events.TryGetValue(animation, out var names) || Events.TryGetValue("*", out names) ? names : new string[0];
+    }
 }
 
 namespace DG.Tweening

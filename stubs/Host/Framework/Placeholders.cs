@@ -1,0 +1,47 @@
+// Stand-in for the main app's window and panel bundles (not the app's code). The art is missing, so a bundle loads
+// as a blank prefab object (UIPanel.cs). Where the code needs more of a prefab than a name, the placeholder bundle
+// StreamingAssets/Prefabs/<bundle>.json holds just that, keyed by a node's path in the prefab ("*" stands for one
+// name, "**/" for any number of them), and a node gets its entry when Find makes it on first use:
+//   "children": n                   n blank child nodes named 0 to n-1, for code that counts and indexes them;
+//   "spine": {"anim": ["event"]}    the events that the node's skeleton raises at that animation's end ("*": any other);
+//   "for": "File.cs:line"           the line of code that the entry answers (not read).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Spine.Unity;
+using UnityEngine;
+
+namespace DummyWorld
+{
+    static class Placeholders
+    {
+        /// <summary>What the bundle's placeholder gives each node made in it, or null when it holds nothing.</summary>
+        public static Action<GameObject, string> For(string bundle)
+        {
+            var file = Path.Combine(Application.streamingAssetsPath, "Prefabs", bundle + ".json");
+            if (!File.Exists(file)) return null;
+            var entries = new List<(Regex, JsonObject)>();
+            foreach (var kv in JsonNode.Parse(File.ReadAllText(file)).AsObject())
+                entries.Add((new Regex("^" + Regex.Escape(kv.Key).Replace(@"\*\*/", "(.*/)?").Replace(@"\*", "[^/]*") + "$"), kv.Value.AsObject()));
+            return (node, path) =>
+            {
+                foreach (var (pattern, entry) in entries)
+                    if (pattern.IsMatch(path)) Give(node, entry);
+            };
+        }
+
+        static void Give(GameObject node, JsonObject entry)
+        {
+            for (int i = 0; i < ((int?)entry["children"] ?? 0); i++) node.transform.Find(i.ToString());
+            if (entry["spine"] is JsonObject spine)
+            {
+                var data = new SkeletonDataAsset { name = node.name };
+                foreach (var kv in spine) data.Events[kv.Key] = kv.Value.AsArray().Select(e => (string)e).ToArray();
+                node.GetComponent<SkeletonGraphic>().skeletonDataAsset = data;
+            }
+        }
+    }
+}
