@@ -1,6 +1,7 @@
 // Stand-in for the game's servers (not their code): the command line.
 //   GameServer [--data DIR] [--http-port N] [--tcp-port N]     (defaults: data/ next to the executable, 8620, 8621)
-// Commands on stdin: "push <file.json>" (a path, or a name in DIR/push/, ".json" optional), "quit".
+// Commands on stdin: "push <file.json>" (a path, or a name in DIR/push/, ".json" optional), "close" (the game back end
+// closes the game links), "quit".
 using System;
 using System.Threading;
 
@@ -44,8 +45,10 @@ namespace GameServer
                         try { server.Push(line.Substring(5).Trim()); }
                         catch (Exception e) { StandInServer.Log("push failed: " + e.Message); }
                     }
+                    else if (line == "close")
+                        server.CloseGame();
                     else if (line.Length > 0)
-                        StandInServer.Log("commands: push <file.json>, quit");
+                        StandInServer.Log("commands: push <file.json>, close, quit");
                 }
                 // stdin is closed (e.g. started in the background): serve until the process is stopped.
                 Thread.Sleep(Timeout.Infinite);

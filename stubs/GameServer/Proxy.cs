@@ -5,6 +5,7 @@
 //   0x3004 (header link)                -> that link is forgotten
 //   0x300A (header link, gameApp)       -> accepted; marks the client's game link
 //   0x5000 {i32 uid, str loginKey}      -> 0x6000 (empty); marks the client's broadcast link
+//   CloseGame (the "close" command)     -> 0x4006 on the game link, which is forgotten
 // Any other command is a game request, answered with the packets of tcp/0x<cmd>.json.
 // Replies go out on the request's link with the request's gameApp byte.
 using System;
@@ -167,7 +168,7 @@ namespace GameServer
                     {
                         SetGameLink(p);
                         string name = "tcp/0x" + p.Cmd.ToString("x4") + ".json";
-                        var script = _server.GameScript(p.Cmd);
+                        var script = _server.GameScript(p.Cmd, p.Body);
                         Log("0x" + p.Cmd.ToString("x4") + " game " + p.GameApp + " link " + p.Link + ", " + p.Body.Length + " bytes -> "
                             + (script == null ? "no reply (no usable " + name + ")" : string.Join(" ", script.ConvertAll(s => "0x" + s.Cmd.ToString("x4")))));
                         if (script != null)
@@ -197,6 +198,23 @@ namespace GameServer
                 }
                 Send(new WirePacket { Cmd = p.Cmd, Link = link, GameApp = app, Body = p.Body });
             }
+        }
+
+        /// <summary>Sends 0x4006 on the game link, if there is one, and forgets it.</summary>
+        public bool CloseGameLink()
+        {
+            byte link, app;
+            lock (_lock)
+            {
+                link = _gameLink;
+                app = _gameApp;
+                _links.Remove(link);
+                _gameLink = 0;
+            }
+            if (link == 0) return false;
+            Log("close game link " + link + " -> 0x4006");
+            Send(new WirePacket { Cmd = 0x4006, Link = link, GameApp = app });
+            return true;
         }
 
         void SetGameLink(WirePacket p)

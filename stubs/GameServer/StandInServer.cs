@@ -1,7 +1,7 @@
 // Stand-in for the game's servers (not their code): one object that serves a data folder on 127.0.0.1.
 //   http/<path>.json   answers POST /<path>            cdn/<rest>   is served for GET /cdn/<rest>
 //   http/<path>/<field>=<value>.json   answers POST /<path> with that form field, before http/<path>.json
-//   tcp/0x<cmd>.json   answers game request <cmd>      push/*.json  is sent by Push
+//   tcp/0x<cmd>.json   answers game request <cmd>      push/*.json  is sent by Push; CloseGame closes the game links
 // In served JSON text ${HTTP}, ${HOST} and ${TCP_PORT} become this server's addresses.
 // No game logic: the proxy commands are answered by the protocol, everything else comes from the files.
 using System;
@@ -113,7 +113,18 @@ namespace GameServer
         }
 
         /// <summary>The reply packets scripted for a game request, or null if the script is missing or bad (logged).</summary>
-        internal List<WirePacket> GameScript(ushort cmd)
+        /// <summary>Closes the game link of every connected client, as a game back end that goes down: the proxy tells
+        /// the client with 0x4006 on that link. Returns the number of links closed.</summary>
+        public int CloseGame()
+        {
+            int closed = 0;
+            foreach (var client in _proxy.Clients)
+                if (client.CloseGameLink()) closed++;
+            Log("close: " + closed + " game link(s)");
+            return closed;
+        }
+
+        internal List<WirePacket> GameScript(ushort cmd, byte[] request)
         {
             var name = "0x" + cmd.ToString("x4") + ".json";
             var file = DataFile("tcp", name);
@@ -121,7 +132,7 @@ namespace GameServer
                 return null;
             try
             {
-                return Script.Parse(Fill(File.ReadAllText(file)));
+                return Script.Parse(Fill(File.ReadAllText(file)), request);
             }
             catch (Exception e)
             {

@@ -111,10 +111,12 @@ namespace GameServer
         }
     }
 
-    /// <summary>Packet scripts: a JSON list of {"cmd": "0x9400", "fields": [["u32", 1], ["str", "x"], ...]}.</summary>
+    /// <summary>Packet scripts: a JSON list of {"cmd": "0x9400", "fields": [["u32", 1], ["str", "x"], ...]}.
+    /// In the answer to a request, ["req", [offset, count]] copies count bytes of the request's body from offset (without
+    /// count, to its end), so that a reply carries what the client chose.</summary>
     static class Script
     {
-        public static List<WirePacket> Parse(string json)
+        public static List<WirePacket> Parse(string json, byte[] request = null)
         {
             var packets = new List<WirePacket>();
             using (var doc = JsonDocument.Parse(json))
@@ -128,7 +130,11 @@ namespace GameServer
                         JsonElement fields;
                         if (item.TryGetProperty("fields", out fields))
                             foreach (var field in fields.EnumerateArray())
-                                try { WriteField(body, field[0].GetString(), field[1]); }
+                                try
+                                {
+                                    if (field[0].GetString() == "req") Copy(body, request, field[1]);
+                                    else WriteField(body, field[0].GetString(), field[1]);
+                                }
                                 catch (Exception e) { throw new InvalidDataException("field " + field.GetRawText() + ": " + e.Message, e); }
                         if (body.Length > short.MaxValue)
                             throw new InvalidDataException("body longer than 32767 bytes");
@@ -159,6 +165,16 @@ namespace GameServer
             if (v.ValueKind == JsonValueKind.True) return 1;
             if (v.ValueKind == JsonValueKind.False) return 0;
             return v.GetInt64();
+        }
+
+        static void Copy(Stream body, byte[] request, JsonElement range)
+        {
+            if (request == null) throw new InvalidDataException("\"req\" is only for an answer to a request");
+            int offset = range[0].GetInt32();
+            int count = range.GetArrayLength() > 1 ? range[1].GetInt32() : request.Length - offset;
+            if (offset < 0 || count < 0 || offset + count > request.Length)
+                throw new InvalidDataException("the request has " + request.Length + " bytes");
+            body.Write(request, offset, count);
         }
 
         static void WriteField(Stream body, string type, JsonElement v)
