@@ -1,7 +1,9 @@
 // Stand-in for the game's servers (not their code): the HTTP API and the CDN.
 //   POST /<path>      -> data/http/<path>/<field>=<value>.json for the first form field that has such a file
-//                        (e.g. http/table/lobby/type=9.json), else data/http/<path>.json (placeholders filled), 404 if missing
+//                        (e.g. http/table/lobby/type=9.json), else data/http/<path>.json (placeholders filled), 404 if missing;
+//                        ${form:<field>} in it becomes that field of the request
 //   GET  /cdn/<rest>  -> the bytes of data/cdn/<rest>, 404 if missing
+//   a web socket request (${WS}/chat) -> the chat link (ChatRelay)
 // The form (url-encoded or multipart, as the client's WWWForm sends it) is decoded and recorded.
 using System;
 using System.Collections.Generic;
@@ -9,6 +11,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
@@ -18,6 +21,7 @@ namespace GameServer
     {
         readonly StandInServer _server;
         readonly HttpListener _listener = new HttpListener();
+        readonly ChatRelay _chat = new ChatRelay();
 
         public int Port { get; private set; }
 
@@ -59,7 +63,7 @@ namespace GameServer
                 HttpListenerContext context;
                 try { context = await _listener.GetContextAsync(); }
                 catch (Exception) { return; } // stopped
-                var _ = Task.Run(() => Handle(context));
+                var _ = context.Request.IsWebSocketRequest ? _chat.Serve(context) : Task.Run(() => Handle(context));
             }
         }
 
@@ -91,7 +95,7 @@ namespace GameServer
                     if (file == null)
                         Reply(context, 404, "text/plain", Encoding.UTF8.GetBytes("no http/" + name));
                     else
-                        Reply(context, 200, "application/json; charset=utf-8", Encoding.UTF8.GetBytes(_server.Fill(File.ReadAllText(file))));
+                        Reply(context, 200, "application/json; charset=utf-8", Encoding.UTF8.GetBytes(Echo(_server.Fill(File.ReadAllText(file)), form)));
                 }
                 else if (request.HttpMethod == "GET" && path.StartsWith("cdn/", StringComparison.Ordinal))
                 {
@@ -113,6 +117,14 @@ namespace GameServer
                 StandInServer.Log(request.HttpMethod + " " + request.Url + " failed: " + e.Message);
                 try { Reply(context, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message)); } catch (Exception) { }
             }
+        }
+
+        /// <summary>${form:name} in a reply becomes the request's form field of that name (JSON-escaped), so that a reply
+        /// carries what the client sent, e.g. the edited profile.</summary>
+        static string Echo(string json, Dictionary<string, string> form)
+        {
+            return Regex.Replace(json, @"\$\{form:([^}]+)\}", m =>
+                form.TryGetValue(m.Groups[1].Value, out var value) ? JavaScriptEncoder.UnsafeRelaxedJsonEscaping.Encode(value) : "");
         }
 
         static void Reply(HttpListenerContext context, int status, string contentType, byte[] bytes)

@@ -2,7 +2,7 @@
 //   http/<path>.json   answers POST /<path>            cdn/<rest>   is served for GET /cdn/<rest>
 //   http/<path>/<field>=<value>.json   answers POST /<path> with that form field, before http/<path>.json
 //   tcp/0x<cmd>.json   answers game request <cmd>      push/*.json  is sent by Push; CloseGame closes the game links
-// In served JSON text ${HTTP}, ${HOST} and ${TCP_PORT} become this server's addresses.
+// In served JSON text ${HTTP}, ${WS}, ${HOST} and ${TCP_PORT} become this server's addresses.
 // No game logic: the proxy commands are answered by the protocol, everything else comes from the files.
 using System;
 using System.Collections.Generic;
@@ -101,7 +101,7 @@ namespace GameServer
 
         internal string Fill(string json)
         {
-            return json.Replace("${HTTP}", HttpBase).Replace("${HOST}", Host).Replace("${TCP_PORT}", TcpPort.ToString());
+            return json.Replace("${HTTP}", HttpBase).Replace("${WS}", "ws://" + Host + ":" + HttpPort).Replace("${HOST}", Host).Replace("${TCP_PORT}", TcpPort.ToString());
         }
 
         /// <summary>The file data/&lt;folder&gt;/&lt;relative&gt;, or null if it is missing or outside that folder.</summary>

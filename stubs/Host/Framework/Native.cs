@@ -1,6 +1,6 @@
 // Stand-in for the main app's native bridges and the outside services it hosts (not the app's code).
 // There is no phone here: the clipboard is kept in memory, what would open in another app is logged, vibration does
-// nothing and there is no camera. Sign-in hands back the token from the host's settings on the next frame (as an SDK
+// nothing and a photo is a small image made on the spot. Sign-in hands back the token from the host's settings on the next frame (as an SDK
 // callback would) and fails when the settings have none. Billing answers unpaid: nothing is ever delivered, and only
 // a test's own call (GooglePayManager.StandInSupported) makes the store count as supported.
 using System;
@@ -40,10 +40,17 @@ namespace DummyWorld
 
         public static void RestartAPP() { AndroidNative.RestartAPP(); }
 
-        /// <summary>There is no camera or photo library: the fail callback runs on the next frame.</summary>
+        /// <summary>There is no camera or photo library: the photo is a small grey JPEG made in the cache folder, whose
+        /// path goes to the picked callback on the next frame.</summary>
         public static void TakePhoto(Action<object> onPicked, Action<object> onFail, bool crop = false)
         {
-            EngineLoop.Post(() => onFail?.Invoke("no camera"));
+            var texture = new Texture2D(8, 8);
+            for (int i = 0; i < 64; i++) texture.SetPixel(i % 8, i / 8, Color.gray);
+            Directory.CreateDirectory(Application.temporaryCachePath);
+            var path = Path.Combine(Application.temporaryCachePath, "photo.jpg");
+            File.WriteAllBytes(path, texture.EncodeToJPG());
+            Debug.Log("[NativeInterface] took a photo: " + path);
+            EngineLoop.Post(() => onPicked?.Invoke(path));
         }
 
         /// <summary>A picked image as a texture; missing art: a blank texture named after the file. Null when there is no such file.</summary>
