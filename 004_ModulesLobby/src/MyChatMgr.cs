@@ -61,6 +61,11 @@ namespace Modules_Lobby
         {
             _messages.Add(msg);
         }
+
+        public void ClearMsgs()
+        {
+            _messages.Clear();
+        }
     }
 
     /// <summary>
@@ -166,8 +171,8 @@ namespace Modules_Lobby
                 string partner = msg.uid == Global.user.UidStr ? msg.to : msg.uid;
                 PersonalChatRecord record = GetPersonalRecord(partner);
                 if (record == null) continue;
+                if (_pulledUids.Add(partner)) record.ClearMsgs(); // the history holds the session list's last message too
                 record.AddMsg(msg);
-                _pulledUids.Add(partner);
             }
             EventCenter.Invoke(LobbyEventNames.GLOBAL_CHAT_FRIEND_UPDATE);
         }
@@ -203,6 +208,8 @@ namespace Modules_Lobby
 
         private void Send(Message msg)
         {
+            msg.createdAt = DateTimeUtils.GetTimeStamp();
+            msg.reserved = new MessageReserved { name = Global.user.name, sPic = Global.user.sPic, gender = Global.user.gender, vipLevel = Global.user.vipLevel };
             if (_link == null || !_link.IsConnect())
             {
                 UITopTip.Show(Language.GetText("Common.chackNetWork"));
@@ -215,6 +222,7 @@ namespace Modules_Lobby
         private void OnLinkMessage(string json)
         {
             Message msg = JsonMapper.ToObject<Message>(json);
+            if (msg.type == 0 && string.IsNullOrEmpty(msg.uid)) return; // a heartbeat ({"type":0}) coming back
             if (msg.type == 1)
             {
                 EventCenter.Invoke(LobbyEventNames.GLOBAL_CHAT_RESPONSE_MSG, msg);
@@ -226,6 +234,7 @@ namespace Modules_Lobby
                 if (msg.type == 10) EventCenter.Invoke(RoomBeanEvent.EvtSvrTrumpet, msg);
                 return;
             }
+            if (msg.uid != Global.user.UidStr && msg.to != Global.user.UidStr) return; // between two other players
             string partner = msg.uid == Global.user.UidStr ? msg.to : msg.uid;
             PersonalChatRecord record = GetPersonalRecord(partner)
                 ?? AddPersonalRecord(new ChatLastMessage { uid = partner, name = msg.reserved?.name, sPic = msg.reserved?.sPic, gender = msg.reserved?.gender, vipLevel = msg.reserved?.vipLevel ?? 0 });

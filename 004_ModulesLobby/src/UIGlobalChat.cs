@@ -10,7 +10,9 @@ namespace Modules_Lobby
     /// <summary>
     /// The lobby chat: tab 1 is the world chat (players, trumpets and system messages), tab 3 the
     /// personal chats (the list of partners, and the conversation with the chosen one). Messages come
-    /// from MyChatMgr; the input and emoji panel send to the world, or to the chosen partner on tab 3.
+    /// from MyChatMgr; the input, emoji panel and picked images send to the world, or to the chosen
+    /// partner on tab 3 (chat/context tells the server which conversation is open); the trumpet
+    /// button opens UITrumpetInputDialog.
     /// </summary>
     public class UIGlobalChat : UISingletonWindow<UIGlobalChat>
     {
@@ -55,6 +57,8 @@ namespace Modules_Lobby
             _input = transform.Find("InputNode/InputField").GetComponent<InputField>();
             transform.Find("InputNode/SendBtn").GetComponent<Button>().onClick.AddListener(OnSendClick);
             transform.Find("InputNode/EmojiBtn").GetComponent<Button>().onClick.AddListener(() => _emojiPanel.SetActive(true));
+            transform.Find("InputNode/TrumpetBtn").GetComponent<Button>().onClick.AddListener(() => UITrumpetInputDialog.Instance.Open());
+            transform.Find("InputNode/ImageBtn").GetComponent<Button>().onClick.AddListener(OnImageClick);
             _emojiPanel = transform.Find("EmojiPanel").gameObject;
             new GlobalChatEmojiPanel(_emojiPanel);
             _emojiPanel.SetActive(false);
@@ -161,6 +165,7 @@ namespace Modules_Lobby
         {
             TargetFriendUid = record.Uid;
             record.hasNew = false;
+            ChatInfo.ChatContext(1, record.Uid);
             ChatInfo.RequestFriendChatUpRead(record.Uid);
             ChatInfo.ChatList(record, () => { OnPersonalChanged(null); done?.Invoke(); }, json => done?.Invoke());
             OnPersonalChanged(null);
@@ -176,6 +181,30 @@ namespace Modules_Lobby
         private void OnCloseEmoji(object data)
         {
             _emojiPanel.SetActive(false);
+        }
+
+        /// <summary>A picked photo goes up through upload/chat; its address is sent like a message, as type 2.</summary>
+        private void OnImageClick()
+        {
+            NativeInterface.TakePhoto(path => ChatInfo.UploadImage((string)path, reply =>
+            {
+                if (reply["ret"].ToInt() != 0)
+                {
+                    UITopTip.Show(Language.GetText("Common.fail"));
+                    return;
+                }
+                string url = reply["info"]["urls"][0].ToString();
+                if (CurTabType == PersonalTab && !string.IsNullOrEmpty(TargetFriendUid))
+                    MyChatMgr.Instance.SendMessagePersonal(url, 2, TargetFriendUid);
+                else
+                    MyChatMgr.Instance.SendMessageGlobal(url, 2);
+            }), null);
+        }
+
+        protected override void OnClose()
+        {
+            base.OnClose();
+            if (!string.IsNullOrEmpty(TargetFriendUid)) ChatInfo.ChatContext(0, TargetFriendUid);
         }
 
         private void OnSendClick()
