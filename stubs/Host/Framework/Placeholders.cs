@@ -4,6 +4,7 @@
 // name, "**/" for any number of them), and a node gets its entry when Find makes it on first use:
 //   "children": n                   n blank child nodes named 0 to n-1, for code that counts and indexes them;
 //   "spine": {"anim": ["event"]}    the events that the node's skeleton raises at that animation's end ("*": any other);
+//   "start": "anim"                 the animation that the node's skeleton plays (looping) from the start;
 //   "for": "File.cs:line"           the line of code that the entry answers (not read).
 using System;
 using System.Collections.Generic;
@@ -42,6 +43,7 @@ namespace DummyWorld
                 foreach (var kv in spine) data.Events[kv.Key] = kv.Value.AsArray().Select(e => (string)e).ToArray();
                 node.GetComponent<SkeletonGraphic>().skeletonDataAsset = data;
             }
+            if (entry["start"] != null) node.GetComponent<SkeletonGraphic>().startingAnimation = (string)entry["start"];
         }
     }
 }

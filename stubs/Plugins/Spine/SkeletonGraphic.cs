@@ -1,6 +1,7 @@
 // Stand-in for the Spine runtime's engine component (not its code): SkeletonGraphic, a UI component that
 // plays a skeleton's animations. Its AnimationState is always there (the prefab's skeleton would have been
-// set up on load) and advances on the frame clock in Update, so only while the object is active and not frozen.
+// set up on load, playing its starting animation if the prefab names one) and advances on the frame clock in
+// Update, so only while the object is active and not frozen.
 // Its skeletonDataAsset holds only the event names that a placeholder prefab gives (see SkeletonDataAsset).
 // Also the DOFade shortcut of DOTween on it (the alpha of its colour).
 using System.Collections.Generic;
@@ -18,14 +19,16 @@ namespace Spine.Unity
         public Color color { get; set; } = Color.white;
         public bool freeze { get; set; }
         public SkeletonDataAsset skeletonDataAsset { get; set; }
-        public AnimationState AnimationState => _state ?? (_state = new AnimationState(() => skeletonDataAsset));
+        /// <summary>The animation that the prefab's skeleton plays (looping) from the start, if any.</summary>
+        public string startingAnimation { get; set; }
+        public AnimationState AnimationState => _state ?? (_state = NewState());
         public Skeleton Skeleton => _skeleton ?? (_skeleton = new Skeleton());
 
         /// <summary>Sets up the skeleton and a new animation state, if not yet done or if overwrite.</summary>
         public void Initialize(bool overwrite)
         {
             if (!overwrite && _state != null) return;
-            _state = new AnimationState(() => skeletonDataAsset);
+            _state = NewState();
             _skeleton = new Skeleton();
         }
 
@@ -36,6 +39,13 @@ namespace Spine.Unity
             graphic.skeletonDataAsset = skeletonDataAsset;
             graphic.Initialize(false);
             return graphic;
+        }
+
+        AnimationState NewState()
+        {
+            var state = new AnimationState(() => skeletonDataAsset);
+            if (!string.IsNullOrEmpty(startingAnimation)) state.SetAnimation(0, startingAnimation, true);
+            return state;
         }
 
         void Update()
