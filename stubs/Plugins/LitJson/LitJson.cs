@@ -3,7 +3,8 @@
 // while the callers test d["key"] != null and parse x.ToString() again; this stand-in keeps the callers'
 // semantics: a missing key reads as null and ToString() of an object or array is its JSON text.
 // Parsing is handed on to System.Text.Json; mapping to and from the callers' classes uses their public
-// fields and properties, by exact name.
+// fields and properties, by exact name. A class with no parameterless constructor is made without running one, as
+// the app's script runtime makes the modules' classes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -361,7 +362,8 @@ namespace LitJson
                 return list;
             }
             if (!d.IsObject) throw new JsonException("Can't assign value '" + d + "' to type " + t);
-            var obj = Activator.CreateInstance(t, true);
+            var obj = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
             foreach (var key in d.Keys)
             {
                 var f = t.GetField(key, Public);
