@@ -112,7 +112,7 @@ namespace Modules_Lobby
             EventCenter.RemoveListener("LobbyEventNames.EvtUpdateProfileInfo", OnUpdateProfileInfo);
         }
         /// <summary>
-        /// param holds another player's uid as a boxed int; with no param the window shows the
+        /// param holds another player's uid (an int, or a string from the lists); with no param the window shows the
         /// current user. Both panels stay hidden until the profile data arrives.
         /// </summary>
         protected override void OnShow()
@@ -122,7 +122,7 @@ namespace Modules_Lobby
             int uid = Global.user.uid;
             if (param != null)
             {
-                uid = (int)param;
+                uid = StringUtils.ToInt(param);
             }
 
             _leftNode.gameObject.SetActive(false);
