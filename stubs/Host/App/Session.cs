@@ -1,6 +1,6 @@
 // Stand-in for the main app (not the app's code): one run of the app. It boots the engine stand-in, enters
 // Modules_HotFix as the app does, ticks the frames, and stands in for the screen and the touch screen:
-// screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS. PATH is the object path from the window,
+// screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS, away SECONDS. PATH is the object path from the window,
 // e.g. UILogin/login_bg/LoginButtonPanel/login_guest_btn; Name#n picks the n-th child of that name.
 using System;
 using System.Collections;
@@ -66,6 +66,17 @@ namespace Host
             }
         }
 
+        /// <summary>The user leaves the app (e.g. for a link that opened another app) and comes back after that many
+        /// seconds of wall-clock time; the app runs no frames meanwhile, as on a phone.</summary>
+        public static void Away(double seconds)
+        {
+            MonoSingleton<AppManager>.Instance.OnApplicationFocus(false);
+            MonoSingleton<AppManager>.Instance.OnApplicationPause(true);
+            Thread.Sleep(TimeSpan.FromSeconds(seconds));
+            MonoSingleton<AppManager>.Instance.OnApplicationPause(false);
+            MonoSingleton<AppManager>.Instance.OnApplicationFocus(true);
+        }
+
         /// <summary>Runs one command line and returns what it prints.</summary>
         public string Execute(string line)
         {
@@ -80,8 +91,9 @@ namespace Host
                     case "toggle": return Toggle(parts[1]);
                     case "input": return Input(parts[1], parts.Length > 2 ? parts[2] : "");
                     case "wait": Wait(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); return "";
+                    case "away": Away(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); return "";
                     case "quit": Application.Quit(); return "";
-                    default: return "unknown command: " + parts[0] + " (screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS, quit)";
+                    default: return "unknown command: " + parts[0] + " (screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS, away SECONDS, quit)";
                 }
             }
             catch (IndexOutOfRangeException) { return "missing argument: " + line; }

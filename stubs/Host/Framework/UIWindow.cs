@@ -91,7 +91,8 @@ namespace DummyWorld
             PopupStsck.Remove(w);
         }
 
-        public void ClosePopupWindows() { foreach (var w in Enumerable.Reverse(PopupStsck.ToArray())) w.Close(); }
+        /// <summary>Closes the other popup windows, those under the newest window (the one that asks, from its OnShow).</summary>
+        public void ClosePopupWindows() { foreach (var w in Enumerable.Reverse(PopupStsck.ToArray())) if (w != _open.LastOrDefault()) w.Close(); }
 
         public void CloseAllWinNotBottom()
         {

@@ -19,6 +19,8 @@ namespace DummyWorld
         public static string ToString(object data, string defaultValue = "") => data == null ? defaultValue : Convert.ToString(data, CultureInfo.InvariantCulture);
         public static int ToInt(JsonData data, int defaultValue = 0) => data == null ? defaultValue : ToInt(data.ToString(), defaultValue);
         public static int ToInt(object data, int defaultValue = 0) => data == null ? defaultValue : ToInt(ToString(data), defaultValue);
+        /// <summary>A character is read as the text it is (a digit gives its value), not as its char code.</summary>
+        public static int ToInt(char c, int defaultValue = 0) => ToInt(c.ToString(), defaultValue);
         public static int ToInt(string s, int defaultValue = 0)
             => int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v
              : double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) && d >= int.MinValue && d <= int.MaxValue ? (int)d : defaultValue;
