@@ -37,6 +37,7 @@ namespace Modules.Tests
             screen = app.WaitFor(Content + "mailInfo/Viewport/Content/title \"Daily sign-in\"");
             Assert.Contains(Rows + "MailItem#1/alreadyReadIcon", screen);
             Assert.DoesNotContain(Content + "delBtn", screen);
+            app.WaitUntil(() => server.HttpRequests.Any(r => r.Path == "mail/read"), 5, "mail/read");
             var form = server.HttpRequests.Single(r => r.Path == "mail/read").Form;
             Assert.Equal(("2", "0"), (form["mailIds"], form["all"]));
 
