@@ -2,6 +2,7 @@
 //   http/<path>.json   answers POST /<path>            cdn/<rest>   is served for GET /cdn/<rest>
 //   http/<path>/<field>=<value>.json   answers POST /<path> with that form field, before http/<path>.json
 //   tcp/0x<cmd>.json   answers game request <cmd>      push/*.json  is sent by Push; CloseGame closes the game links
+//   tcp/0x<cmd>/<body in hex>.json   answers game request <cmd> with that body, before tcp/0x<cmd>.json
 // In served JSON text ${HTTP}, ${HOST} and ${TCP_PORT} become this server's addresses.
 // No game logic: the proxy commands are answered by the protocol, everything else comes from the files.
 using System;
@@ -126,8 +127,11 @@ namespace GameServer
 
         internal List<WirePacket> GameScript(ushort cmd, byte[] request)
         {
-            var name = "0x" + cmd.ToString("x4") + ".json";
-            var file = DataFile("tcp", name);
+            // A request's own answer (by its body) comes before the command's answer.
+            var name = "0x" + cmd.ToString("x4") + "/" + Convert.ToHexString(request ?? new byte[0]).ToLowerInvariant() + ".json";
+            var file = request != null && request.Length > 0 ? DataFile("tcp", name) : null;
+            if (file == null)
+                file = DataFile("tcp", name = "0x" + cmd.ToString("x4") + ".json");
             if (file == null)
                 return null;
             try

@@ -1,7 +1,8 @@
 // Stand-in for the main app (not the app's code): one run of the app. It boots the engine stand-in, enters
 // Modules_HotFix as the app does, ticks the frames, and stands in for the screen and the touch screen:
-// screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS. PATH is the object path from the window,
-// e.g. UILogin/login_bg/LoginButtonPanel/login_guest_btn; Name#n picks the n-th child of that name.
+// screen, click PATH (a button or toggle, else a tap on the object's pointer handlers), input PATH TEXT, toggle PATH,
+// wait SECONDS. PATH is the object path from the window, e.g. UILogin/login_bg/LoginButtonPanel/login_guest_btn;
+// Name#n picks the n-th child of that name.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,6 +12,7 @@ using System.Text;
 using System.Threading;
 using DummyWorld;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
@@ -165,6 +167,17 @@ namespace Host
                 return "";
             }
             if (go.GetComponents<UnityEngine.UI.Toggle>().Any()) return Toggle(path);
+            var handlers = go.GetComponents<Component>().Where(c => !(c is Behaviour b) || b.enabled).ToArray();
+            if (handlers.Any(c => c is IPointerDownHandler || c is IPointerUpHandler || c is IPointerClickHandler))
+            {
+                // No button: a tap on the object's pointer handlers (a card in a hand), down and up at its position.
+                var tap = new PointerEventData(EventSystem.current) { position = go.transform.position, pressPosition = go.transform.position, pointerPress = go, clickCount = 1 };
+                foreach (var h in handlers.OfType<IPointerDownHandler>()) h.OnPointerDown(tap);
+                foreach (var h in handlers.OfType<IPointerUpHandler>()) h.OnPointerUp(tap);
+                foreach (var h in handlers.OfType<IPointerClickHandler>()) h.OnPointerClick(tap);
+                Tick();
+                return "";
+            }
             return "not clickable: " + path;
         }
 
