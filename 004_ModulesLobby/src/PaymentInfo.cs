@@ -496,7 +496,7 @@ namespace Modules_Lobby
         public void Buy( string payType, PaymentGoodsItemData data, PaymentGoodsType goodsType ) {
             CDebug.Log("[PaymentInfo Buy] payType = {0} goodsType = {1}  paymentId = {2}", payType, goodsType, data.paymentId);
             
-            // payType decides the flow: the store SDK, SMS, e-wallet page, card number input, or
+            // payType decides the flow: a store SDK (Google Play, Apple), SMS, e-wallet page, card number input, or
             // bank page. An unknown type does nothing.
             if (payType == "GooglePlay") {
                 CDebug.Log("[PaymentInfo Buy] google pay IsSupport = {0}", GooglePayManager.IsSupport());
@@ -527,6 +527,9 @@ namespace Modules_Lobby
             }else if (CheckIsBankChannel(payType)) {
 				PayByMolBank(data.paymentId);
 			}
+            else if (payType == "apple") {
+                IPhoneNative.StartApplePurchase(data.goodsId);
+            }
 
         }
 
