@@ -29,7 +29,7 @@ namespace Modules_Lobby
         {
             base.OnShow();
             // Null until OnStart has built the panel.
-            if(_chargeLotteryPanel != null) _chargeLotteryPanel.Open();
+            if(_chargeLotteryPanel != null) _chargeLotteryPanel.Open(false);
         }
 
         public override void Close()
