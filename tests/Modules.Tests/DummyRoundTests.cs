@@ -27,6 +27,7 @@ namespace Modules.Tests
         public DummyRun(string login = null)
         {
             if (login != null) Write("tcp/0x8400.json", login);
+            ServerData.NoPopups(Data);
             Server = StandInServer.Start(Data);
             App = new HostRunner(Server.HttpBase + "/");
             App.WaitFor("login_guest_btn [button]");
@@ -70,6 +71,7 @@ namespace Modules.Tests
             App.WaitFor(Buttons + "middle_btn [button] \"Dummy.show2Q\"");
             Click(Buttons + "left_btn", 1);
             App.WaitFor(Buttons + "left_btn [button] \"Dummy.createCard\"");
+            App.Wait(2); // 0x9410 shows the panel too; 0x9412 may still wait in the table's packet queue behind the deal
         }
 
         /// <summary>From the first turn: Create with the recommended ♥5 ♥6 and the head card ♥7, confirmed.</summary>

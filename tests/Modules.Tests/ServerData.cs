@@ -51,6 +51,17 @@ namespace Modules.Tests
             return root;
         }
 
+        /// <summary>Gives the guest no pop-up after login: only the sign-in in popupSort, and no sign-in red dot (a player
+        /// closes the pop-ups before entering a game; the stand-in screen does not stop a click behind a window).</summary>
+        public static void NoPopups(string data)
+        {
+            foreach (var (file, from, to) in new[] { ("user/login.json", "\"popupSort\":\"[^\"]*\"", "\"popupSort\":\"[0]\""), ("hall/info.json", "\"sign\":true", "\"sign\":false") })
+            {
+                var path = Path.Combine(data, "http", file);
+                File.WriteAllText(path, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(path), from, to));
+            }
+        }
+
         public static string Write(string root, string relativePath, byte[] bytes)
         {
             var path = Path.Combine(root, relativePath);
