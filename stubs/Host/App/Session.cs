@@ -81,6 +81,7 @@ namespace Host
                     case "input": return Input(parts[1], parts.Length > 2 ? parts[2] : "");
                     case "wait": Wait(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); return "";
                     case "quit": Application.Quit(); return "";
+                    case "copy": NativeInterface.CopyText(line.Trim().Substring(4).Trim()); return "";
                     default: return "unknown command: " + parts[0] + " (screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS, quit)";
                 }
             }
@@ -185,6 +186,13 @@ namespace Host
             var go = Target(path, out var error);
             if (go == null) return error;
             var field = go.GetComponents<InputField>().FirstOrDefault();
+            if (field == null && go.GetComponents<Slider>().FirstOrDefault() is Slider slider && slider.interactable)
+            {
+                // a drag of the slider's handle to the value TEXT
+                slider.value = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+                Tick();
+                return "";
+            }
             if (field == null) return "not an input field: " + path;
             if (!field.interactable) return "disabled: " + path;
             field.Type(text);
