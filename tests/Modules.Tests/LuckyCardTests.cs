@@ -103,6 +103,8 @@ namespace Modules.Tests
             Assert.DoesNotContain("== UIDeliverEditPhone ==", screen);
             var form = server.HttpRequests.Single(r => r.Path == "deliver/setPhone").Form;
             Assert.Equal(("0812345678", "ais", "o4", "foca"), (form["phone"], form["ISP"], form["orderId"], form["orderSrc"]));
+            app.Click("UIGoodsDeliver/content/pinNode/copyBtn");
+            app.WaitFor("UITopTip/Text \"Common.copySuccess\"", 10);
         }
 
         [Fact]

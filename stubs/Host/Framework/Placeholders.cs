@@ -4,6 +4,7 @@
 // name, "**/" for any number of them), and a node gets its entry when Find makes it on first use:
 //   "children": n                   n blank child nodes named 0 to n-1, for code that counts and indexes them;
 //   "spine": {"anim": ["event"]}    the events that the node's skeleton raises at that animation's end ("*": any other);
+//   "hidden": true                  the node starts hidden, as the prefab keeps it until the code shows it;
 //   "for": "File.cs:line"           the line of code that the entry answers (not read).
 using System;
 using System.Collections.Generic;
@@ -36,6 +37,7 @@ namespace DummyWorld
         static void Give(GameObject node, JsonObject entry)
         {
             for (int i = 0; i < ((int?)entry["children"] ?? 0); i++) node.transform.Find(i.ToString());
+            if ((bool?)entry["hidden"] == true) node.SetActive(false);
             if (entry["spine"] is JsonObject spine)
             {
                 var data = new SkeletonDataAsset { name = node.name };
