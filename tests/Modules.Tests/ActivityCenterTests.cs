@@ -40,6 +40,7 @@ namespace Modules.Tests
             app.WaitFor("Layout/ActCenterBtn [button]");
             app.Click("UILobby/content/BottomNode/Layout/ActCenterBtn");
             app.WaitFor(Tabs + "ActTab(Clone)#1/OffText");
+            app.WaitUntil(() => app.Log.Contains("/activity/click:"), 5, "the activity's report to be answered"); // one request of a path at a time
             Assert.Equal("", app.Run("toggle UIActivityCenter/TopGroup/ActToggle"));
             Assert.Equal("", app.Run("toggle UIActivityCenter/TopGroup/NoticeToggle"));
             app.WaitFor(Tabs + "ActTab(Clone)/OnText \"Server maintenance\"");

@@ -9,8 +9,10 @@ namespace Modules.Tests
     {
         const string Setting = "UISetting/content/";
 
+        /// <summary>Opens the settings once setting/options (the links and the latest version) has come.</summary>
         static void OpenSettings(HostRunner app)
         {
+            app.WaitUntil(() => app.Log.Contains("/setting/options:"), 10, "the options to come");
             app.WaitFor("Layout/SettingBtn [button]");
             app.Click("UILobby/content/BottomNode/Layout/SettingBtn");
             app.WaitFor(Setting + "userInfo/userName \"Guest 10001\"");
