@@ -116,7 +116,7 @@ namespace Modules.Tests
             ClickConfirm(app);
             WaitForLobby(app);
             Assert.Equal(bundle, File.ReadAllBytes(installed));
-            Assert.True(File.Exists(Path.Combine(app.Persistent, ServerData.Bundles, "assets/subpackages/Dummy/ABMD5.bytes")), "the module manifests are installed too");
+            Assert.True(File.Exists(Path.Combine(app.Persistent, ServerData.Bundles, "assets/subpackages/dummy/ABMD5.bytes")), "the module manifests are installed too");
         }
 
         [Fact]
