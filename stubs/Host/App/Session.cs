@@ -1,6 +1,6 @@
 // Stand-in for the main app (not the app's code): one run of the app. It boots the engine stand-in, enters
 // Modules_HotFix as the app does, ticks the frames, and stands in for the screen and the touch screen:
-// screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS. PATH is the object path from the window,
+// screen, click PATH, input PATH TEXT, toggle PATH, back, wait SECONDS. PATH is the object path from the window,
 // e.g. UILogin/login_bg/LoginButtonPanel/login_guest_btn; Name#n picks the n-th child of that name.
 using System;
 using System.Collections;
@@ -79,9 +79,10 @@ namespace Host
                     case "click": return Click(parts[1]);
                     case "toggle": return Toggle(parts[1]);
                     case "input": return Input(parts[1], parts.Length > 2 ? parts[2] : "");
+                    case "back": EventCenter.Invoke(EventNames.BackPressed, null); Tick(); return ""; // the device's Back key, as the app raises it
                     case "wait": Wait(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); return "";
                     case "quit": Application.Quit(); return "";
-                    default: return "unknown command: " + parts[0] + " (screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS, quit)";
+                    default: return "unknown command: " + parts[0] + " (screen, click PATH, input PATH TEXT, toggle PATH, back, wait SECONDS, quit)";
                 }
             }
             catch (IndexOutOfRangeException) { return "missing argument: " + line; }

@@ -20,7 +20,8 @@ namespace DummyWorld
         public UIPanel(GameObject go) : this(go, go == null ? null : go.transform.parent) { }
 
         public virtual string Bundle => null;
-        public virtual string Name => GetType().Name;
+        /// <summary>The bundle path, by which the modules name windows (WindowConfig, EventNames.CloseWindow).</summary>
+        public virtual string Name => string.IsNullOrEmpty(Bundle) ? GetType().Name : Bundle;
         public GameObject gameObject { get; private set; }
         public Transform transform => gameObject == null ? null : gameObject.transform;
         public object param { get; set; }

@@ -62,7 +62,11 @@ namespace DummyWorld
         /// <summary>Open windows in the order they were opened (the host's screen reads it).</summary>
         public IReadOnlyList<UIWindow> OpenWindows => _open;
 
-        protected UIManager() { EngineLoop.OnFrame += () => { foreach (var w in _open.ToArray()) w.Update(); }; }
+        protected UIManager()
+        {
+            EngineLoop.OnFrame += () => { foreach (var w in _open.ToArray()) w.Update(); };
+            EventCenter.AddListener<string>(EventNames.CloseWindow, name => { foreach (var w in _open.ToArray()) if (w.Name == name) w.Close(); });
+        }
 
         static bool IsPopup(WinType t) => t == WinType.Popup || t == WinType.PopUp || t == WinType.POPUP || t == WinType.popup
             || t == WinType.TipWindow || t == WinType.NormalPopDown || t == WinType.Small || t == WinType.Mid || t == WinType.Middle || t == WinType.Middel;
