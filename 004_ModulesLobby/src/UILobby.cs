@@ -374,6 +374,7 @@ namespace Modules_Lobby
 
         private void UpdateEnterGameItemJackpot ()
         {
+            foreach (var item in _gameItemList) item.UpdateGamePotByHallData();
         }
 
         /// <summary>
