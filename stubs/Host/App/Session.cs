@@ -42,9 +42,17 @@ namespace Host
         /// <summary>Enters the updater module as the app does, then shows it.</summary>
         public void Start()
         {
-            EventCenter.AddListener(EventNames.EnterModule, module => EventCenter.Invoke(EventNames.OpenSubModule, module));
+            EventCenter.AddListener(EventNames.EnterModule, module => CoroutineProxy.StartWithoutStop(EnterModule((string)module)));
             CoroutineProxy.StartWithoutStop(Boot());
             Tick();
+        }
+
+        /// <summary>Opens a module, first entering it if it is not loaded yet (a game downloaded after the login).</summary>
+        static IEnumerator EnterModule(string module)
+        {
+            if (!ILRuntimeManager.Instance.IsEntered(module))
+                yield return ILRuntimeManager.Instance.EnterModule(module, module + ".Main", "Initialize");
+            EventCenter.Invoke(EventNames.OpenSubModule, module);
         }
 
         static IEnumerator Boot()

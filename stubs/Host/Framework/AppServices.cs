@@ -161,6 +161,10 @@ namespace DummyWorld
     {
         public static ILRuntimeManager Instance { get; } = new ILRuntimeManager();
         public bool isLoadStream => false;
+        readonly HashSet<string> _entered = new HashSet<string>();
+
+        /// <summary>True once the module's entry method has run.</summary>
+        public bool IsEntered(string module) => _entered.Contains(module);
 
         public IEnumerator EnterModule(string module, string cls, string func, object param = null)
         {
@@ -178,6 +182,7 @@ namespace DummyWorld
                 yield break;
             }
             Debug.Log("[ILRuntimeManager] enter " + module + ": " + cls + "." + func);
+            _entered.Add(module);
             method.Invoke(null, method.GetParameters().Length == 0 ? null : new[] { param });
             yield return null;
         }
