@@ -429,10 +429,9 @@ namespace Modules_Lobby {
 				// Only a message for this client's platform is acted on.
 				if ( os != Utils.GetPlatform(Application.platform) ) return;
 				Modules_HotFix.HotFixManager hotfixManager = Modules_HotFix.Main.HotFixMgr;
-				// Type.GetType with a bare name searches only the calling assembly and mscorlib,
-				// so it may return null; that leads to GetMethod throwing, which the catches below
-				// log.
-				Type hotfixType  = Type.GetType("Modules_HotFix.HotFixManager");
+				// The type comes from the referenced updater module (Type.GetType with a bare name
+				// searches only this assembly and mscorlib).
+				Type hotfixType  = typeof(Modules_HotFix.HotFixManager);
 				// The CDN address is stored before the hot fix manager is notified, so it changes
 				// even when the reflective call fails.
 				if ( msgType == HotFixUpdateType.CDNConfigChanged && !string.IsNullOrEmpty(cdnConfig) ) {
@@ -464,9 +463,9 @@ namespace Modules_Lobby {
 						checkCurrentWhetherHotFix
 						});
 						if ( hotfixType == null || checkCurrentWhetherHotFix == null ) break;
-						// A random delay of 0 to 2999 spreads the update checks so that clients
+						// A random delay of 0 to 2999 ms spreads the update checks so that clients
 						// receiving the same broadcast do not all check at once.
-						float time = new System.Random().Next(0, 3000);
+						float time = new System.Random().Next(0, 3000) / 1000f;
 						GameController.StartDelayCallback(delegate {
 							if ( hotfixType == null || checkCurrentWhetherHotFix == null ) return;
 							checkCurrentWhetherHotFix.Invoke(hotfixManager, null);

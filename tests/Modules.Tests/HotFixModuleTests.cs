@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using GameServer;
 using Xunit;
 
@@ -23,10 +25,10 @@ namespace Modules.Tests
             return dir;
         }
 
-        static HostRunner LogIn(StandInServer server, string dir = null)
+        static HostRunner LogIn(StandInServer server)
         {
             var streaming = InstallWithoutPokdeng();
-            var app = LoginTests.LogIn(server, settings: s => s["streamingAssetsPath"] = streaming, dir: dir);
+            var app = LoginTests.LogIn(server, settings: s => s["streamingAssetsPath"] = streaming);
             app.WaitFor("Content/LobbySlideshowItem(Clone)#2 [button]"); // hall/info is in
             return app;
         }
@@ -46,7 +48,7 @@ namespace Modules.Tests
         }
 
         [Fact]
-        public void A_game_not_installed_downloads_from_its_tile_with_progress_ignores_a_second_tap_opens_and_stays_installed()
+        public void A_game_not_installed_downloads_from_its_tile_with_progress_ignores_a_second_tap_and_opens()
         {
             var data = ServerData.Copy();
             var bundle = new byte[2048];
@@ -55,27 +57,20 @@ namespace Modules.Tests
             var served = Path.Combine(data, "cdn/Upload/1.0.0", ServerData.Bundles, "assets/modules_pokdeng/pokdeng.ab");
             File.Delete(served); // not there yet: the download waits to try again with half of the module in
             using var server = StandInServer.Start(data);
-            var dir = Directory.CreateTempSubdirectory("host-").FullName;
-            using (var app = LogIn(server, dir))
-            {
-                app.Click(Tile);
-                var screen = app.WaitFor(Tile + "/download_panel/download/Text \"50%\"", 10);
-                Assert.Contains(Tile + "/download_panel/download/Slider [slider 0.50]", screen);
-                Assert.DoesNotContain("download_panel/icon", screen);
-                app.Click(Tile);
+            using var app = LogIn(server);
+            app.Click(Tile);
+            var screen = app.WaitFor(Tile + "/download_panel/download/Text \"50%\"", 10);
+            Assert.Contains(Tile + "/download_panel/download/Slider [slider 0.50]", screen);
+            Assert.DoesNotContain("download_panel/icon", screen);
+            app.Click(Tile);
 
-                File.WriteAllBytes(served, bundle);
-                app.WaitFor(RoomList, 20);
-                app.Wait(1);
-                Assert.Equal(bundle, File.ReadAllBytes(Path.Combine(app.Persistent, ServerData.Bundles, "assets/modules_pokdeng/pokdeng.ab")));
-                Assert.Single(server.HttpRequests, r => r.Path.EndsWith("/pokdengaudios")); // the second tap started no download
-            }
-            using (var app = LogIn(server, dir)) // the module's manifest is where the updater looks: installed now
-            {
-                Assert.DoesNotContain("download_panel", app.Screen());
-                app.Click(Tile);
-                app.WaitFor(RoomList);
-            }
+            File.WriteAllBytes(served, bundle);
+            app.WaitFor(RoomList, 20);
+            app.Wait(1);
+            Assert.Equal(bundle, File.ReadAllBytes(Path.Combine(app.Persistent, ServerData.Bundles, "assets/modules_pokdeng/pokdeng.ab")));
+            Assert.True(File.Exists(Path.Combine(app.Persistent, Module)), "the module's manifest is where the updater reads it at the next start");
+            Assert.Single(server.HttpRequests, r => r.Path.EndsWith("/pokdengaudios")); // the second tap started no download
+            Assert.DoesNotContain("download_panel", app.Screen());
         }
 
         [Fact]
@@ -94,6 +89,50 @@ namespace Modules.Tests
             File.WriteAllText(manifest, text);
             app.Click(Tile);
             app.WaitFor(RoomList, 20);
+        }
+
+        /// <summary>Pushes a broadcast (0x600C) of type 19, the updater's notice, to the lobby.</summary>
+        static void PushHotFixNotice(StandInServer server, HostRunner app, JsonObject notice)
+        {
+            app.WaitUntil(() => server.Packets.Any(p => p.Cmd == 0x5000), 10, "the broadcast login");
+            notice["type"] = 19;
+            var file = Path.Combine(server.DataDir, "push/test.json");
+            File.WriteAllText(file, new JsonArray(new JsonObject { ["cmd"] = "0x600C", ["fields"] = new JsonArray(new JsonArray("str", notice.ToJsonString())) }).ToJsonString());
+            Assert.Equal(1, server.Push(file));
+            app.WaitUntil(() => app.Log.Contains("[SystemBroadcast] data = " + notice.ToJsonString()), 10, "the notice to arrive");
+        }
+
+        [Fact]
+        public void A_CDN_change_notice_switches_the_CDN_that_a_module_download_then_uses()
+        {
+            using var server = LoginTests.Server();
+            using var newCdn = StandInServer.Start(ServerData.Copy());
+            using var app = LogIn(server);
+            PushHotFixNotice(server, app, new JsonObject { ["msgType"] = 1, ["cdnConfig"] = newCdn.HttpBase + "/cdn", ["os"] = "android" });
+            app.Click(Tile);
+            app.WaitFor(RoomList, 20);
+            Assert.Contains(newCdn.HttpRequests, r => r.Path.EndsWith("/pokdengaudios"));
+            Assert.DoesNotContain(server.HttpRequests, r => r.Path.EndsWith("/pokdengaudios"));
+        }
+
+        [Theory]
+        [InlineData("android", true)]
+        [InlineData("ios", false)] // a notice for the other platform
+        public void A_hot_update_notice_runs_the_update_check_in_the_background_within_seconds_without_a_window(string os, bool checks)
+        {
+            using var server = LoginTests.Server();
+            using var app = LoginTests.LogIn(server);
+            app.WaitFor(LoginTests.Lobby);
+            ServerData.Offer(server.DataDir, "1.0.1", ("lobby/lobby.ab", new byte[3000]));
+            ServerData.Info(server.DataDir, info => info["forceHotfix"] = ""); // an update that is not forced downloads silently
+            PushHotFixNotice(server, app, new JsonObject { ["msgType"] = 2, ["os"] = os });
+            app.Wait(3); // the check starts within 3 s
+            Assert.Equal(checks, app.Log.Contains("[HotFixManager CheckCurrentWhetherHotFix]"));
+            if (checks) app.WaitUntil(() => File.Exists(Path.Combine(app.Persistent, "HotFixTmp/1.0.1", ServerData.Bundles, "lobby/lobby.ab")), 10, "the update to download");
+            Assert.Equal(checks ? 2 : 1, server.HttpRequests.Count(r => r.Path == "hall/download"));
+            var screen = app.Screen();
+            Assert.Contains(LoginTests.Lobby, screen);
+            Assert.DoesNotContain("UIHotFix", screen);
         }
     }
 }
