@@ -1,8 +1,8 @@
 // Stand-in for the main app (not the app's code): one run of the app. It boots the engine stand-in, enters
 // Modules_HotFix as the app does, ticks the frames, and stands in for the screen and the touch screen:
 // screen, click PATH (a button or toggle, else a tap on the object's pointer handlers), input PATH TEXT, toggle PATH,
-// wait SECONDS, away SECONDS. PATH is the object path from the window, e.g. UILogin/login_bg/LoginButtonPanel/login_guest_btn;
-// Name#n picks the n-th child of that name.
+// back, wait SECONDS, away SECONDS, copy TEXT. PATH is the object path from the window, e.g.
+// UILogin/login_bg/LoginButtonPanel/login_guest_btn; Name#n picks the n-th child of that name.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,9 +44,17 @@ namespace Host
         /// <summary>Enters the updater module as the app does, then shows it.</summary>
         public void Start()
         {
-            EventCenter.AddListener(EventNames.EnterModule, module => EventCenter.Invoke(EventNames.OpenSubModule, module));
+            EventCenter.AddListener(EventNames.EnterModule, module => CoroutineProxy.StartWithoutStop(EnterModule((string)module)));
             CoroutineProxy.StartWithoutStop(Boot());
             Tick();
+        }
+
+        /// <summary>Opens a module, first entering it if it is not loaded yet (a game downloaded after the login).</summary>
+        static IEnumerator EnterModule(string module)
+        {
+            if (!ILRuntimeManager.Instance.IsEntered(module))
+                yield return ILRuntimeManager.Instance.EnterModule(module, module + ".Main", "Initialize");
+            EventCenter.Invoke(EventNames.OpenSubModule, module);
         }
 
         static IEnumerator Boot()
@@ -92,11 +100,12 @@ namespace Host
                     case "click": return Click(parts[1]);
                     case "toggle": return Toggle(parts[1]);
                     case "input": return Input(parts[1], parts.Length > 2 ? parts[2] : "");
+                    case "back": EventCenter.Invoke(EventNames.BackPressed, null); Tick(); return ""; // the device's Back key, as the app raises it
                     case "wait": Wait(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); return "";
                     case "away": Away(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); return "";
                     case "quit": Application.Quit(); return "";
                     case "copy": NativeInterface.CopyText(line.Trim().Substring(4).Trim()); return "";
-                    default: return "unknown command: " + parts[0] + " (screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS, away SECONDS, copy TEXT, quit)";
+                    default: return "unknown command: " + parts[0] + " (screen, click PATH, input PATH TEXT, toggle PATH, back, wait SECONDS, away SECONDS, copy TEXT, quit)";
                 }
             }
             catch (IndexOutOfRangeException) { return "missing argument: " + line; }
