@@ -1,6 +1,6 @@
 // Stand-in for the main app (not the app's code): one run of the app. It boots the engine stand-in, enters
 // Modules_HotFix as the app does, ticks the frames, and stands in for the screen and the touch screen:
-// screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS. PATH is the object path from the window,
+// screen, click PATH, input PATH TEXT, toggle PATH, drag PATH DX DY, wait SECONDS. PATH is the object path from the window,
 // e.g. UILogin/login_bg/LoginButtonPanel/login_guest_btn; Name#n picks the n-th child of that name.
 using System;
 using System.Collections;
@@ -11,6 +11,7 @@ using System.Text;
 using System.Threading;
 using DummyWorld;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
@@ -79,9 +80,10 @@ namespace Host
                     case "click": return Click(parts[1]);
                     case "toggle": return Toggle(parts[1]);
                     case "input": return Input(parts[1], parts.Length > 2 ? parts[2] : "");
+                    case "drag": return Drag(parts[1], parts[2].Split(' '));
                     case "wait": Wait(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); return "";
                     case "quit": Application.Quit(); return "";
-                    default: return "unknown command: " + parts[0] + " (screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS, quit)";
+                    default: return "unknown command: " + parts[0] + " (screen, click PATH, input PATH TEXT, toggle PATH, drag PATH DX DY, wait SECONDS, quit)";
                 }
             }
             catch (IndexOutOfRangeException) { return "missing argument: " + line; }
@@ -188,6 +190,33 @@ namespace Host
             if (field == null) return "not an input field: " + path;
             if (!field.interactable) return "disabled: " + path;
             field.Type(text);
+            Tick();
+            return "";
+        }
+
+        /// <summary>A finger that presses the object at its position and moves by (DX, DY) screen units in five frames:
+        /// the object's drag handlers get the begin, each move and the end.</summary>
+        string Drag(string path, string[] by)
+        {
+            var go = Target(path, out var error);
+            if (go == null) return error;
+            var handlers = go.GetComponents<MonoBehaviour>().Where(b => b is IBeginDragHandler || b is IDragHandler || b is IEndDragHandler).ToArray();
+            if (handlers.Length == 0) return "not draggable: " + path;
+            if (!handlers.Any(h => h.enabled)) return "disabled: " + path;
+            var culture = System.Globalization.CultureInfo.InvariantCulture;
+            var move = new Vector2(float.Parse(by[0], culture), float.Parse(by[1], culture));
+            Vector2 start = go.transform.position;
+            var e = new PointerEventData(EventSystem.current) { position = start, pressPosition = start, dragging = true };
+            foreach (var h in handlers.Where(h => h.enabled).OfType<IBeginDragHandler>()) h.OnBeginDrag(e);
+            for (int i = 1; i <= 5; i++)
+            {
+                e.delta = move / 5;
+                e.position = start + move * i / 5;
+                foreach (var h in handlers.Where(h => h.enabled).OfType<IDragHandler>()) h.OnDrag(e);
+                Tick();
+            }
+            e.dragging = false;
+            foreach (var h in handlers.Where(h => h.enabled).OfType<IEndDragHandler>()) h.OnEndDrag(e);
             Tick();
             return "";
         }

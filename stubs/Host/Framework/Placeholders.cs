@@ -4,6 +4,7 @@
 // name, "**/" for any number of them), and a node gets its entry when Find makes it on first use:
 //   "children": n                   n blank child nodes named 0 to n-1, for code that counts and indexes them;
 //   "spine": {"anim": ["event"]}    the events that the node's skeleton raises at that animation's end ("*": any other);
+//   "toggleGroup": true             the node's toggle is one of the group on its parent (tabs: one is on at a time);
 //   "for": "File.cs:line"           the line of code that the entry answers (not read).
 using System;
 using System.Collections.Generic;
@@ -13,6 +14,7 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Spine.Unity;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace DummyWorld
 {
@@ -42,6 +44,7 @@ namespace DummyWorld
                 foreach (var kv in spine) data.Events[kv.Key] = kv.Value.AsArray().Select(e => (string)e).ToArray();
                 node.GetComponent<SkeletonGraphic>().skeletonDataAsset = data;
             }
+            if ((bool?)entry["toggleGroup"] == true) node.GetComponent<Toggle>().group = node.transform.parent.GetComponent<ToggleGroup>();
         }
     }
 }
