@@ -1584,7 +1584,8 @@ namespace Modules_Pokdeng
 		{
 			PokdengNoticePreemptResultData pokdengNoticePreemptResultData = recvData as PokdengNoticePreemptResultData;
 			CDebug.Log("switchBankerDat " + JsonMapper.ToJson(pokdengNoticePreemptResultData));
-			if (pokdengNoticePreemptResultData.isLastDealer != 0)
+			// isLastDealer 1 means the same banker goes on, so only a new banker moves the seats.
+			if (pokdengNoticePreemptResultData.isLastDealer == 0)
 			{
 				StartCoroutine(PlayOtherPlayerSwitchBankerAnim(pokdengNoticePreemptResultData));
 			}
