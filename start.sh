@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts the game server stand-in (background, log in .run/server.log) and the app stand-in (foreground).
-# Type the app's commands on stdin: screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS, quit.
+# Type the app's commands on stdin: screen, click PATH, input PATH TEXT, toggle PATH, drag PATH DX DY, wait SECONDS, quit.
 # Pushes from the server: in another terminal, echo "push chips" > .run/server.in (files in stubs/GameServer/data/push/).
 set -euo pipefail
 cd "$(dirname "$0")"

@@ -24,7 +24,7 @@ namespace Host
                 commands.CompleteAdding();
             }) { IsBackground = true }.Start();
 
-            Console.WriteLine("Host started; commands: screen, click PATH, input PATH TEXT, toggle PATH, wait SECONDS, quit");
+            Console.WriteLine("Host started; commands: screen, click PATH, input PATH TEXT, toggle PATH, drag PATH DX DY, wait SECONDS, quit");
             session.Start();
             var clock = Stopwatch.StartNew();
             double next = 0, resumeAt = 0;
