@@ -97,7 +97,7 @@ namespace Modules.Tests
             run.App.Click(Panel + "sitDownTips/sitDownBtn");
             run.App.WaitFor(SelfName);
             Assert.Equal(0, run.Sent(0x803c)[1][0]);
-            run.Push(PokdengRun.Packet("0x903a", "u32", 10001, "u8", 0, "u16", 2));
+            run.Push(PokdengRun.Packet("0x903a", "u32", 10001, "u8", 0, "u16", 2)); // stood up for timing out
             screen = run.App.WaitFor(Dialog + "dialogText \"Pokdeng.standUpTimeOut\"");
             Assert.DoesNotContain(Self, screen);
         }
