@@ -6,6 +6,7 @@
 //   "spine": {"anim": ["event"]}    the events that the node's skeleton raises at that animation's end ("*": any other);
 //   "start": "anim"                 the animation that the node's skeleton plays (looping) from the start;
 //   "hidden": true                  a node that the prefab keeps hidden until the code shows it, for code that reads it;
+//   "toggleGroup": true             the node's toggle is one of the group on its parent (tabs: one is on at a time);
 //   "for": "File.cs:line"           the line of code that the entry answers (not read).
 using System;
 using System.Collections.Generic;
@@ -15,6 +16,7 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Spine.Unity;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace DummyWorld
 {
@@ -46,6 +48,7 @@ namespace DummyWorld
                 node.GetComponent<SkeletonGraphic>().skeletonDataAsset = data;
             }
             if (entry["start"] != null) node.GetComponent<SkeletonGraphic>().startingAnimation = (string)entry["start"];
+            if ((bool?)entry["toggleGroup"] == true) node.GetComponent<Toggle>().group = node.transform.parent.GetComponent<ToggleGroup>();
         }
     }
 }
