@@ -36,6 +36,7 @@ namespace Modules.Tests
         public void A_notice_is_named_by_its_name_reported_once_and_its_button_does_nothing()
         {
             using var server = LoginTests.Server();
+            ServerData.NoPopups(server.DataDir);
             using var app = LoginTests.LogIn(server);
             app.WaitFor("Layout/ActCenterBtn [button]");
             app.Click("UILobby/content/BottomNode/Layout/ActCenterBtn");
@@ -59,7 +60,7 @@ namespace Modules.Tests
         {
             using var server = LoginTests.Server();
             var login = Path.Combine(server.DataDir, "http/user/login.json");
-            File.WriteAllText(login, File.ReadAllText(login).Replace("\"popupSort\":\"[0]\"", "\"popupSort\":\"[1]\""));
+            File.WriteAllText(login, File.ReadAllText(login).Replace("\"popupSort\":\"[0,5]\"", "\"popupSort\":\"[1]\""));
             using var app = LoginTests.LogIn(server);
             app.WaitFor(Tabs + "ActTab(Clone)#0/OnText \"Daily sign-in\"");
         }
