@@ -182,7 +182,9 @@ public class ClientSocket
 			recvData.workSocket = _clientSocket;
 			_clientSocket.BeginReceive(recvData.buffer, 0, 8192, SocketFlags.None, new AsyncCallback(ReceiveCallback), recvData);
 		}
-		catch(SocketException e)
+		// Also a socket released while its connect was finishing (null here): on the connect's pool thread an uncaught
+		// exception would end the whole process.
+		catch(Exception e)
 		{
             Debug.Log("[ClientSocket ReceiveData] exception " + e.ToString());
 
