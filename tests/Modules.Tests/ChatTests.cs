@@ -110,7 +110,7 @@ namespace Modules.Tests
             app.Click("UITrumpetInputDialog/content/btns/confirmBtn");
             app.WaitUntil(() => server.HttpRequests.Any(r => r.Path == "chat/speaker"), 5, "the trumpet to be sent");
             Assert.Equal("Selling a table seat", server.HttpRequests.Single(r => r.Path == "chat/speaker").Form["msg"]);
-            app.Wait(0.5);
+            app.WaitForAnswers("chat/speaker"); // its answer holds the trumpets left
             app.Click(Input + "TrumpetBtn");
             app.WaitFor("UITrumpetInputDialog/content/btns/confirmBtn [button, disabled]"); // none left
         }

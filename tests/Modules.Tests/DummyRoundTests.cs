@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -44,18 +45,29 @@ namespace Modules.Tests
 
         public void Write(string file, string script) => ServerData.Write(Data, file, Encoding.UTF8.GetBytes(Q(script)));
 
-        /// <summary>Pushes a file of the data's push/ folder by name, or a script (starting with '[').</summary>
+        /// <summary>Pushes a file of the data's push/ folder by name, or a script (starting with '['), runs frames until the
+        /// table has received its packets and lets them play for half a second.</summary>
         public void Push(string nameOrScript)
         {
-            if (nameOrScript.StartsWith("[")) Write("push/test.json", nameOrScript);
-            Server.Push(nameOrScript.StartsWith("[") ? "test" : nameOrScript);
+            var name = nameOrScript.StartsWith("[") ? "test" : nameOrScript;
+            if (name == "test") Write("push/test.json", nameOrScript);
+            var cmds = Regex.Matches(File.ReadAllText(Path.Combine(Data, "push", name + ".json")), "\"cmd\":\"0x(\\w+)\"");
+            var counts = cmds.GroupBy(m => m.Groups[1].Value.ToUpperInvariant()).ToDictionary(g => g.Key, g => Received(g.Key) + g.Count());
+            Server.Push(name);
+            App.WaitUntil(() => counts.All(c => Received(c.Key) >= c.Value), 10, "the table to receive the push " + name);
             App.Wait(0.5);
         }
 
-        /// <summary>Clicks (or taps) and lets the answer arrive.</summary>
-        public string Click(string path, double wait = 0.5)
+        /// <summary>How many packets of the command (hex, e.g. "9412") the table has received: the Dummy client logs each.</summary>
+        public int Received(string cmd) => Regex.Matches(App.Log, @"\[DummySocketMgr OnPacketReceived\] command = " + cmd + " ").Count;
+
+        /// <summary>Clicks (or taps), runs frames until the screen shows the answer (a text that only it shows) or hides a
+        /// text, when one is given, and lets it play for the time given.</summary>
+        public string Click(string path, double wait = 0.5, string shown = null, string hidden = null)
         {
             App.Click(path);
+            if (shown != null) App.WaitFor(shown, 10);
+            if (hidden != null) App.WaitUntil(() => !App.Screen().Contains(hidden), 10, "the screen to hide " + hidden);
             App.Wait(wait);
             return App.Screen();
         }
@@ -69,17 +81,17 @@ namespace Modules.Tests
         {
             Push("dummy-deal");
             App.WaitFor(Buttons + "middle_btn [button] \"Dummy.show2Q\"");
-            Click(Buttons + "left_btn", 1);
-            App.WaitFor(Buttons + "left_btn [button] \"Dummy.createCard\"");
-            App.Wait(2); // 0x9410 shows the panel too; 0x9412 may still wait in the table's packet queue behind the deal
+            var turns = Received("9412");
+            App.Click(Buttons + "left_btn");
+            App.WaitUntil(() => Received("9412") > turns, 10, "self's turn (0x9412)"); // 0x9410 shows the same panel before it
+            App.Wait(1);
         }
 
         /// <summary>From the first turn: Create with the recommended ♥5 ♥6 and the head card ♥7, confirmed.</summary>
         public void Create()
         {
             Click(Buttons + "left_btn");
-            Click(Buttons + "middle_btn", 2.5);
-            App.WaitFor(Buttons + "left_btn [button] \"Dummy.layCard\"");
+            Click(Buttons + "middle_btn", 2.5, Buttons + "left_btn [button] \"Dummy.layCard\"");
         }
 
         /// <summary>A 0x9400 of the default table in play: Somchai waits with 7 cards, self holds the hand in the status,
@@ -118,7 +130,7 @@ namespace Modules.Tests
         {
             using var run = new DummyRun();
             run.App.WaitFor(DummyRun.Panel + "ready_btn [button]");
-            var screen = run.Click(DummyRun.Panel + "ready_btn");
+            var screen = run.Click(DummyRun.Panel + "ready_btn", 0, "UIDummy/click_layer/DummyStartDownCount/left_count_label");
             Assert.Single(run.Sent(0x842C));
             Assert.DoesNotContain("ready_btn", screen);
             Assert.Contains(DummyRun.Seat + "2/ready_node/has_ready", screen);
@@ -132,7 +144,7 @@ namespace Modules.Tests
         public void The_deal_resets_the_table_and_shows_the_head_card_the_hand_and_the_others_counts()
         {
             using var run = new DummyRun();
-            run.Click(DummyRun.Panel + "ready_btn");
+            run.Click(DummyRun.Panel + "ready_btn", 0.5, DummyRun.Seat + "2/ready_node/has_ready");
             run.Push("dummy-deal");
             var screen = run.App.WaitFor(DummyRun.Pile + "card_stack_bg/card_stack_label \"37\"");
             Assert.Equal(7, run.HandCount());
@@ -151,14 +163,14 @@ namespace Modules.Tests
             run.Push("dummy-deal");
             var screen = run.App.WaitFor(DummyRun.Buttons + "middle_btn [button] \"Dummy.show2Q\"");
             Assert.Contains(DummyRun.Panel + "bubble_bg/bubble_text \"Dummy.show2QTip\"", screen);
-            screen = run.Click(DummyRun.Buttons + "left_btn", 1.5);
+            screen = run.Click(DummyRun.Buttons + "left_btn", 1.5, DummyRun.Buttons + "left_btn [button] \"Dummy.createCard\"");
             Assert.Equal(new byte[] { 0 }, run.Sent(0x8410).Last());
             Assert.Contains(DummyRun.Buttons + "left_btn [button] \"Dummy.createCard\"", screen);
             Assert.Equal(4, Regex.Matches(screen, "/region_award_anim").Count);
 
             run.Push("dummy-deal");
             run.App.WaitFor("\"Dummy.show2Q\"");
-            run.Click(DummyRun.Buttons + "middle_btn", 1.5);
+            run.Click(DummyRun.Buttons + "middle_btn", 1.5, DummyRun.Buttons + "left_btn [button] \"Dummy.createCard\"");
             Assert.Equal(new byte[] { 1 }, run.Sent(0x8410).Last());
             // the Show2Q award played on self's region, whose animations are put away at its end
             Assert.Equal(3, Regex.Matches(run.App.Screen(), "/region_award_anim").Count);
@@ -173,7 +185,7 @@ namespace Modules.Tests
                 + "['u8',34],['u8',76],['u8',53],['u8',54],['u8',25],['u8',41],['u8',73],['u8',15],['u8',0]]}]");
             Assert.Contains(DummyRun.Buttons + "middle_btn [button, disabled] \"Dummy.ruqCard\"", run.App.Screen());
             run.Turn();
-            run.Click(DummyRun.Buttons + "middle_btn", 1.5);
+            run.Click(DummyRun.Buttons + "middle_btn", 1.5, DummyRun.Buttons + "right_btn [button, disabled] \"Dummy.discard\"");
             Assert.Single(run.Sent(0x8414));
             Assert.Equal(8, run.HandCount());
             Assert.Contains(DummyRun.Buttons + "right_btn [button, disabled] \"Dummy.discard\"", run.App.Screen());
@@ -188,7 +200,7 @@ namespace Modules.Tests
             Assert.Contains(DummyRun.Buttons + "middle_btn [button] \"Dummy.createCard\"", run.Click(DummyRun.Hand + "#1"));
             Assert.Contains(DummyRun.Buttons + "middle_btn [button, disabled]", run.Click(DummyRun.Pile + "DummyPoker(Clone)#0"));
             run.Click(DummyRun.Pile + "DummyPoker(Clone)#0");
-            screen = run.Click(DummyRun.Buttons + "middle_btn", 2.5);
+            screen = run.Click(DummyRun.Buttons + "middle_btn", 2.5, Self + "player_info_bg/score_label \"65\"");
             Assert.Equal(new byte[] { 2, 53, 54, 1, 55 }, run.Sent(0x8416).Single());
             Assert.Equal(5, run.HandCount());
             Assert.Equal(3, Regex.Matches(screen, @"controller_node/DummyController\(Clone\)/DummyPoker\(Clone\)#\d/FrontBg/Content/Number").Count);
@@ -210,25 +222,25 @@ namespace Modules.Tests
             run.Turn();
             run.Create();
             run.Click(DummyRun.Buttons + "left_btn");
-            var screen = run.Click(DummyRun.Buttons + "middle_btn", 1);
+            var screen = run.Click(DummyRun.Buttons + "middle_btn", 1, Self + "player_info_bg/score_label \"92\"");
             Assert.Equal(new byte[] { 3, 25, 41, 73 }, run.Sent(0x8418).Single());
             Assert.Equal(2, run.HandCount());
             Assert.Contains("DummyController(Clone)#1/DummyPoker(Clone)#2/FrontBg", screen);
             run.Click(DummyRun.Hand + "#0"); // ♣2 goes
-            run.Click(DummyRun.Buttons + "right_btn", 1);
+            run.Click(DummyRun.Buttons + "right_btn", 1, hidden: DummyRun.Buttons);
 
             run.Push("dummy-turn");
-            run.Click(DummyRun.Buttons + "middle_btn", 1.5);
+            run.Click(DummyRun.Buttons + "middle_btn", 1.5, DummyRun.Buttons + "right_btn [button, disabled] \"Dummy.discard\"");
             screen = run.Click(DummyRun.Buttons + "middle_btn");
             Assert.Contains(DummyRun.Buttons + "middle_btn [button] \"Dummy.saveCard\"", screen);
             var meld = Regex.Match(screen, @"UIDummy/region_layer/DummyRegionController\(Clone\)#\d/controller_node/DummyController\(Clone\)#0/").Value;
-            screen = run.Click(meld + "DummyPoker(Clone)#0", 1.5);
+            screen = run.Click(meld + "DummyPoker(Clone)#0", 1.5, Self + "player_info_bg/score_label \"97\"");
             Assert.Equal(new byte[] { 56, 3, 1 }, run.Sent(0x841A).Single());
             Assert.Contains(meld + "DummyPoker(Clone)#3/FrontBg", screen);
             Assert.Equal(1, run.HandCount());
 
             Assert.Contains(DummyRun.Buttons + "left_btn [button] \"Dummy.huCard\"", screen);
-            run.Click(DummyRun.Buttons + "left_btn");
+            run.Click(DummyRun.Buttons + "left_btn", 0.5, hidden: DummyRun.Buttons);
             Assert.Equal(new byte[] { 76 }, run.Sent(0x841C).Last());
             Assert.Equal(1, run.HandCount()); // the round's last card stays to be shown
         }
@@ -248,7 +260,7 @@ namespace Modules.Tests
 
             screen = run.Click(DummyRun.Hand + "#2"); // ♦K, after ♥8 and ♠Q
             Assert.DoesNotContain("bubble_text", screen);
-            run.Click(DummyRun.Buttons + "right_btn", 1);
+            run.Click(DummyRun.Buttons + "right_btn", 1, hidden: DummyRun.Buttons);
             Assert.Equal(new byte[] { 29 }, run.Sent(0x841C).Single());
             Assert.Equal(2, run.HandCount());
             Assert.DoesNotContain(DummyRun.Buttons, run.App.Screen());
@@ -272,6 +284,7 @@ namespace Modules.Tests
             run.Push(offer);
             run.App.WaitFor("\"Dummy.contentWin\"");
             screen = run.Click(DummyRun.Buttons + "middle_btn", 1);
+            run.App.WaitUntil(() => run.Sent(0x8440).Any(), 10, "0x8440");
             Assert.Single(run.Sent(0x8440));
             Assert.DoesNotContain(DummyRun.Buttons, screen);
         }
@@ -332,6 +345,7 @@ namespace Modules.Tests
             Assert.Contains(Somchai + "trust_anim", screen);
             Assert.DoesNotContain(Self + "trust_anim", screen);
             run.Click("UIDummy/click_layer/dummy_trust_cover");
+            run.App.WaitUntil(() => run.Sent(0x842A).Any(), 10, "0x842A");
             Assert.Single(run.Sent(0x842A));
             Assert.DoesNotContain("dummy_trust_cover", run.App.Screen());
         }
@@ -422,9 +436,9 @@ namespace Modules.Tests
         public void The_side_buttons_open_the_rules_settings_shop_lucky_card_and_rank_windows_and_the_room_task_shows()
         {
             using var run = new DummyRun();
+            run.App.WaitFor("UIRoomLuckyCardTask/content/taskPanel/extendPanel/processText \"1/3\""); // its own request's answer
             var screen = run.App.WaitFor("ActivityEnterNode/RoomRankActivityEnter/Text \"12\"");
             Assert.Contains("UIRoomLuckyCardTask/content/taskPanel/extendPanel/taskName \"Play 3 rounds\"", screen);
-            Assert.Contains("UIRoomLuckyCardTask/content/taskPanel/extendPanel/processText \"1/3\"", screen);
 
             run.Click("UIDummy/operate_layer/room_menu_btn");
             run.Click(DummyRun.Menu + "help_btn", 1);

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -74,6 +75,15 @@ namespace Modules.Tests
             }
             return Screen();
         }
+
+        /// <summary>Runs frames until the lobby has the answers to all its requests of the path so far (it logs each request
+        /// and answer). It sends one request of a path at a time and drops another one meanwhile, so a tap that sends the
+        /// path again waits for them.</summary>
+        public void WaitForAnswers(string path) => WaitUntil(() =>
+        {
+            var log = Log;
+            return Regex.Matches(log, "Http Send request, url=" + Regex.Escape(path) + "\n").Count == Regex.Matches(log, @"DoHttpRequest \S+/" + Regex.Escape(path) + ":").Count;
+        }, 10, "the answers to " + path);
 
         /// <summary>Clicks and checks that the click landed.</summary>
         public void Click(string path)

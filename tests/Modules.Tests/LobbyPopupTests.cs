@@ -96,6 +96,7 @@ namespace Modules.Tests
             app.Wait(2); // a tap in the first two seconds is ignored
             app.Click("UIReward/closeBtn");
             app.WaitFor("UINoviceGuide/Content/Bubble/Text \"NoviceGuide.playNowDummy\"", 5);
+            app.WaitForAnswers("guide/step_update"); // the next step's report goes by the same path
 
             app.Click("UINoviceGuide/Content/Bubble/ClearPlayGameBtn");
             app.WaitFor("UINoviceGuide/Content/Bubble/Text \"NoviceGuide.welfareCenterGuide\"", 5);

@@ -118,6 +118,7 @@ namespace Modules.Tests
             using (var app = LogIn(server, "login_fb_btn", dir: dir))
             {
                 app.WaitFor(Lobby);
+                app.WaitUntil(() => server.Packets.Any(p => p.Cmd == 0x5000), 10, "the broadcast login");
                 app.Click("UILobby/content/BottomNode/Layout/SettingBtn");
                 app.WaitFor("UISetting/content/userInfo/userName \"Guest 10001\"");
                 app.Click("UISetting/content/switchAccountBtn");

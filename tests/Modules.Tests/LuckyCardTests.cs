@@ -144,6 +144,7 @@ namespace Modules.Tests
         {
             using var server = LoginTests.Server();
             using var app = Open(server);
+            app.WaitForAnswers("foca/exchangeListAllV2"); // the window's own request of the records (for its broadcast)
             Assert.Equal("", app.Run("toggle UILuckyCard/content/leftNode/exchangeRecordTab"));
             const string Records = "UILuckyCard/content/recordPanel/recordList/Content/";
             var screen = app.WaitFor(Records + "RecordItem#0/userName \"Player Three\"");
@@ -151,8 +152,8 @@ namespace Modules.Tests
 
             Assert.Equal("", app.Run("toggle UILuckyCard/content/leftNode/rankTab"));
             const string Rank = "UILuckyCard/content/rankPanel/";
+            app.WaitFor(Rank + "honorNode/lastWeekGetList/HonorItem1/userName \"Player Two\""); // rank/focaHonorRank, beside rank/focaRank
             screen = app.WaitFor(Rank + "rankNode/rankList/Content/LuckCardRankItem#1/userName \"Player Three\"");
-            Assert.Contains(Rank + "honorNode/lastWeekGetList/HonorItem1/userName \"Player Two\"", screen);
             Assert.Contains(Rank + "honorNode/lastWeekCostList/HonorItem1/userName \"Player Three\"", screen);
             Assert.Contains(Rank + "rankNode/myRankInfo/userName \"Guest 10001\"", screen);
             Assert.Equal("", app.Run("toggle " + Rank + "rankNode/tabs/weekGetTab"));

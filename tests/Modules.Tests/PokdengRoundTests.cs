@@ -157,6 +157,7 @@ namespace Modules.Tests
 
             run.App.WaitUntil(() => run.App.Run("drag " + Squeeze + "cardBack 80 0") == "", 5, "the card back to follow a drag");
             screen = run.App.WaitFor(Self + CardType + "\"5\"");
+            run.App.WaitUntil(() => run.Sent(0x8068).Any(), 5, "the squeeze's report (0x8068)");
             Assert.Single(run.Sent(0x8068));
             Assert.DoesNotContain(Squeeze, screen);
             Assert.Contains(Panel + "autoBtns/autoAskPokerBtn [toggle off]", screen);
@@ -332,8 +333,8 @@ namespace Modules.Tests
             Assert.Single(run.Sent(0x8042));
 
             run.Server.Push("pokdeng-stepdown"); // the system banker is back and the guest stands
-            screen = run.App.WaitFor(Banker + "dealerNode/dealer [button]");
-            Assert.Contains(Panel + "sitDownTips/sitDownBtn [button]", screen);
+            screen = run.App.WaitFor(Panel + "sitDownTips/sitDownBtn [button]");
+            Assert.Contains(Banker + "dealerNode/dealer [button]", screen);
             Assert.DoesNotContain(Self, screen);
         }
 

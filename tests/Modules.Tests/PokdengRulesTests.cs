@@ -73,6 +73,7 @@ namespace Modules.Tests
             run.App.Click(PokdengRun.Start);
             run.App.WaitFor("== UIPokdeng ==");
             run.Push(PokdengRun.Packet("0x9046", "u8", 1, "u32", 10001, "u8", 0, "u8", 3));
+            run.App.WaitUntil(() => run.App.Log.Contains("OnPacketsReceived ==== command=9046 "), 10, "the ask for third cards (0x9046)");
             run.App.Wait(0.5);
             var screen = run.App.Screen();
             Assert.Equal(taem < 3, screen.Contains("UIPokdeng/infoLayer/autoFillCardTips \"Pokdeng.taemLessThanThree\""));

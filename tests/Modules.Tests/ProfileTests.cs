@@ -40,6 +40,7 @@ namespace Modules.Tests
             Assert.DoesNotContain(server.HttpRequests, r => r.Path == "user/modifyProfileInfo");
             app.Click(Right + "user_name_node/user_gender_icon");
             app.WaitUntil(() => server.HttpRequests.Any(r => r.Path == "user/modifyProfileInfo"), 5, "the gender to be sent");
+            app.WaitForAnswers("user/modifyProfileInfo"); // the edits on close go by the same path
             Assert.Equal("f", server.HttpRequests.Single(r => r.Path == "user/modifyProfileInfo").Form["gender"]);
             app.Click("UIProfile/close_btn");
 

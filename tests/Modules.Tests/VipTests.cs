@@ -29,6 +29,7 @@ namespace Modules.Tests
             app.WaitFor("TopLeftBtns/VipBtn [button]");
             app.Click("UILobby/content/TopNode/TopLeftBtns/VipBtn");
             app.WaitFor(Privilege + "info/levelSlider/points \"200/500\"");
+            app.WaitForAnswers("vip/luckyPkgList"); // the window's own request: the gift tab's would be dropped meanwhile
             if (tab != null) app.Click("UIVip/content/leftNode/" + tab);
             return app;
         }
@@ -80,6 +81,7 @@ namespace Modules.Tests
             app.Click(Gift + "info/buyBtn");
             screen = app.WaitFor("== UIPaymentSelect ==");
             Assert.Contains("UIPaymentSelect/content/list/Viewport/Content/PayItem(Clone)#1", screen);
+            app.WaitUntil(() => server.HttpRequests.Any(r => r.Path == "pay/preClick"), 5, "the pack's click report");
             Assert.Equal("vip1pkg", server.HttpRequests.First(r => r.Path == "pay/preClick").Form["paymentId"]);
             app.Click("UIPaymentSelect/content/list/Viewport/Content/PayItem(Clone)#0");
             app.WaitFor("UITopTip/Text \"Common.notSupportGooglePay\"");
