@@ -113,7 +113,6 @@ namespace GameServer
             return full.StartsWith(root, StringComparison.Ordinal) && File.Exists(full) ? full : null;
         }
 
-        /// <summary>The reply packets scripted for a game request, or null if the script is missing or bad (logged).</summary>
         /// <summary>Closes the game link of every connected client, as a game back end that goes down: the proxy tells
         /// the client with 0x4006 on that link. Returns the number of links closed.</summary>
         public int CloseGame()
@@ -125,6 +124,7 @@ namespace GameServer
             return closed;
         }
 
+        /// <summary>The reply packets scripted for a game request, or null if the script is missing or bad (logged).</summary>
         internal List<WirePacket> GameScript(ushort cmd, byte[] request)
         {
             // A request's own answer (by its body) comes before the command's answer.
