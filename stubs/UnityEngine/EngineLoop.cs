@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (not Unity's code): the frame loop that the host drives.
-// Each Tick advances the clock, runs Start/Update/LateUpdate of live behaviours, steps the coroutines and
-// runs actions posted from other threads. Nothing here is Unity API; the host calls it.
+// Each Tick advances the clock, runs Start/Update/LateUpdate of live behaviours, steps the coroutines,
+// destroys what Destroy marked this frame and runs actions posted from other threads. Nothing here is Unity API; the host calls it.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -36,6 +36,7 @@ namespace UnityEngine
             foreach (var b in Behaviours.ToArray())
                 if (b.isActiveAndEnabled) b.Call("LateUpdate");
             Safe(() => OnFrame?.Invoke());
+            Object.DestroyPending();
             StepCoroutines(true);
         }
 

@@ -82,7 +82,19 @@ namespace UnityEngine
         {
             if (obj == null) return;
             if (delay > 0) { new Coroutine(DestroyLater(obj, delay), null); return; }
-            DestroyImmediate(obj);
+            s_pending.Add(obj);
+        }
+        static readonly List<Object> s_pending = new List<Object>();
+        /// <summary>Destroys what Destroy marked during this frame: the engine does so at the end of the frame, so
+        /// until then the object is still there and its children still count.</summary>
+        internal static void DestroyPending()
+        {
+            while (s_pending.Count > 0)
+            {
+                var obj = s_pending[0];
+                s_pending.RemoveAt(0);
+                DestroyImmediate(obj);
+            }
         }
         static System.Collections.IEnumerator DestroyLater(Object obj, float delay)
         {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using GameServer;
 using Xunit;
 
@@ -111,20 +112,28 @@ namespace Modules.Tests
         }
 
         [Fact]
-        public void Switching_account_in_the_settings_shows_the_login_window_and_clears_the_auto_login()
+        public void Switching_account_in_the_settings_shows_the_login_window_clears_the_auto_login_and_a_new_login_shows_the_banners_once()
         {
             using var server = Server();
             var dir = Directory.CreateTempSubdirectory("host-").FullName;
             using (var app = LogIn(server, "login_fb_btn", dir: dir))
             {
-                app.WaitFor(Lobby);
-                app.WaitUntil(() => server.Packets.Any(p => p.Cmd == 0x5000), 10, "the broadcast login");
-                app.Click("UILobby/content/BottomNode/Layout/SettingBtn");
-                app.WaitFor("UISetting/content/userInfo/userName \"Guest 10001\"");
-                app.Click("UISetting/content/switchAccountBtn");
-                var screen = app.WaitFor(Buttons + "login_fb_btn [button]");
-                Assert.DoesNotContain(Lobby, screen);
-                app.WaitUntil(() => server.Packets.Any(p => p.Cmd == 0x3004), 5, "the broadcast link to close");
+                for (int login = 1; login <= 2; login++)
+                {
+                    app.WaitUntil(() => server.HttpRequests.Count(r => r.Path == "hall/info") >= login, 10, "this login's hall/info");
+                    app.WaitForAnswers("hall/info");
+                    var banners = app.WaitFor("LobbySlideshowItem(Clone)#2 [button]");
+                    Assert.Equal(3, Regex.Matches(banners, @"LobbySlideshowItem\(Clone\)#(\d+)").Select(m => m.Groups[1].Value).Distinct().Count()); // two and the loop's copy
+                    Assert.Equal(2, Regex.Matches(banners, @"LobbySlideshowPoint\(Clone\)#(\d+)").Select(m => m.Groups[1].Value).Distinct().Count());
+                    app.WaitUntil(() => server.Packets.Count(p => p.Cmd == 0x5000) == login, 10, "the broadcast login");
+                    app.Click("UILobby/content/BottomNode/Layout/SettingBtn");
+                    app.WaitFor("UISetting/content/userInfo/userName \"Guest 10001\"");
+                    app.Click("UISetting/content/switchAccountBtn");
+                    var screen = app.WaitFor(Buttons + "login_fb_btn [button]");
+                    Assert.DoesNotContain(Lobby, screen);
+                    app.WaitUntil(() => server.Packets.Count(p => p.Cmd == 0x3004) == login, 5, "the broadcast link to close");
+                    if (login == 1) { app.Wait(0.5); app.Click(Buttons + "login_fb_btn"); }
+                }
             }
             using (var app = new HostRunner(server.HttpBase + "/", null, dir))
             {
@@ -132,7 +141,7 @@ namespace Modules.Tests
                 app.Wait(3);
                 Assert.DoesNotContain(Lobby, app.Screen());
             }
-            Assert.Single(server.HttpRequests, r => r.Path == "user/login");
+            Assert.Equal(2, server.HttpRequests.Count(r => r.Path == "user/login"));
         }
     }
 }
