@@ -25,7 +25,7 @@ namespace Modules_Pokdeng
             BindUI();
             // The item list is requested once, at construction; items are only appended, so a
             // second successful callback would add duplicates.
-            GetDealerMagicData((byte)GameType.Pokdeng, OnRepuestProfileDataSucceCallback, null, false);
+            GetDealerMagicData(GameProtocol.POKDENG, OnRepuestProfileDataSucceCallback, null, false);
         }
         private void BindUI()
         {
@@ -66,7 +66,7 @@ namespace Modules_Pokdeng
             // strings with an empty fallback.
             targetUid = StringUtils.ToString(PokdengConfig.SysBankerUid, "");
             targetSeatId = StringUtils.ToString(PokdengConfig.sysBankerSeatId, "");
-            RequestUseMagic((byte)GameType.Pokdeng, (int)UIPokdeng.Instance.PlayerSelf.SeatId, targetUid, targetSeatId, magicId, () =>
+            RequestUseMagic(GameProtocol.POKDENG, (int)UIPokdeng.Instance.PlayerSelf.SeatId, targetUid, targetSeatId, magicId, () =>
             {
                 // The panel closes only on success; on failure it stays open.
                 Hide();
