@@ -20,8 +20,13 @@ namespace UnityEngine
         public static void Post(Action action) { s_posted.Enqueue(action); }
 
         /// <summary>An object loaded from a prefab whose art is missing: lenient, see Object.cs. nodeMade is told of
-        /// each node that Find makes in it (or in a copy of it), with the node's path in the prefab.</summary>
-        public static GameObject NewPrefabObject(string name, Action<GameObject, string> nodeMade = null) => new GameObject(name, true) { NodeMade = nodeMade };
+        /// each node that Find makes in it (or in a copy of it), with the node's path in the prefab, and of the root ("").</summary>
+        public static GameObject NewPrefabObject(string name, Action<GameObject, string> nodeMade = null)
+        {
+            var root = new GameObject(name, true) { NodeMade = nodeMade };
+            nodeMade?.Invoke(root, "");
+            return root;
+        }
 
         public static void Tick(float deltaTime)
         {

@@ -1,12 +1,13 @@
 // Stand-in for the main app's window and panel bundles (not the app's code). The art is missing, so a bundle loads
 // as a blank prefab object (UIPanel.cs). Where the code needs more of a prefab than a name, the placeholder bundle
-// StreamingAssets/Prefabs/<bundle>.json holds just that, keyed by a node's path in the prefab ("*" stands for one
+// StreamingAssets/Prefabs/<bundle>.json holds just that, keyed by a node's path in the prefab ("" the root, "*" stands for one
 // name, "**/" for any number of them), and a node gets its entry when Find makes it on first use:
 //   "children": n                   n blank child nodes named 0 to n-1, for code that counts and indexes them;
 //   "spine": {"anim": ["event"]}    the events that the node's skeleton raises at that animation's end ("*": any other);
 //   "start": "anim"                 the animation that the node's skeleton plays (looping) from the start;
 //   "hidden": true                  a node that the prefab keeps hidden until the code shows it, for code that reads it;
 //   "toggleGroup": true             the node's toggle is one of the group on its parent (tabs: one is on at a time);
+//   "atlases": {"atlas": n}         the node's ObjectCache holds n blank sprites of that atlas, for code that counts them;
 //   "for": "File.cs:line"           the line of code that the entry answers (not read).
 using System;
 using System.Collections.Generic;
@@ -49,6 +50,8 @@ namespace DummyWorld
             }
             if (entry["start"] != null) node.GetComponent<SkeletonGraphic>().startingAnimation = (string)entry["start"];
             if ((bool?)entry["toggleGroup"] == true) node.GetComponent<Toggle>().group = node.transform.parent.GetComponent<ToggleGroup>();
+            if (entry["atlases"] is JsonObject atlases)
+                foreach (var kv in atlases) node.GetComponent<ObjectCache>().AtlasSpriteCounts[kv.Key] = (int)kv.Value;
         }
     }
 }

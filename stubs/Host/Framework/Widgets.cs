@@ -19,7 +19,7 @@ namespace DummyWorld
     }
 
     /// <summary>The art a prefab keeps at hand. Missing art: every sprite is a blank placeholder of the asked name, a
-    /// skeleton a blank asset of that name, and an atlas holds no sprites to count.</summary>
+    /// skeleton a blank asset of that name, and an atlas holds as many sprites to count as its placeholder gives ("atlases").</summary>
     public class ObjectCache : MonoBehaviour
     {
         readonly Dictionary<string, Sprite> _sprites = new Dictionary<string, Sprite>();
@@ -32,7 +32,8 @@ namespace DummyWorld
 
         public Sprite GetSprite(string name) => Blank(name, name);
         public Sprite GetAltasSprite(string atlas, string name) => Blank(atlas + "/" + name, name);
-        public int GetAltasSpriteCount(string atlas) => 0;
+        internal readonly Dictionary<string, int> AtlasSpriteCounts = new Dictionary<string, int>();
+        public int GetAltasSpriteCount(string atlas) => AtlasSpriteCounts.TryGetValue(atlas, out var n) ? n : 0;
         public SkeletonDataAsset GetSkeletonData(string name) => new SkeletonDataAsset { name = name };
     }
 
