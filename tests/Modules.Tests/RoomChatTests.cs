@@ -66,7 +66,6 @@ namespace Modules.Tests
     public class RoomChatTests
     {
         const string Panel = "UIRoomChatPanel/bg/";
-        const string History = Panel + "ContentNode/ChatRecordNode/Content/";
 
         [Theory]
         [InlineData("Dummy")]
@@ -86,7 +85,7 @@ namespace Modules.Tests
             table.App.Click(table.ChatBtn);
             table.App.Run("input " + Panel + "InputNode/InputField hi all");
             table.App.Click(Panel + "InputNode/sendBtn");
-            screen = table.App.WaitFor("/Text \"hi all\"");
+            screen = table.App.WaitFor(table.SelfBubble + " \"hi all\"");
             Assert.DoesNotContain("== UIRoomChatPanel ==", screen);
             var text = table.Sent().Last();
             Assert.Equal((0, "hi all"), (text.GetProperty("msgType").GetInt32(), text.GetProperty("msg").GetString()));
@@ -94,6 +93,59 @@ namespace Modules.Tests
             screen = table.Open("chat_record_btn");
             Assert.Contains("#0/SelfNode/bubble/content_label \"" + table.Phrase + "03\"", screen);
             Assert.Contains("#1/SelfNode/bubble/content_label \"hi all\"", screen);
+        }
+
+        [Theory]
+        [InlineData("Dummy", "UIDummy/anim_layer/ChatEmoji(Clone)")]
+        [InlineData("Pokdeng", "UIPokdeng/animLayer/ChatEmoji(Clone)")]
+        public void An_emoji_goes_out_as_0xC004_and_comes_back_over_the_seat_and_into_the_history(string game, string emoji)
+        {
+            using var table = new ChatTable(game);
+            table.Open("chat_face_btn");
+            table.App.Click(Panel + "ContentNode/FaceNode/Viewport/Content/ChatEmojiItem(Clone)#4");
+            var screen = table.App.WaitFor(emoji);
+            Assert.DoesNotContain("== UIRoomChatPanel ==", screen);
+            var sent = table.Sent().Single();
+            Assert.Equal((1, table.GameType, 5), (sent.GetProperty("msgType").GetInt32(), sent.GetProperty("gameType").GetInt32(), sent.GetProperty("emojiIndex").GetInt32()));
+            Assert.Contains("/SelfNode/emoji_icon", table.Open("chat_record_btn"));
+        }
+
+        [Theory]
+        [InlineData("Dummy")]
+        [InlineData("Pokdeng")]
+        public void A_message_of_another_game_or_of_a_player_without_a_seat_is_dropped(string game)
+        {
+            using var table = new ChatTable(game);
+            // the other game's type (Dummy 24, Pokdeng 3), a uid with no seat at the table, then Somchai's message
+            table.Push(new { msgType = 0, gameType = 27 - table.GameType, uid = table.Somchai, name = "Somchai", msg = "other game" },
+                new { msgType = 0, gameType = table.GameType, uid = 30003, name = "Nobody", msg = "no seat" },
+                new { msgType = 0, gameType = table.GameType, uid = table.Somchai, name = "Somchai", msg = "hello" });
+            var screen = table.App.WaitFor("/Text \"hello\"");
+            Assert.Contains(table.SomchaiBubble + " \"hello\"", screen);
+            Assert.DoesNotContain("other game", screen);
+            Assert.DoesNotContain("no seat", screen);
+            screen = table.Open("chat_record_btn");
+            Assert.Contains("/OtherNode/bubble/content_label \"hello\"", screen);
+            Assert.DoesNotContain("other game", screen);
+            Assert.DoesNotContain("no seat", screen);
+        }
+
+        [Fact]
+        public void Without_a_seat_at_Pokdeng_nothing_is_sent_and_an_emoji_shows_the_tip_to_sit_down()
+        {
+            using var table = new ChatTable("Pokdeng", seated: false);
+            table.Open("chat_msg_btn");
+            table.App.Click(Panel + "ContentNode/QuickChatNode/Viewport/Content/QuickChatListItem(Clone)#2");
+            var screen = table.App.Screen();
+            Assert.DoesNotContain("== UIRoomChatPanel ==", screen);
+            Assert.DoesNotContain("== UITopTip ==", screen);
+
+            table.Open("chat_face_btn");
+            table.App.Click(Panel + "ContentNode/FaceNode/Viewport/Content/ChatEmojiItem(Clone)#4");
+            table.App.WaitFor("UITopTip/Text \"Pokdeng.sendEmojiMustSitDown\"");
+            table.App.Wait(0.5);
+            Assert.Empty(table.Sent());
+            Assert.DoesNotContain("ChatEmoji(Clone)", table.App.Screen());
         }
     }
 }
