@@ -137,7 +137,7 @@ namespace Modules_Dummy{
                 OnClose();
             }
             // 检查破产状态，禁用开始按钮
-            _startBtn.interactable = !(Singleton<BroadcastUtil>.Instance.GetBankruptStatus() == true && 
+            _startBtn.interactable = !(BroadcastUtil.Instance.GetBankruptStatus() == true && 
                 Global.user.chips < (long)Singleton<DummyGameMgr>.Instance.loginResponseData.buyin);
         }
 
@@ -193,7 +193,7 @@ namespace Modules_Dummy{
             {
                 count++;
                 yield return Yielders.EndOfFrame;
-                if (count >= 125 && Singleton<BroadcastUtil>.Instance.GetBankruptStatus() == true)
+                if (count >= 125 && BroadcastUtil.Instance.GetBankruptStatus() == true)
                 {
                     Singleton<DummyGameMgr>.Instance.Logout();
                     StopResultCountdown();

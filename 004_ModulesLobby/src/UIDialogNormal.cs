@@ -172,14 +172,9 @@ namespace Modules_Lobby
             return _data.isOnlyConfirmBtn;
         }
 		
-		/// <summary>
-		/// OnClose also invokes the close callback, so after the x button it can run twice; confirm
-		/// and cancel also trigger it through Close.
-		/// </summary>
 		protected override void OnClose()
         {
             base.OnClose();
-            _closeCallback?.Invoke();
         }
     }
 }
