@@ -345,12 +345,13 @@ namespace Modules.Tests
             ServerData.Write(run.Data, "tcp/0x8002.json", Encoding.UTF8.GetBytes(PokdengRun.Packet("0x9002", "u32", 10001, "u8", 0, "u16", 13)));
             Bet(run);
             Assert.Contains(Menu + "returnBtn [button, disabled]", run.App.Screen());
-            // a bankrupt check in the hand: its "charge" opens the shop and asks to leave the table
+            // a bankrupt check in the hand: its "charge" opens the shop, and leaving the shop asks to leave the table
             run.Push(PokdengRun.Packet("0x903d", "u16", 10017, "str", ""));
             run.App.WaitFor(Dialog + "dialogText \"Bankrupt.bankruptTips\"");
             run.App.Click(Dialog + "btns/cancelBtn");
+            run.App.WaitFor("UIPayment/ReturnBtn [button]");
+            run.App.Click("UIPayment/ReturnBtn");
             var screen = run.App.WaitFor(Dialog + "dialogText \"Pokdeng.playingLogoutTips\"");
-            Assert.Contains("== UIPayment ==", screen);
             Assert.Empty(run.Sent(0x8002));
             run.App.Click(Dialog + "btns/confirmBtn");
 
