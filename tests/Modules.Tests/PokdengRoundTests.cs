@@ -45,22 +45,10 @@ namespace Modules.Tests
 
         static string Data(string file) => File.ReadAllText(Path.Combine(GameServer.StandInServer.DefaultDataDir, file));
 
-        static PokdengRun AtTable(string login = null)
-        {
-            var run = new PokdengRun(login);
-            run.App.Click(PokdengRun.Start);
-            run.App.WaitFor("== UIPokdeng ==");
-            return run;
-        }
+        static PokdengRun AtTable(string login = null) => new PokdengRun(login).Enter();
 
         /// <summary>At the table of the default data, seated by "sit down" at seat 0.</summary>
-        static PokdengRun Seated()
-        {
-            var run = AtTable();
-            run.App.Click(Panel + "sitDownTips/sitDownBtn");
-            run.App.WaitFor(SelfName);
-            return run;
-        }
+        static PokdengRun Seated() => new PokdengRun().Enter(seated: true);
 
         static void OpenMenu(PokdengRun run, string button)
         {

@@ -40,10 +40,36 @@ namespace Modules.Tests
         /// <summary>The bodies of the packets the server got with that command so far.</summary>
         public byte[][] Sent(ushort cmd) => Server.Packets.Where(p => p.Cmd == cmd).Select(p => p.Body).ToArray();
 
+        /// <summary>Enters the table by Start and, if asked, sits down by "sit down" (seat 0).</summary>
+        public PokdengRun Enter(bool seated = false)
+        {
+            App.Click(Start);
+            App.WaitFor("== UIPokdeng ==");
+            if (!seated) return this;
+            App.Click("UIPokdeng/operateLayer/ControlPanel/sitDownTips/sitDownBtn");
+            App.WaitFor("UIPokdeng/seatLayer/SelfPokdengSeat/infoNode/userInfo/userName \"Guest 10001\"");
+            return this;
+        }
+
         public void Dispose()
         {
             App.Dispose();
             Server.Dispose();
+        }
+    }
+
+    /// <summary>The guest at a table of the game: a Dummy table (seated by Play Now) or a Pokdeng table, seated or not.</summary>
+    static class GameTable
+    {
+        public static (IDisposable Run, HostRunner App, StandInServer Server, string Data) At(string game, bool seated = true)
+        {
+            if (game == "Dummy")
+            {
+                var dummy = new DummyRun();
+                return (dummy, dummy.App, dummy.Server, dummy.Data);
+            }
+            var run = new PokdengRun().Enter(seated);
+            return (run, run.App, run.Server, run.Data);
         }
     }
 

@@ -21,23 +21,15 @@ namespace Modules.Tests
 
         public ChatTable(string game, bool seated = true)
         {
+            (_run, App, Server, _data) = GameTable.At(game, seated);
             if (game == "Dummy")
             {
-                var run = new DummyRun();
-                (_run, App, Server, _data) = (run, run.App, run.Server, run.Data);
                 (ChatBtn, SelfBubble, SomchaiBubble, Phrase, GameType, Somchai) = ("UIDummy/operate_layer/room_chat_btn", "UIDummy/chat_bubble_layer/Bubble/Text",
                     "UIDummy/chat_bubble_layer/Bubble2/Text", "Dummy.quickChat_", 24, 20002);
                 return;
             }
-            var pokdeng = new PokdengRun();
-            (_run, App, Server, _data) = (pokdeng, pokdeng.App, pokdeng.Server, pokdeng.Data);
             (ChatBtn, SelfBubble, SomchaiBubble, Phrase, GameType, Somchai) = ("UIPokdeng/operateLayer/chatBtn", "UIPokdeng/chatBubbleLayer/0/Text",
                 "UIPokdeng/chatBubbleLayer/2/Text", "Pokdeng.quickChat", 3, 20001);
-            App.Click(PokdengRun.Start);
-            App.WaitFor("== UIPokdeng ==");
-            if (!seated) return;
-            App.Click("UIPokdeng/operateLayer/ControlPanel/sitDownTips/sitDownBtn");
-            App.WaitFor("SelfPokdengSeat/infoNode/userInfo/userName \"Guest 10001\"");
         }
 
         /// <summary>The messages of the 0xC004 the table sent so far (a string of JSON each).</summary>

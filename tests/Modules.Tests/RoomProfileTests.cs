@@ -30,20 +30,8 @@ namespace Modules.Tests
 
             public Table(string game, bool seated = true, Action<string> data = null)
             {
-                if (game == "Dummy")
-                {
-                    var run = new DummyRun();
-                    (_run, App, Server, Data) = (run, run.App, run.Server, run.Data);
-                }
-                else
-                {
-                    var run = new PokdengRun();
-                    (_run, App, Server, Data) = (run, run.App, run.Server, run.Data);
-                    App.Click(PokdengRun.Start);
-                    App.WaitFor(Pokdeng + "3/infoNode/userInfo/userName \"Somchai\"");
-                    if (seated) App.Click("UIPokdeng/operateLayer/ControlPanel/sitDownTips/sitDownBtn");
-                    if (seated) App.WaitFor("SelfPokdengSeat/infoNode/userInfo/userName \"Guest 10001\"");
-                }
+                (_run, App, Server, Data) = GameTable.At(game, seated);
+                if (game != "Dummy") App.WaitFor(Pokdeng + "3/infoNode/userInfo/userName \"Somchai\"");
                 data?.Invoke(Data);
             }
 

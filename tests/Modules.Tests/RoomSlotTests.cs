@@ -17,20 +17,8 @@ namespace Modules.Tests
         /// returns the run, its app, server, data copy and the table's layer that holds the lobby's panels.</summary>
         static (IDisposable Run, HostRunner App, StandInServer Server, string Data, string Layer) At(string game, bool seated = true)
         {
-            if (game == "Dummy")
-            {
-                var dummy = new DummyRun();
-                return (dummy, dummy.App, dummy.Server, dummy.Data, "UIDummy/operate_layer/");
-            }
-            var run = new PokdengRun();
-            run.App.Click(PokdengRun.Start);
-            run.App.WaitFor("== UIPokdeng ==");
-            if (seated)
-            {
-                run.App.Click("UIPokdeng/operateLayer/ControlPanel/sitDownTips/sitDownBtn");
-                run.App.WaitFor("SelfPokdengSeat/infoNode/userInfo/userName \"Guest 10001\"");
-            }
-            return (run, run.App, run.Server, run.Data, "UIPokdeng/operateLayer/");
+            var (run, app, server, data) = GameTable.At(game, seated);
+            return (run, app, server, data, game == "Dummy" ? "UIDummy/operate_layer/" : "UIPokdeng/operateLayer/");
         }
 
         static void Write(string data, string file, string json) => ServerData.Write(data, file, Encoding.UTF8.GetBytes(json.Replace('\'', '"')));

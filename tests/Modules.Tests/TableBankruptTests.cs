@@ -16,15 +16,7 @@ namespace Modules.Tests
         const string PokdengSelf = "UIPokdeng/seatLayer/SelfPokdengSeat/infoNode/userInfo/userName \"Guest 10001\"";
 
         /// <summary>At the default Pokdeng table, seated by "sit down".</summary>
-        static PokdengRun PokdengSeated()
-        {
-            var run = new PokdengRun();
-            run.App.Click(PokdengRun.Start);
-            run.App.WaitFor("UIPokdeng/operateLayer/ControlPanel/sitDownTips/sitDownBtn [button]");
-            run.App.Click("UIPokdeng/operateLayer/ControlPanel/sitDownTips/sitDownBtn");
-            run.App.WaitFor(PokdengSelf);
-            return run;
-        }
+        static PokdengRun PokdengSeated() => new PokdengRun().Enter(seated: true);
 
         [Fact]
         public void Dummy_a_bankrupt_push_at_the_table_leaves_the_table_after_the_result_and_opens_the_relief()
