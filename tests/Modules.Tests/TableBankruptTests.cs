@@ -13,7 +13,6 @@ namespace Modules.Tests
     {
         const string Dialog = "UIDialogNormal/content/";
         const string Relief = "UIBankrupt/content/getBtn [button]";
-        const string PokdengSelf = "UIPokdeng/seatLayer/SelfPokdengSeat/infoNode/userInfo/userName \"Guest 10001\"";
 
         /// <summary>At the default Pokdeng table, seated by "sit down".</summary>
         static PokdengRun PokdengSeated() => new PokdengRun().Enter(seated: true);
