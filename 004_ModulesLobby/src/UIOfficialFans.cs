@@ -64,7 +64,7 @@ namespace Modules_Lobby
         protected override void RemoveEventListeners()
         {
             base.RemoveEventListeners();
-            MonoSingleton<AppManager>.Instance.RemoveGamePauseEvent(OnGamePauseEvent);
+            MonoSingleton<AppManager>.Instance.RemoveGameFocusEvent(OnGamePauseEvent);
         }
 
         void RequestOfficialFansInfoSucceCallback(List<OfficialFansItemData> agr, bool isCache)

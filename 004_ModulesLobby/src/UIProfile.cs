@@ -356,12 +356,12 @@ namespace Modules_Lobby
             CDebug.Log(DebugType.Normal, "[UIProfile OnNameEditEnd] agr = {0} interactable = {1} newName = {2} Trim = {3}",
                 agr, _userNameInputField.interactable, newName, string.IsNullOrEmpty(newName.Trim()));
 
-            // A blank or whitespace-only name clears the field but the label still gets the raw
-            // text of agr.
+            // A blank or whitespace-only name puts the current name back in the field and the
+            // label, so the current name is what is saved.
             if (string.IsNullOrEmpty(newName.Trim()))
             {
-                _userNameInputField.text = "";
-                _userNameLabel.SetTextWithEllipsis(agr);
+                _userNameInputField.text = _data.name;
+                _userNameLabel.SetTextWithEllipsis(_data.name);
                 UpdateNameInputFieldStatus(false);
             }
             else

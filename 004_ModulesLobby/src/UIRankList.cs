@@ -114,6 +114,8 @@ namespace Modules_Lobby
             _bgAnim.AnimationState.ClearTracks();
             _bgAnim.Skeleton.SetToSetupPose();
             _bgAnim.AnimationState.SetAnimation(0, "play1", false);
+            // A champion reward not yet claimed shows its notice once the rankings are seen.
+            RankListInfo.RankIsHasReward(reward => UIRankRewardNotif.PendingShow());
         }
 
         private void ReqFirstPageData()

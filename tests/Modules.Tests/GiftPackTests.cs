@@ -116,6 +116,19 @@ namespace Modules.Tests
         }
 
         [Fact]
+        public void A_buy_without_the_joy_play_pack_s_detail_logs_its_error_and_the_app_goes_on()
+        {
+            using var server = Server(new[] { "pkgCenter" });
+            File.WriteAllText(Path.Combine(server.DataDir, "http/giftpkg/detail/type=4.json"), "{\"ret\":3}");
+            using var app = Open(server, "BottomNode/Layout/GiftPackBtn");
+            app.WaitFor(Tabs + "2/unCheckText \"GiftPackCenter.packName_JoyPlay\"");
+            Assert.Equal("", app.Run("toggle " + Tabs + "2"));
+            app.WaitForAnswers("giftpkg/detail");
+            app.Click("UIGiftPackCenter/content/panel/JoyPlayGiftPackPanel/buyBtn");
+            Assert.Contains("at Modules_Lobby.JoyPlayGiftPackPanel.OnClickBuyBtn", app.WaitFor("== UILogWin =="));
+        }
+
+        [Fact]
         public void A_gift_pack_centre_without_packs_tells_so_and_closes()
         {
             using var server = Server(new[] { "pkgCenter" });
@@ -201,6 +214,18 @@ namespace Modules.Tests
             Assert.Contains(Panel + "CommonBtn [button] \"35THB\"", screen);
             Assert.Contains(Panel + "charge_count_label \"1/3\"", screen);
             Assert.Equal("7", server.HttpRequests.Single(r => r.Path == "paycarousel/lottery").Form["configId"]);
+        }
+
+        [Fact]
+        public void A_refused_spin_shows_the_tip_of_its_code()
+        {
+            using var server = Server();
+            File.WriteAllText(Path.Combine(server.DataDir, "http/paycarousel/lottery.json"), "{\"ret\":10001}");
+            using var app = Open(server);
+            app.WaitFor(Panel + "CommonBtn [button] \"ChargeLottery.lottery\"");
+            app.Click(Panel + "CommonBtn");
+            var screen = app.WaitFor("UITopTip/Text \"Common.retCodeTpis_10001\"", 5);
+            Assert.DoesNotContain("== UILogWin ==", screen);
         }
 
         [Theory]

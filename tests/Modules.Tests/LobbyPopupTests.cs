@@ -49,6 +49,24 @@ namespace Modules.Tests
         }
 
         [Fact]
+        public void A_fan_page_left_unclaimed_claims_nothing_once_the_fan_pages_are_closed()
+        {
+            using var server = LoginTests.Server();
+            WelfareTests.Change(server, "hall/info.json", json => json["info"]["redDots"]["sign"] = false);
+            using var app = LoginTests.LogIn(server);
+            app.WaitFor(Fans + "#0/CommonBtn [button]");
+            app.Click(Fans + "#0/CommonBtn");
+            app.Run("away 1");
+            app.Click("UIOfficialFans/content/close_btn");
+            int Heard() => app.Log.Split("[UIOfficialFans OnGamePauseEvent]").Length;
+            var heard = Heard();
+            app.Run("away 5.5");
+            app.Wait(1);
+            Assert.Equal(heard, Heard()); // the window's focus handler has gone with it
+            Assert.DoesNotContain(server.HttpRequests, r => r.Path == "community/receiveReward");
+        }
+
+        [Fact]
         public void A_bankrupt_push_not_due_for_relief_shows_the_top_up_tip_instead()
         {
             using var server = LoginTests.Server();

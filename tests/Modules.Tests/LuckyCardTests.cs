@@ -156,6 +156,8 @@ namespace Modules.Tests
             screen = app.WaitFor(Rank + "rankNode/rankList/Content/LuckCardRankItem#1/userName \"Player Three\"");
             Assert.Contains(Rank + "honorNode/lastWeekCostList/HonorItem1/userName \"Player Three\"", screen);
             Assert.Contains(Rank + "rankNode/myRankInfo/userName \"Guest 10001\"", screen);
+            Assert.Contains(Rank + "rankNode/myRankInfo/rankNo \"5\"", screen); // rankNo counts from 0
+            Assert.Contains(Rank + "rankNode/rankList/Content/LuckCardRankItem#1/rankIcon", screen);
             Assert.Equal("", app.Run("toggle " + Rank + "rankNode/tabs/weekGetTab"));
             app.WaitUntil(() => server.HttpRequests.Any(r => r.Path == "rank/focaRank" && r.Form["rankType"] == "11"), 5, "the week's rank");
             var first = server.HttpRequests.First(r => r.Path == "rank/focaRank").Form;

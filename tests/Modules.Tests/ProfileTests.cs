@@ -50,20 +50,23 @@ namespace Modules.Tests
         }
 
         [Fact]
-        public void A_day_over_31_or_a_month_over_12_puts_back_the_last_one()
+        public void A_blank_name_a_day_over_31_or_a_month_over_12_puts_back_the_last_one()
         {
             using var server = LoginTests.Server();
             using var app = OpenOwnProfile(server);
+            app.Run("input " + Right + "user_name_node/user_name_edit  ");
             app.Run("input " + Birthday + "day_edit 32");
             app.Run("input " + Birthday + "month_edit 13");
             app.Run("input " + Birthday + "year_edit 1991");
             var screen = app.Screen();
             Assert.Contains(Birthday + "day_edit [input \"05\"]", screen);
             Assert.Contains(Birthday + "month_edit [input \"03\"]", screen);
+            Assert.Contains(Right + "user_name_node/user_name_label \"Guest 10001\"", screen);
 
             app.Click("UIProfile/close_btn");
             app.WaitUntil(() => server.HttpRequests.Any(r => r.Path == "user/modifyProfileInfo"), 5, "the edits to be sent");
-            Assert.Equal("05/03/1991", server.HttpRequests.Single(r => r.Path == "user/modifyProfileInfo").Form["birthday"]);
+            var form = server.HttpRequests.Single(r => r.Path == "user/modifyProfileInfo").Form;
+            Assert.Equal(("05/03/1991", "Guest 10001"), (form["birthday"], form["name"]));
         }
 
         [Fact]

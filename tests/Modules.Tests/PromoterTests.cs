@@ -121,7 +121,7 @@ namespace Modules.Tests
             using var app = Open(server);
             app.Click("UIPromoterGuide/content/maskBg");
             app.WaitFor(Profile + "invite_node/invite_code_label \"K7Q2 M9XA\"");
-            const string Link = "/cdn/share/promoter_K7Q2M9XA.jpg?q=promoterK7Q2M9XA&Promoter.inviteCode:K7Q2M9XA";
+            const string Link = "/cdn/share/K7Q2M9XA.jpg?q=promoterK7Q2M9XA&Promoter.inviteCode:K7Q2M9XA";
             app.Click(Profile + "invite_node/fb_invite_btn");
             app.WaitUntil(() => app.Log.Contains("[FbManager] share"), 5, "the Facebook share");
             Assert.Contains(Link, app.Log);
@@ -134,6 +134,9 @@ namespace Modules.Tests
             Assert.Contains("[NativeInterface] send with Messenger (com.facebook.orca): " + server.HttpBase + Link, app.Log);
             app.Click(Profile + "invite_node/copy_btn");
             app.WaitFor("UITopTip/Text \"Common.copySuccess\"");
+            app.Run("away 0.1"); // the copied link is read when the app comes back
+            app.WaitUntil(() => server.HttpRequests.Any(r => r.Path == "promoter/bind"), 5, "the link's code to be bound");
+            Assert.Equal("K7Q2M9XA", server.HttpRequests.Single(r => r.Path == "promoter/bind").Form["code"]);
         }
 
         [Theory]

@@ -22,6 +22,7 @@ namespace Modules.Tests
             Assert.Contains(Rows + "3/rankNum \"4\"", screen);
             Assert.DoesNotContain(Rows + "0/rankNum", screen); // the first three show a trophy
             Assert.Contains(Self + "myWinChips/myWinChipsValue \"500K\"", screen);
+            Assert.DoesNotContain("== UIRankRewardNotif ==", screen); // rank/is_has_reward: none
             var wealth = server.HttpRequests.Single(r => r.Path == "rank/chips_rank").Form;
             Assert.Equal(("0", "9"), (wealth["startRankNo"], wealth["endRankNo"]));
 
@@ -46,6 +47,22 @@ namespace Modules.Tests
             app.Click(Rows + "1/userInfo/avatarBtn");
             app.WaitFor("== UIProfile ==");
             app.WaitUntil(() => server.HttpRequests.Any(r => r.Path == "user/getProfileInfoV2" && r.Form["target"] == "10003"), 10, "Malee's profile");
+        }
+
+        [Fact]
+        public void A_champion_reward_shows_its_notice_over_the_rank_list_which_claims_it_and_leads_to_the_mail_box()
+        {
+            using var server = LoginTests.Server();
+            System.IO.File.WriteAllText(System.IO.Path.Combine(server.DataDir, "http/rank/is_has_reward.json"),
+                "{'ret':0,'info':{'WinChipsDay':{'rankNo':2,'rewardTime':0,'reward':'{\\'chips\\':{\\'id\\':1,\\'count\\':150000}}'}}}".Replace('\'', '"'));
+            using var app = LoginTests.LogIn(server);
+            app.WaitFor("Layout/RankBtn [button]");
+            app.Click("UILobby/content/BottomNode/Layout/RankBtn");
+            var screen = app.WaitFor("UIRankRewardNotif/content/rewardChips/rewardChipsValue \"150,000\"");
+            Assert.Contains("UIRankRewardNotif/content/rankNo \"3\"", screen);
+            Assert.Equal("1", server.HttpRequests.Single(r => r.Path == "rank/get_reward").Form["rankType"]);
+            app.Click("UIRankRewardNotif/content/getBtn");
+            app.WaitFor("== UIMail ==");
         }
 
         [Fact]

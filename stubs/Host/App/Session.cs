@@ -110,6 +110,13 @@ namespace Host
                 }
             }
             catch (IndexOutOfRangeException) { return "missing argument: " + line; }
+            catch (Exception e)
+            {
+                // A handler's exception (a tap, the Back key): the engine's event system logs it and goes on.
+                Debug.LogException(e);
+                Tick();
+                return "";
+            }
         }
 
         public string Screen()

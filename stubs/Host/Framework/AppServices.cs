@@ -80,7 +80,7 @@ namespace DummyWorld
         {
             if (s_texts == null) { s_texts = new Dictionary<string, string>(); Load(Application.streamingAssetsPath); }
             if (key == null || !s_texts.TryGetValue(key, out var text)) text = key;
-            if (args == null || args.Length == 0) return text;
+            if (text == null || args == null || args.Length == 0) return text;
             try { return string.Format(text, args); }
             catch (FormatException) { return text; }
         }
