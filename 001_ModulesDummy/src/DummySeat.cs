@@ -344,7 +344,7 @@ namespace Modules_Dummy
             // when positive, and it is not cleared after Stop.
             if (_seatCountDownAudio > 0)
             {
-                Singleton<HotFixAudioPlayer>.Instance.Stop(_seatCountDownAudio);    
+                HotFixAudioPlayer.Instance.Stop(_seatCountDownAudio);    
             }
             
         }

@@ -142,7 +142,7 @@ namespace Modules_Dummy
 
         /// <summary>
         /// client 发起请求包
-        /// 进行序列化得到数据，构造成sockdataPacket， dispatch SocketEvent.SEND_PACKET
+        /// 进行序列化得到数据，构造成sockdataPacket， dispatch SocketEvent.SendPacket
         /// </summary>
         public static void Encoder<T>(UInt16 command, object data) where T : GameDataBase
         {

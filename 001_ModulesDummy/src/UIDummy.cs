@@ -2973,7 +2973,7 @@ namespace Modules_Dummy
             // through.
             if (_slot != null)
             {
-                _slot.Open();
+                _slot.Open(4);
                 _slot.OnRequestSlotInfoCallback(data);
             }
             else

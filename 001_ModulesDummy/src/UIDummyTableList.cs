@@ -122,7 +122,7 @@ namespace Modules_Dummy {
             // Marks this list as current; OnClose sets it back to None.
             Global.CurrentTableListType = TableListType.Dummy;
             // Music is lowered here; OnReturnClick raises it again with UpMusic(1f).
-            Singleton<HotFixAudioPlayer>.Instance.DownMusic(0.5f);
+            HotFixAudioPlayer.Instance.DownMusic(0.5f);
             DummyWorld.EventCenter.Invoke("LobbyEventNames.EvtChangeBackgroundMusic", "DummyAudios/dummy_bg.ogg");
             CommonFuncInfo.ReqeustSyncChips();
             CDebug.Log(DebugType.DEV,"[UIDummyTableList OnShow]");
@@ -255,7 +255,7 @@ namespace Modules_Dummy {
         }
 
         private void OnReturnClick() {
-            Singleton<HotFixAudioPlayer>.Instance.UpMusic(1f);
+            HotFixAudioPlayer.Instance.UpMusic(1f);
             DummyWorld.EventCenter.Invoke("LobbyEventNames.EvtChangeBackgroundMusic","CommonAudios/lobby_bgm.mp3");
             DummyWorld.EventCenter.Invoke("CommonUIEvent.OnTableListClose",TableListType.Dummy);
             // Closes only once the lobby reports it is open; until then this window stays on

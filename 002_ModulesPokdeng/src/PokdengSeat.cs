@@ -282,7 +282,7 @@ namespace Modules_Pokdeng{
             _seatTransform.DOLocalMove(pos, 0.5f).OnComplete(() =>{
                 // PlayerData is checked again because the player may have been cleared during the
                 // 0.5 s move.
-                if (_player.PlayerData != null && _player.PlayerData.uid == Global.user.uid){
+                if (_player != null && _player.PlayerData != null && _player.PlayerData.uid == Global.user.uid){
                     ShowArrowAnim();
                 }
             });

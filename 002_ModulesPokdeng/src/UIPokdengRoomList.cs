@@ -124,7 +124,7 @@ namespace Modules_Pokdeng
             base.OnShow();
             Global.CurrentTableListType = TableListType.Pokdeng;
             _userLuckyCardBtn.gameObject.SetActive(LobbyMgr.Instance.IsShowLuckyCardFunc());
-            Singleton<HotFixAudioPlayer>.Instance.DownMusic(0.2f);
+            HotFixAudioPlayer.Instance.DownMusic(0.2f);
             EventCenter.Invoke("LobbyEventNames.EvtChangeBackgroundMusic", "PokdengAudios/pd_background_music2.ogg");
             _miniLoading.DelayShowLoading(0.5f);
             CommonFuncInfo.ReqeustSyncChips();
@@ -308,7 +308,7 @@ namespace Modules_Pokdeng
         private void OnClickReturnBtn()
         {
             _miniLoading.StopLoadingAnim();
-            Singleton<HotFixAudioPlayer>.Instance.UpMusic(1f);
+            HotFixAudioPlayer.Instance.UpMusic(1f);
             EventCenter.Invoke("LobbyEventNames.EvtChangeBackgroundMusic", "CommonAudios/lobby_bgm.mp3");
             EventCenter.Invoke("CommonUIEvent.OnTableListClose", TableListType.Pokdeng);
             // The window is closed only once the lobby reports itself open, so no frame is left

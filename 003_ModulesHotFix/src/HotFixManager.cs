@@ -925,9 +925,7 @@ namespace Modules_HotFix
             string storePath = Singleton<HotFixEnv>.Instance.localModleABMD5DStoragePathDict[moduleName];
             if (File.Exists(storePath))
             {
-                // The module manifest goes under persistentDataPath directly, not under
-                // GetHotFixPath.
-                string persistentPath = Application.persistentDataPath;
+                string persistentPath = DummyWorld.FileUtil.GetHotFixPath();
                 string abBasePath = Path.Combine(persistentPath, "AssetBundles");
                 string originMD5Path = abBasePath + "/" + DummyWorld.Utils.GetPlatformFolder() + "/assets/" + DummyWorld.FileUtil.modulePrefix + moduleName + "/ABMD5.bytes";
                 originMD5Path = originMD5Path.Replace("\\", "/");

@@ -697,6 +697,7 @@ namespace Modules_Lobby
         Pokdeng = 0,
         Dummy = 2,
         Nineke = 4,
+        // Named by PowerRankInfo, which leaves it out; its number is not known from the client.
         FlyShip = 6,
     }
 

@@ -119,6 +119,7 @@ namespace Modules_Lobby
         /// </summary>
         private void OnClickConfirmBtn()
         {
+            _closeCallback = null;
             _confirmCallback?.Invoke();
             Close();
         }
@@ -128,6 +129,7 @@ namespace Modules_Lobby
         /// </summary>
         private void OnClickCancelBtn()
         {
+            _closeCallback = null;
             _cancelCallback?.Invoke();
             Close();
         }
@@ -145,6 +147,7 @@ namespace Modules_Lobby
             {
                 _cancelCallback?.Invoke();
             }
+            _closeCallback = null;
             Close();
         }
         
@@ -172,9 +175,14 @@ namespace Modules_Lobby
             return _data.isOnlyConfirmBtn;
         }
 		
+		/// <summary>
+		/// A close that comes from no button (Back) runs the close callback, as x does; the buttons
+		/// clear it first, so it runs once.
+		/// </summary>
 		protected override void OnClose()
         {
             base.OnClose();
+            _closeCallback?.Invoke();
         }
     }
 }

@@ -461,7 +461,6 @@ namespace UnityEngine
                 }
         }
         public void Apply() { }
-        public byte[] EncodeToPNG() => new byte[0];
         public byte[] EncodeToJPG() => JpegEncoder.Encode(Pixels, width, height);
         public bool LoadImage(byte[] data) => data != null;
         public void SetPixel(int x, int y, Color c)

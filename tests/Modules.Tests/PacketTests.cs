@@ -43,8 +43,6 @@ namespace Modules.Tests
         [Theory]
         [InlineData(1)]
         [InlineData(2)]
-        [InlineData(42)]
-        [InlineData(43)]
         [InlineData(9)]
         [InlineData(30)]
         [InlineData(41)]

@@ -76,8 +76,10 @@ namespace Modules.Tests
             Assert.DoesNotContain(Seat(1) + "emptyNode", screen);
             Assert.DoesNotContain(Panel + "sitDownTips", screen);
 
-            OpenMenu(run, "standUpBtn");
+            OpenMenu(run, "standUpBtn"); // within the seat's 0.5 s appear animation
             screen = run.App.WaitFor(Panel + "sitDownTips/sitDownBtn [button]");
+            run.App.Wait(0.5);
+            Assert.DoesNotContain("NullReferenceException", run.App.Log);
             Assert.Equal("guest-10001-key", Str(run.Sent(0x803a).Single()));
             Assert.DoesNotContain(Self, screen);
             Assert.Contains(Seat(1) + "emptyNode [button]", screen);

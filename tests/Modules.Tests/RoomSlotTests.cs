@@ -61,6 +61,20 @@ namespace Modules.Tests
         }
 
         [Fact]
+        public void At_the_next_dummy_table_the_slot_shows_that_table_s_pot_and_bets()
+        {
+            var (run, app, _, data, layer) = At("Dummy");
+            using var _ = run;
+            var slot = OpenSlot(app, layer);
+            Write(data, "http/slotroom/info.json", "{'ret':0,'info':{'betLv':[4000,16000,40000],'maxJackpotWin':5000000,'pot':5600000,'minJackpotBet':16000}}");
+            app.Click("UIDummy/operate_layer/room_menu_btn");
+            app.Click(DummyRun.Menu + "switch_btn");
+            var screen = app.WaitFor(slot + "PotNode/PotNum \"5,600,000\"", 10);
+            Assert.Contains(slot + "ButtonNode/BetBtn3/Label \"40K\"", screen);
+            Assert.DoesNotContain("== UILogWin ==", screen);
+        }
+
+        [Fact]
         public void A_pull_at_a_pokdeng_table_without_a_seat_shows_its_tip_and_turns_auto_off()
         {
             var (run, app, server, _, layer) = At("Pokdeng", seated: false);

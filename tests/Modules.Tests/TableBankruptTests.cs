@@ -38,6 +38,7 @@ namespace Modules.Tests
         [InlineData("btns/confirmBtn")]
         [InlineData("closeBtn")]
         [InlineData("btns/cancelBtn")]
+        [InlineData("back")] // the Back key quits, as x does
         public void Dummy_below_the_buy_in_the_dialog_changes_table_quits_or_tops_up_and_quits(string button)
         {
             using var run = new DummyRun();
@@ -47,7 +48,8 @@ namespace Modules.Tests
             Assert.DoesNotContain("== UIDummyResult ==", screen);
             Assert.DoesNotContain("== UIBankrupt ==", screen);
 
-            run.App.Click(Dialog + button);
+            if (button == "back") Assert.Equal("", run.App.Run("back"));
+            else run.App.Click(Dialog + button);
             if (button == "btns/cancelBtn")
             {
                 run.App.WaitFor("UIPayment/ReturnBtn [button]");
