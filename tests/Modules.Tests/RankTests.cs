@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Modules.Tests
@@ -53,8 +54,8 @@ namespace Modules.Tests
         public void A_champion_reward_shows_its_notice_over_the_rank_list_which_claims_it_and_leads_to_the_mail_box()
         {
             using var server = LoginTests.Server();
-            System.IO.File.WriteAllText(System.IO.Path.Combine(server.DataDir, "http/rank/is_has_reward.json"),
-                "{'ret':0,'info':{'WinChipsDay':{'rankNo':2,'rewardTime':0,'reward':'{\\'chips\\':{\\'id\\':1,\\'count\\':150000}}'}}}".Replace('\'', '"'));
+            WelfareTests.Change(server, "rank/is_has_reward.json", json => json["info"]["WinChipsDay"] = new JsonObject
+                { ["rankNo"] = 2, ["rewardTime"] = 0, ["reward"] = "{\"chips\":{\"id\":1,\"count\":150000}}" });
             using var app = LoginTests.LogIn(server);
             app.WaitFor("Layout/RankBtn [button]");
             app.Click("UILobby/content/BottomNode/Layout/RankBtn");
