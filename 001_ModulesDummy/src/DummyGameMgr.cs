@@ -246,6 +246,7 @@ namespace Modules_Dummy
             _enterReqData = null;
             RemoveReloginEvents();
 
+            DummyWorld.EventCenter.RemoveListener(DummyEvent.DummyQuitToLobby, OnQuitToLobby);
             DummyWorld.EventCenter.AddListener(DummyEvent.DummyQuitToLobby, OnQuitToLobby);
             DummyWorld.CoroutineProxy.Start(LoginTableScene());
 
