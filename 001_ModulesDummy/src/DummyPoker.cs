@@ -283,7 +283,7 @@ namespace Modules_Dummy
         /// </summary>
         /// <returns></returns>
         public static readonly string DummyReqPokerRecord = "DummyEvent.DummyReqPokerRecord";
-        public static readonly string DummyReturnTable = "DummyEvent.DummyReqPokerRecord";
+        public static readonly string DummyReturnTable = "DummyEvent.DummyReturnTable";
         /// <summary>
         /// 请求取消自动操作
         /// </summary>
