@@ -127,9 +127,12 @@ namespace Modules_Dummy
             // Old melds and packs are removed before the new ones are built, so rebinding does not
             // stack lists.
             ClearScrollCantentChild();
-            // Hides the content until the layout has settled. A new CanvasGroup is added on every
-            // bind, but UpdateListNodePosition only reads the first one.
-            _scrollContent.gameObject.AddComponent<CanvasGroup>().alpha = 0;
+            // Hides the content until the layout has settled. The CanvasGroup is added once and
+            // reused on later binds, so UpdateListNodePosition reads the same one.
+            var canvasGroup = _scrollContent.GetComponent<CanvasGroup>();
+            if (canvasGroup == null)
+                canvasGroup = _scrollContent.gameObject.AddComponent<CanvasGroup>();
+            canvasGroup.alpha = 0;
             CreateDummyItem();
             CreateAwardPackItem();
             _rankIcon.sprite = _assetCache.GetAltasSprite(_AtlasName, _rankSpriteConfig[rank]);
