@@ -233,8 +233,8 @@ namespace Modules_Dummy
 
         /// <summary>
         /// A single card that matches a shown special card is taken from its own slot. Otherwise
-        /// cards are taken from the end of the row, and one fewer is removed when a special card is
-        /// among several.
+        /// cards are taken from the end of the row, and a special card among several is taken from
+        /// its own slot first.
         /// </summary>
         public void RemoveCards(int[] cards, bool isAnim = true)
         {
@@ -251,6 +251,7 @@ namespace Modules_Dummy
             {
                 if (discardIndex >= 0 && cards.Length > 1)
                 {
+                    RemoveOneCard(discardIndex, false);
                     removeCount--;
                 }
 
@@ -389,6 +390,7 @@ namespace Modules_Dummy
         /// </summary>
         public void ClearCards()
         {
+            StopDealyHandle();
             foreach (Transform poker in _pokers)
             {
                 Object.Destroy(poker.gameObject);
