@@ -873,6 +873,7 @@ namespace Modules_Dummy
                 {
                     poker.transform.localPosition = new Vector2(newTargetPositionX, 0);
                     poker.transform.GetComponent<CanvasGroup>().alpha = 1;
+                    _isPlayAnim = false;
                 }
             }
         }
@@ -1306,6 +1307,13 @@ namespace Modules_Dummy
             _pokerValueList.Clear();
             _pokers.Clear();
             _pokersAutoHuCache = null;
+            foreach (var item in _autoHuPublicPokerList)
+            {
+                if(item.poker != null)
+                    UnityEngine.Object.Destroy(item.poker.gameObject);
+            }
+            _autoHuPublicPokerList.Clear();
+            _isAutoCompleteProcessing = false;
             _isPlayAnim = false;
             RemoveCompleteWordAndBg();
             _sortPokerBtn.gameObject.SetActive(false);
