@@ -48,8 +48,8 @@ namespace Modules_Dummy
     public class DummySocket
     {
         /// <summary>
-        /// A single shared writer is reused by every encode and decode call and is not reset
-        /// between them.
+        /// A single shared writer is reused by every encode and decode call and is reset
+        /// before each use.
         /// </summary>
         static LitJson.JsonWriter write = new LitJson.JsonWriter();
 
@@ -59,6 +59,7 @@ namespace Modules_Dummy
             T TSend = data as T;
             if (CDebug.enabled)
             {
+                write.Reset();
                 write.PrettyPrint = true;
                 LitJson.JsonMapper.ToJson(TSend, write);
                 CDebug.Log(DebugType.Log, "{0}", write.TextWriter.ToString());
@@ -72,6 +73,7 @@ namespace Modules_Dummy
             TCurResult.Decode(packet);
             if (CDebug.enabled)
             {
+                write.Reset();
                 write.PrettyPrint = true;
                 LitJson.JsonMapper.ToJson(TCurResult, write);
                 CDebug.Log(DebugType.Log, "{0} : {1}", eventName, write.TextWriter.ToString());
