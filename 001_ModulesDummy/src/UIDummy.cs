@@ -2524,7 +2524,7 @@ namespace Modules_Dummy
             {
                 PlaySelfDrawAnim(_drawAnim);
             }
-            CDebug.Log(DebugType.Info, "[UIDummy OnFinishShowWinCard] _drawAnim = {0}", _drawAnim.cause);
+            CDebug.Log(DebugType.Info, "[UIDummy OnFinishShowWinCard] _drawAnim = {0}", _drawAnim != null ? (object)_drawAnim.cause : null);
         }
 
         private void PlaySelfDrawAnim(DummyAwardPackageResponseData agr)
