@@ -153,11 +153,16 @@ namespace Modules_Dummy{
             
             _mainDetailedItem.gameObject.SetActive(true);
             _mainDetailedItem.BindData(_resultData[0], GetRank(_resultData[0].score), true);
-            // Every slot is shown, even ones that the data leaves unbound.
+            // Every slot is shown; one that the data leaves unbound shows the empty seat, not the
+            // player of an earlier round.
             for(int i = 0; i < _mainBriefItemList.Count; i++)
             {
                 _mainBriefItemList[i].gameObject.SetActive(true);
                 _infoDetailedItemList[i].gameObject.SetActive(true);
+                _mainBriefItemList[i].transform.Find("null_avatar_icon").gameObject.SetActive(true);
+                _mainBriefItemList[i].transform.Find("player_info_node").gameObject.SetActive(false);
+                _infoDetailedItemList[i].transform.Find("null_avatar_icon").gameObject.SetActive(true);
+                _infoDetailedItemList[i].transform.Find("palyer_info_node").gameObject.SetActive(false);
             }
             // Walks backwards and moves each item to the front. After the loop the slots sit in
             // data order, entry 1 first. Entry 0 is skipped, since it is shown in the main item.
