@@ -119,14 +119,14 @@ namespace Modules_Dummy
             LoopListViewItem2 item = null;//加载预设
             item = listView.NewListViewItem("DummyTableRuleItem"); //对应预设
 
-            // A new wrapper is built every time an item is fetched. It adds another click listener
-            // and resets the expand state, while the RectTransform keeps its old height.
-            var itemScripts = new DummyTableRuleItem(item.transform);    // 脚本类     
-
+            // The wrapper is built once per item and kept with it, so its click listener and
+            // expand state stay in step with the RectTransform height.
             if (item.IsInitHandlerCalled == false)
             {
                 item.IsInitHandlerCalled = true;
+                item.UserObjectData = new DummyTableRuleItem(item.transform);    // 脚本类
             }
+            var itemScripts = (DummyTableRuleItem)item.UserObjectData;
 
             // Only the text changes here; a reused item is not resized back to collapsed.
             itemScripts.UpdateSetDataToItem(itemData, index);

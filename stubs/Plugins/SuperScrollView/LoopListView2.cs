@@ -113,6 +113,7 @@ namespace SuperScrollView
     {
         public int ItemIndex { get; internal set; } = -1;
         public bool IsInitHandlerCalled { get; set; }
+        public object UserObjectData { get; set; }
         public LoopListView2 ParentListView { get; internal set; }
         public RectTransform CachedRectTransform => (RectTransform)transform;
         public float DistanceWithViewPortSnapCenter { get; internal set; }
