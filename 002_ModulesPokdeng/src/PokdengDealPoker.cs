@@ -56,7 +56,7 @@ namespace Modules_Pokdeng
         {
             Vector3 pos = _transform.InverseTransformPoint(_startPos);
 
-            _pokers[round].transform.DOLocalMove(_endPos[round], 0.5f).SetDelay(delay);
+            _pokers[round].transform.DOLocalMove(_endPos[round], 0.5f).SetDelay(delay).OnComplete(() => callback?.Invoke());
         }
 
 
