@@ -36,7 +36,7 @@ namespace Modules_Pokdeng
         /// This class is not a MonoBehaviour, so Unity does not call this method. Its owner has to
         /// call it, or the event listeners stay registered.
         /// </summary>
-        protected void OnDestroy()
+        public void OnDestroy()
         {
             EventCenter.RemoveListener(PokdengEvent.RefusePreemptBankerSucc, RefusePreemptBankerSucc);
             EventCenter.RemoveListener(PokdengEvent.RefusePreemptBankerFail, RefusePreemptBankerFail);
