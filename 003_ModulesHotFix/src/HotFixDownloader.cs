@@ -137,6 +137,10 @@ namespace Modules_HotFix
             if (webRequest.isNetworkError || webRequest.isHttpError)
             {
                 CDebug.Log(DebugType.ERROR,"[HotFixDownloader DownloadFile] isNetworkError error = {0} downloadFileName = {1}", webRequest.error, downloadFileName);
+                if (File.Exists(downloadFileName))
+                {
+                    File.Delete(downloadFileName);
+                }
                 yield return DownloadFail(url, downloadFileName,HotFixError.DownloadFalied,webRequest.error);
                 yield break;
             }
