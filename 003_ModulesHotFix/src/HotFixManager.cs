@@ -835,10 +835,18 @@ namespace Modules_HotFix
             // downloaded again.
             List<ABMD5Base> diffList = aBMD.ABMD5FileList;
             Dictionary<string, string> loadedFileList = new Dictionary<string, string>();
-            // On download failure the inner coroutine calls OnComplete(false), but control still
-            // comes back here; the copy below then fails or fails its MD5 check, which can call
-            // OnComplete(false) a second time.
-            yield return DownloadModuleDifferentFiles(aBMD, diffList, loadedFileList, OnProgress, OnComplete, silence, moduleData.moduleName);
+            // On download failure the inner coroutine calls OnComplete(false) and control comes
+            // back here; the flag set by that call stops the module before any copy.
+            bool downloadFailed = false;
+            yield return DownloadModuleDifferentFiles(aBMD, diffList, loadedFileList, OnProgress, (bool result) =>
+            {
+                downloadFailed = true;
+                OnComplete?.Invoke(result);
+            }, silence, moduleData.moduleName);
+            if (downloadFailed)
+            {
+                yield break;
+            }
             if (silence)
             {
                 CopyOriginModuleAbmd5ToDownloadPath(moduleData.moduleName);
