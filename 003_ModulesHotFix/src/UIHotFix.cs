@@ -345,6 +345,7 @@ namespace Modules_HotFix
                 FileUtil.DeleteAllHotfixFiles();
                 Main.HotFixMgr.ReTryHotFix();
             };
+            _cancelAction = null;
             _dialogText.text = Language.GetText("HotFix.autoRepairTip");
             DialogShow();
         }
