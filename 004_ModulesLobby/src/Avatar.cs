@@ -148,6 +148,7 @@ public class Avatar
         if (defaultFrame != null)
         {
             _defaultAvatarFrameSprite = defaultFrame;
+            _avatarFrameImage.sprite = _defaultAvatarFrameSprite;
         }
         BindData(path,gender);
     }
