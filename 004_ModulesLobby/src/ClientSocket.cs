@@ -210,20 +210,32 @@ public class ClientSocket
 
                 if (listPackets.Count > 0)
                 {
-                    foreach (Packet p in listPackets)
+                    lock (packetQueue)
                     {
-                        packetQueue.Enqueue(p);
+                        foreach (Packet p in listPackets)
+                        {
+                            packetQueue.Enqueue(p);
+                        }
                     }
                 }
 
                 Array.Clear(recvData.buffer, 0, readCnt);
                 s.BeginReceive(recvData.buffer, 0, 8192, SocketFlags.None, new AsyncCallback(ReceiveCallback), recvData);
             }
+            else
+            {
+                CDebug.Log(DebugType.ERROR, "[ClientSocket] ReceiveCallback remote closed connection");
+                s.Close();
+            }
         }
         catch (SocketException e)
         {
             CDebug.Log(DebugType.ERROR, "[ClientSocket] ReceiveCallback ErrorCode " + e.ErrorCode);
             CDebug.Log(DebugType.ERROR, "[ClientSocket] ReceiveCallback exception " + e.ToString());
+        }
+        catch (ObjectDisposedException e)
+        {
+            CDebug.Log(DebugType.APP, "[ClientSocket] ReceiveCallback socket closed " + e.ToString());
         }
     } 
 
@@ -240,9 +252,12 @@ public class ClientSocket
 
 	public Packet CheckPacketQueue()
 	{
-		if (packetQueue.Count > 0)
+		lock (packetQueue)
 		{
-			return packetQueue.Dequeue();
+			if (packetQueue.Count > 0)
+			{
+				return packetQueue.Dequeue();
+			}
 		}
 
         return null;
