@@ -13,6 +13,7 @@ namespace Modules_Lobby
     {
         public DonateMgr()
         {
+            AddListener();
             UpdateConfig();
         }
         
