@@ -100,13 +100,15 @@ namespace Modules_Lobby
                 itemHeight = 150;
 
                 string imgUrl = NetUtils.FormatCdnUrl(_itemData.content);
+                _chatImage.sprite = null;
+                _chatImage.GetComponent<Button>().onClick.RemoveAllListeners();
                 
                 DownloadHelper.Instance.DownloadTexture(imgUrl, (texture, resUrl) =>
                 {
                     // The row may have been recycled for another message before the download
-                    // returned; a result for a different URL is dropped so it does not overwrite
-                    // the new content.
-                    if (imgUrl != resUrl)
+                    // returned; a result for a different message or URL is dropped so it does not
+                    // overwrite the new content.
+                    if (_itemData != data || imgUrl != resUrl)
                     {
                         return;
                     }
