@@ -17,6 +17,7 @@ namespace Modules_Lobby
         {
             if (CDebug.enabled)
             {
+                write.Reset();
                 write.PrettyPrint = true;
                 JsonMapper.ToJson(this, write);
                 return write.TextWriter.ToString();
