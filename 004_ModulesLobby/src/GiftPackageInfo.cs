@@ -114,10 +114,11 @@ namespace Modules_Lobby
                     //读取热更缓存不存在数据 - 当有再读取
                     string packListStr = StringUtils.ToString(jsonData["info"]["list"], "");
                     // An empty or null list is always applied and reported, clearing the center
-                    // list, and it never updates the cache string.
+                    // list and the cache string.
                     if (string.IsNullOrEmpty(packListStr) || packListStr == "[]" || packListStr == "null")
                     {
-                        centerList = JsonMapper.ToObject<List<GiftPackBaseInfo>>(packListStr);
+                        centerList = new List<GiftPackBaseInfo>();
+                        centerCacheStr = string.Empty;
                         successCallback?.Invoke();
                     }
                     else
