@@ -127,6 +127,8 @@ namespace Modules_Lobby
                 // clips that are currently playing.
                 _loadedBundleDict[fileName].Unload(true);
                 _loadedBundleDict.Remove(fileName);
+                foreach (var key in _loadedClipDict.Keys.Where(k => { var sp = k.Split('/'); return sp.Length > 1 && sp[sp.Length - 2].ToLower() == fileName; }).ToList())
+                    _loadedClipDict.Remove(key);
             }
             var bundle = AssetBundle.LoadFromFile(bundlePath);
             if (null != bundle)
