@@ -18,12 +18,12 @@ namespace Modules_Lobby
 		}
 		
 		/// <summary>
-		/// Characters up to 255 are written as a single byte; higher ones are encoded with the
+		/// Characters up to 127 are written as a single byte; higher ones are encoded with the
 		/// given encoding.
 		/// </summary>
 		static void WriteCharBytes (IList buf, char ch, Encoding e)
 		{
-			if (ch > 255) {
+			if (ch > 127) {
 				foreach (byte b in e.GetBytes (new char[] { ch }))
 					buf.Add (b);
 			} else {
@@ -94,6 +94,15 @@ namespace Modules_Lobby
 					if (s [i + 1] == 'u' && i + 5 < len) {
 						xchar = GetChar (s, i + 2, 4);
 						if (xchar != -1) {
+							if (char.IsHighSurrogate ((char)xchar) && i + 11 < len && s [i + 6] == '%' && s [i + 7] == 'u') {
+								int low = GetChar (s, i + 8, 4);
+								if (low != -1 && char.IsLowSurrogate ((char)low)) {
+									foreach (byte b in e.GetBytes (new char[] { (char)xchar, (char)low }))
+										bytes.Add (b);
+									i += 11;
+									continue;
+								}
+							}
 							WriteCharBytes (bytes, (char)xchar, e);
 							i += 5;
 						} else
@@ -101,7 +110,7 @@ namespace Modules_Lobby
 						continue;
 					}
 					if ((xchar = GetChar (s, i + 1, 2)) != -1) {
-						WriteCharBytes (bytes, (char)xchar, e);
+						bytes.Add ((byte)xchar);
 						i += 2;
 						continue;
 					}
