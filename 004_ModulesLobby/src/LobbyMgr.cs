@@ -37,6 +37,7 @@ namespace Modules_Lobby
         private Dictionary<int, string> _lobbyCacheStrList = new Dictionary<int, string>();
         private List<Action<LobbyInfoData>> _lobbyInfoCallbackList = new List<Action<LobbyInfoData>>();
         private bool _isRequestLobbyInfoStatus = false;
+        private LobbyInfoData _flashSaleTimeCheckedData = null;
 
         public void Init()
         {
@@ -545,6 +546,9 @@ namespace Modules_Lobby
         public void FalshSaleTimeAddCurrentTime()
         {
             LobbyInfoData lobbyInfoData = GetLobbyInfoData();
+            if (lobbyInfoData == _flashSaleTimeCheckedData)
+                return;
+            _flashSaleTimeCheckedData = lobbyInfoData;
             // Only values that are positive and already in the past are treated as a relative
             // duration and offset by now. For example, 3600 at now=1,700,000,000 becomes
             // 1,700,003,600. A future value is taken as an end time and left alone, so a second
@@ -773,9 +777,13 @@ namespace Modules_Lobby
             WWWForm form = new WWWForm();
             form.AddField("os", Utils.GetPlatform(Application.platform));
             httpReq.wwwForm = form;
+            var requestUid = Global.user.uid;
+            var requestCallbackList = _lobbyInfoCallbackList;
             httpReq.callback =
                new Action<int, JsonData>((retCode, jsonData) =>
                {
+                   if (requestUid != Global.user.uid || requestCallbackList != _lobbyInfoCallbackList)
+                       return;
                    _isRequestLobbyInfoStatus = false;
                    if (retCode == 0)
                    {
