@@ -981,6 +981,7 @@ namespace Modules_Lobby
         /// </summary>
         private void LoginExtraRequest()
         {
+            _loginExtraRequestStatus = false;
             bool _serverInfoStatus = false;
             bool _broadcastInfoStatus = false;
             bool _lobbyInfoStatus = false;
