@@ -631,10 +631,9 @@ namespace Modules_Lobby
             }
 
             // Runs on success, failure and cancel alike, so the key is always freed and the next
-            // identical request can go out. It passes only the url, so the key removed is the bare
-            // url. A request sent with a non-empty flag keeps its "url/flag" entry after it
-            // finishes, and later requests with that flag are then dropped at the duplicate check.
-            OnCancelHttpRequest(reqData.url);
+            // identical request can go out. It passes both url and flag, so the key removed is the
+            // same key this request registered.
+            OnCancelHttpRequest(new HTTPCancelData(reqData.url, reqData.flag));
         }
 
         /// <summary>
