@@ -346,10 +346,10 @@ namespace Modules_Lobby
                 HotFixAudioPlayer.Play("CommonAudios/task_act_degree_progress.ogg");
                 DOTween.To(() => percentage, x =>
                 {
-                    _weeklyRewardSlider.value = startValue + inset * percentage;
-                    // The slider is written before percentage is updated, so each frame shows the
-                    // previous step's value.
                     percentage = x;
+                    // The slider is written after percentage is updated, so each frame shows the
+                    // current step's value.
+                    _weeklyRewardSlider.value = startValue + inset * percentage;
                 }, 1, duration).SetDelay(0.2f).OnComplete(() =>
                 {
                     if (currIndex >= 0 && lastIndex <= currIndex)
