@@ -47,6 +47,7 @@ namespace Modules_Lobby
 			{
 				this.stream = new MemoryStream();
 				this.writer = new BinaryWriter(this.stream);
+				this.writer.Write(new byte[Packet.HEAD_LEN]);
 			}
 		}
 		public void SetCommand(ushort _commcand)
@@ -133,7 +134,7 @@ namespace Modules_Lobby
 		}
 		public void WriteBytes(byte[] v)
 		{
-			this.writer.Write(v.Length);
+			this.WriteInt(v.Length);
 			this.writer.Write(v);
 		}
 		public sbyte ReadByte()
