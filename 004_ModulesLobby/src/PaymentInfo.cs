@@ -141,8 +141,14 @@ namespace Modules_Lobby
 						EventCenter.Invoke("LobbyEventNames.EvtRefreshLobbyBtns");
 					}
 					// Same "infos" text as the last reply for this goods type: nothing is
-					// re-parsed, the load time is not renewed, and no callback runs.
-					if (_paymentCacheStringList.ContainsKey(goodsType) && _paymentCacheStringList[goodsType] == StringUtils.ToString(agr["infos"])) return;
+					// re-parsed, the load time is renewed, and the cached entry is returned.
+					if (_paymentCacheStringList.ContainsKey(goodsType) && _paymentCacheStringList[goodsType] == StringUtils.ToString(agr["infos"])) {
+						if (goodsType == PaymentGoodsType.Chips) chipsGoodsLoadTime = DateTimeUtils.GetTimeStamp();
+						else if (goodsType == PaymentGoodsType.Gem) gemGoodsLoadTime = DateTimeUtils.GetTimeStamp();
+						var cachedDic = goodsType == PaymentGoodsType.Chips ? _PaymentChannelGoodsChipsList : _PaymentChannelGoodsGemList;
+						succeCallback?.Invoke(cachedDic.ContainsKey(channelType) ? cachedDic[channelType] : null);
+						return;
+					}
 
 					//缓存  防止  重新请求 无更新的数据   同时返回缓存数据
 					if (_paymentCacheStringList.ContainsKey(goodsType)) {
@@ -153,7 +159,7 @@ namespace Modules_Lobby
 					}
 
 					if (goodsType == PaymentGoodsType.Chips) {
-						// The load time is set only when the data changed, and it drives the today
+						// The load time is set on every successful reply, and it drives the today
 						// check in GetPaymentGoodsListByChannelTypeAndGoodsType.
 						chipsGoodsLoadTime = DateTimeUtils.GetTimeStamp();
 					}
@@ -194,8 +200,8 @@ namespace Modules_Lobby
             }
             else {
                 // Reached only when the requested channel is missing from the reply; the indexer
-                // throws KeyNotFoundException if the gem dictionary lacks it as well.
-                return goodsType == PaymentGoodsType.Chips ? _PaymentChannelGoodsGemList[channelType] : _PaymentChannelGoodsGemList[channelType];
+                // throws KeyNotFoundException.
+                return goodsType == PaymentGoodsType.Chips ? _PaymentChannelGoodsChipsList[channelType] : _PaymentChannelGoodsGemList[channelType];
             }
         }
 
