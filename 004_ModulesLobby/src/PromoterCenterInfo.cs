@@ -653,16 +653,15 @@ namespace Modules_Lobby
                 if (retCode == (int)ErrorCode.Succ)
                 {
                     PromoterEverydayInivetHistoryData _jdata = JsonMapper.ToObject<PromoterEverydayInivetHistoryData>(StringUtils.ToString(jsonData["info"]));
-                    // The first reply for a date stores the deserialized list object itself. Later
-                    // pages are merged into it by id. If that first list is null, the entry stays
-                    // null, and the getter and page count would then dereference null.
+                    // The first reply for a date stores the deserialized list object itself, or an
+                    // empty list when the reply has none. Later pages are merged into it by id.
                     if (_everydayInivetHistorList.ContainsKey(date))
                     {
                         AddEverydayInivetHistory(_jdata.list, _everydayInivetHistorList[date]);
                     }
                     else
                     {
-                        _everydayInivetHistorList.Add(date, _jdata.list);
+                        _everydayInivetHistorList.Add(date, _jdata.list ?? new List<PromoterEverydayInivetHistoryItemData>());
                     }
                     succeCallback?.Invoke(_jdata);
                 }
@@ -1005,7 +1004,7 @@ namespace Modules_Lobby
         private List<PromoterTotalInivetHistoryItemData> _totalInivetHistorList = new List<PromoterTotalInivetHistoryItemData>();
         public static int s_totalInivetHistorCurrentPage = 1;
         /// <summary>
-        /// Keyed by date string. The first page's list is stored as is, see
+        /// Keyed by date string. The first page's list is stored as is (an empty list if none), see
         /// RequestEverydayInivetHistoryData.
         /// </summary>
         private Dictionary<string, List<PromoterEverydayInivetHistoryItemData>> _everydayInivetHistorList = new Dictionary<string, List<PromoterEverydayInivetHistoryItemData>>();
