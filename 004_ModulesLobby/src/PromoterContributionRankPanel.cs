@@ -170,7 +170,11 @@ namespace Modules_Lobby
             // Tells the tips control the load finished before the early return on empty data, so
             // the loading state is cleared even when no rows come back.
             _scrllTipsCtrl.OnDataSourceLoadMoreFinished();
-            if (_contributionRankDataList.Count <= 0) return;
+            if (_contributionRankDataList.Count <= 0)
+            {
+                _scrollList.SetListItemCount(0, false);
+                return;
+            }
             // The + 1 reserves the last index for the PageLoadingItem handled in
             // OnGetContributionRankItemByIndex.
             _scrollList.SetListItemCount(_contributionRankDataList.Count+1, false);
@@ -234,7 +238,7 @@ namespace Modules_Lobby
             else
             {
                 // Search is refused while the ranking is empty.
-                if (_contributionRankDataList.Count <= 0)
+                if (_contributionRankDataList == null || _contributionRankDataList.Count <= 0)
                 {
                     UITopTip.Show(Language.GetText("Promoter.contributionSearchFail", true), null, 2);
                 }
