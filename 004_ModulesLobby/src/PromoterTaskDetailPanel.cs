@@ -63,9 +63,8 @@ namespace Modules_Lobby
             // Resets the shared page counter so each opening starts from page 1.
             PromoterCenterInfo.s_taskDetailCurrentPage = 1;
 
-            // The page argument comes from GetTaskDetailByListCount, so data already held for this
-            // task is asked for again instead of starting at page 1.
-            Singleton<PromoterCenterInfo>.Instance.RequestProfitTaskDetailData(_currTaskId, Singleton<PromoterCenterInfo>.Instance.GetTaskDetailByListCount(_currTaskId), RequestProfitTaskDetailSucce);
+            // The page argument is the reset page counter, so each opening starts at page 1.
+            Singleton<PromoterCenterInfo>.Instance.RequestProfitTaskDetailData(_currTaskId, PromoterCenterInfo.s_taskDetailCurrentPage, RequestProfitTaskDetailSucce);
         }
 
 
@@ -81,7 +80,7 @@ namespace Modules_Lobby
 
             _topTitleNode.SetActive(_taskDataList.Count > 0);
 
-            // With an empty list the item count is not updated, so rows from an earlier show can
+            // With an empty list the item count is set to 0, so no rows from an earlier show
             // remain.
             if (_taskDataList.Count > 0)
             {
@@ -89,6 +88,10 @@ namespace Modules_Lobby
                 // count is 21, and index 20 is the tip.
                 _scrollList.SetListItemCount(_taskDataList.Count + 1, false);
                 _scrollList.RefreshAllShownItem();
+            }
+            else
+            {
+                _scrollList.SetListItemCount(0, false);
             }
 
 
