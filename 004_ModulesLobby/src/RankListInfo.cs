@@ -61,7 +61,12 @@ namespace Modules_Lobby
                     succeCallback?.Invoke();
                     return;
                 }
-                yesterdayLoadTime = DateTimeUtils.GetTimeStamp();
+                var onLoaded = succeCallback;
+                succeCallback = () =>
+                {
+                    yesterdayLoadTime = DateTimeUtils.GetTimeStamp();
+                    onLoaded?.Invoke();
+                };
             }
             ReqRankList(rankType,succeCallback,failCallback);
         }
@@ -426,6 +431,7 @@ namespace Modules_Lobby
             ClearAllRankData();
             rankDatas.Clear();
             myRankDatas.Clear();
+            yesterdayLoadTime = 0;
             rankWinReward = new RankWinReward();
         }
       
