@@ -159,7 +159,7 @@ namespace Modules_Lobby
             _otherTrumpetContentLabel.gameObject.SetActive(_itemData.isTrumpet);
 
 
-            if (_itemData.isEmoji)
+            if (_itemData.isEmoji && !_itemData.isTrumpet)
             {
                 _otherEmojiImage.sprite = _assetCache.GetAltasSprite(_emojiAtlasName, "chat_emoji_" + _itemData.emojiIndex);
 
