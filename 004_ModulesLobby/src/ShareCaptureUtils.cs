@@ -104,7 +104,7 @@ namespace Modules_Lobby
         private static List<bool> PokerVarietyReverts8 = new List<bool> {true, true, true, true, true, false, false, false};
         private static List<float> PokerVarietyPos9 = new List<float>{0.285f, 0.214f, 0.715f, 0.214f, 0.285f, 0.404f, 0.715f, 0.404f, 0.285f, 0.595f, 0.715f, 0.595f, 0.285f, 0.786f, 0.715f, 0.786f, 0.5f, 0.5f};
         private static readonly List<bool> PokerVarietyReverts9 = new List<bool> {true, true, true, true, false, false, false, false, true};
-        private static readonly List<float> PokerVarietyPos10 = new List<float>{0.285f, 0.214f, 0.715f, 0.214f, 0.285f, 0.404f, 0.715f, 0.404f, 0.285f, 0.595f, 0.715f, 0.595f, 0.285f, 0.786f, 0.715f, 0.786f, 0.5f, 0.358f, 0.5f, 0.715f};
+        private static readonly List<float> PokerVarietyPos10 = new List<float>{0.285f, 0.214f, 0.715f, 0.214f, 0.285f, 0.404f, 0.715f, 0.404f, 0.285f, 0.595f, 0.715f, 0.595f, 0.285f, 0.786f, 0.715f, 0.786f, 0.5f, 0.358f, 0.5f, 0.642f};
         private static readonly List<bool> PokerVarietyReverts10 = new List<bool> {true, true, true, true, false, false, false, false, true, false};  
 
        
