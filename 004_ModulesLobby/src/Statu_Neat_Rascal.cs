@@ -257,9 +257,11 @@ namespace Modules_Lobby
         private void UpdatePrizeText(RewardDatas rewards)
         {
             // Chips replace the placeholder text and the other parts are appended with " + ". With
-            // no chips, the gem or magic text is appended to the placeholder set in BindUI.
+            // no chips, the gem or magic text is appended to the placeholder, which is reset here.
             if (rewards.Chips > 0)
                 _prizeText.text = Language.GetText("NoviceReward.rewardChips", rewards.Chips.FormatBigInt());
+            else
+                _prizeText.text = "<quadType=image id=0 assetId=LuckyCardIcon assetType=globalAssets scale=0.6/>0";
             if (rewards.Gems > 0)
                 _prizeText.text += " + " + Language.GetText("NoviceReward.rewardGems", rewards.Gems.FormatBigInt());
             if (rewards.Magic > 0)
