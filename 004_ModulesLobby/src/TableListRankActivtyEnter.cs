@@ -90,6 +90,7 @@ namespace Modules_Lobby {
         }
         
         public void Dispose() {
+            StopDowncountRankTime();
             // Cancels the pending rank request by URL when the entrance is discarded.
             EventCenter.Invoke("EventNames.CancelHttpRequest",
                 "integralRank/getUserRank");
