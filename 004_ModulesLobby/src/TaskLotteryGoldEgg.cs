@@ -19,6 +19,7 @@ namespace Modules_Lobby {
 
         private TaskLotteryEggReward _eggReward;
         private TaskLotteryReward _eggData;
+        private string _iconUrl;
         private Transform _itemTransform;
         public Transform transform {
             get { return _itemTransform; }
@@ -46,7 +47,7 @@ namespace Modules_Lobby {
         }
         public void BindData (TaskLotteryReward agr) {
             // The slot can be rebound to other data. So the icon callbacks below compare the
-            // returned url against the one they asked for before writing the sprite.
+            // returned url against the last one asked for before writing the sprite.
             _eggData = null;
             _eggData = agr;
             // Each bind resets the slot to hidden animation and a locked button. The icon is then
@@ -56,6 +57,7 @@ namespace Modules_Lobby {
             UpdateEggRewardIconSpite (agr);
         }
         public void UpdateEggRewardIconSpite (TaskLotteryReward agr) {
+            _iconUrl = agr.img;
             if (Singleton<TaskInfo>.Instance.IsUseLocalSpite (agr.type)) {
                 _rewardIcon.sprite = Singleton<TaskInfo>.Instance.GetLocalSpiteByType (agr.type);
                 UpdateEggRewardIconStatus (true);
@@ -64,7 +66,7 @@ namespace Modules_Lobby {
                 // until the callback runs.
                 LoadImageCache.LoadImage (agr.img, (s, url) => {
                     //防止加载延时后图片被复用之后再设置成老的图片作为背景图片
-                    if (url == agr.img && _rewardIcon != null) {
+                    if (url == _iconUrl && _rewardIcon != null) {
                         UpdateEggRewardIconStatus (true);
                         _rewardIcon.sprite = s;
                     }
@@ -127,6 +129,7 @@ namespace Modules_Lobby {
             // triggered.
             var reward = _eggReward.GetRewardItem ();
             if (reward != null) {
+                _iconUrl = reward.pic;
                 if (reward.IsGameProp ()) {
                     var data = reward.ToCommonRewardData();
                     _rewardIcon.sprite = data.GetIcon();
@@ -138,7 +141,7 @@ namespace Modules_Lobby {
                     // A stale or failed load leaves the egg unopened.
                     LoadImageCache.LoadImage (reward.pic, (s, url) => {
                         //防止加载延时后图片被复用之后再设置成老的图片作为背景图片
-                        if (url == reward.pic && _rewardIcon != null) {
+                        if (url == _iconUrl && _rewardIcon != null) {
                             _rewardIcon.sprite = s;
                             UpdateEggAnimStatus (true);
                             _eggAnim.AnimationState.SetAnimation (0, "play1", false);
