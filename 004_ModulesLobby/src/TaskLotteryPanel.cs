@@ -43,7 +43,7 @@ namespace Modules_Lobby {
         private Dictionary<string, UnityAction<object>> _events = new Dictionary<string, UnityAction<object>> ();
         /// <summary>
         /// 0 means this week and 1 means last week. Both record lists share one item callback,
-        /// which reads this flag to choose its data and loading tip.
+        /// which chooses its data and loading tip by the list it is called for.
         /// </summary>
         private int _curLotteryRecoreType = 0;
         private float _loadingTipItemHeight = 70f;
@@ -205,8 +205,8 @@ namespace Modules_Lobby {
         private LoopListViewItem2 OnGetLotteryRecoreItemByIndex (LoopListView2 listView, int index) {
             // The extra index at agr.Count is the paging tip row. That is why the history
             // callbacks set the count to list count + 1.
-            List<TaskWoldLotteryRecoreItemData> agr = _curLotteryRecoreType == 0 ? _thisLotteryRecoreDataList : _lastLotteryRecoreDataList;
-            PageLoadingTipsCtrl pageLoadingTipsCtrl = _curLotteryRecoreType == 0 ? _thisWeekLoadingTipsCtrl : _lastWeekLoadingTipsCtrl;
+            List<TaskWoldLotteryRecoreItemData> agr = listView == _thisLotteryRecoreList ? _thisLotteryRecoreDataList : _lastLotteryRecoreDataList;
+            PageLoadingTipsCtrl pageLoadingTipsCtrl = listView == _thisLotteryRecoreList ? _thisWeekLoadingTipsCtrl : _lastWeekLoadingTipsCtrl;
             if (index < 0) {
                 return null;
             }
@@ -226,9 +226,10 @@ namespace Modules_Lobby {
                 return null;
             }
             item = listView.NewListViewItem ("TaskLotteryRecoreItem");
-            // A new wrapper is made for each request on a pooled item, so its binding must fully
-            // overwrite the earlier state.
-            TaskLotteryRecoreItem wRItem = new TaskLotteryRecoreItem (item.transform);
+            // One wrapper is kept for each pooled item, so its binding must fully overwrite the
+            // earlier state, and a late icon load can see that the item was bound again.
+            if (item.UserObjectData == null) item.UserObjectData = new TaskLotteryRecoreItem (item.transform);
+            TaskLotteryRecoreItem wRItem = (TaskLotteryRecoreItem) item.UserObjectData;
             wRItem.BindData (_wrData);
             return item;
         }
@@ -248,7 +249,8 @@ namespace Modules_Lobby {
                 return null;
             }
             item = listView.NewListViewItem ("TaskRewardItem");
-            TaskRewardItem wRItem = new TaskRewardItem (item.transform);
+            if (item.UserObjectData == null) item.UserObjectData = new TaskRewardItem (item.transform);
+            TaskRewardItem wRItem = (TaskRewardItem) item.UserObjectData;
             wRItem.BindData (_wrData);
             return item;
         }
@@ -284,10 +286,13 @@ namespace Modules_Lobby {
             _lotteryRecoreTimeLabel.text = agr.date;
             _lastLotteryRecoreDataList = Singleton<TaskInfo>.Instance.GetLastWeekLotteryHistory ();
             _lastWeekLoadingTipsCtrl.OnDataSourceLoadMoreFinished ();
-            // On empty data the empty node is shown and the list count is left as it was. Both
-            // weeks share one empty node and one date label.
+            // On empty data the empty node is shown and the list count is set to 0. Both weeks
+            // share one empty node and one date label.
             _taskEmptyNode.SetActive (_lastLotteryRecoreDataList.Count <= 0);
-            if (_lastLotteryRecoreDataList.Count <= 0) return;
+            if (_lastLotteryRecoreDataList.Count <= 0) {
+                _lastLotteryRecoreList.SetListItemCount (0, false);
+                return;
+            }
             _lastLotteryRecoreList.SetListItemCount (_lastLotteryRecoreDataList.Count + 1, false);
             _lastLotteryRecoreList.RefreshAllShownItem ();
         }
@@ -318,7 +323,10 @@ namespace Modules_Lobby {
             _thisLotteryRecoreDataList = Singleton<TaskInfo>.Instance.GetThisWeekLotteryHistory ();
             _thisWeekLoadingTipsCtrl.OnDataSourceLoadMoreFinished ();
             _taskEmptyNode.SetActive (_thisLotteryRecoreDataList.Count <= 0);
-            if (_thisLotteryRecoreDataList.Count <= 0) return;
+            if (_thisLotteryRecoreDataList.Count <= 0) {
+                _thisLotteryRecoreList.SetListItemCount (0, false);
+                return;
+            }
             _thisLotteryRecoreList.SetListItemCount (_thisLotteryRecoreDataList.Count + 1, false);
             _thisLotteryRecoreList.RefreshAllShownItem ();
         }
@@ -356,6 +364,7 @@ namespace Modules_Lobby {
         private Avatar _avatar;
         private Text _name;
         private Image _rewardIcon;
+        private string _prizeImg;
         private Transform _itemTransform;
         public Transform transform {
             get { return _itemTransform; }
@@ -379,10 +388,11 @@ namespace Modules_Lobby {
         public void BindData (TaskWoldLotteryRecoreItemData agr) {
             _avatar.BindData (agr.avatar, agr.gender, true, agr.vipLevel);
             _name.SetTextWithEllipsis (agr.name);
+            _prizeImg = agr.prizeImg;
 
             LoadImageCache.LoadImage (agr.prizeImg, (s, url) => {
                 //防止加载延时后图片被复用之后再设置成老的图片作为背景图片
-                if (url == agr.prizeImg && _rewardIcon != null) {
+                if (url == _prizeImg && _rewardIcon != null) {
                     _rewardIcon.sprite = s;
                 }
             }, null);
