@@ -73,12 +73,12 @@ namespace Modules_Lobby
             }
             else if (reward != null && !string.IsNullOrEmpty(reward.pic))
             {
-                // The load may finish after this row has been bound to another record. Matching
-                // the url against the reward captured in the closure keeps a late sprite from
+                // The load may finish after this row has been bound to another record. Checking
+                // that the row still holds the record it was bound with keeps a late sprite from
                 // overwriting the newer icon.
                 LoadImageCache.LoadImage(reward.pic, (sprite, url) =>
                 {
-                    if (url == reward.pic && this._rewardIcon != null)
+                    if (this._recoreDate == agr && url == reward.pic && this._rewardIcon != null)
                         this._rewardIcon.sprite = sprite;
                 }, null);
             }
