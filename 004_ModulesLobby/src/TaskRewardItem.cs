@@ -13,6 +13,7 @@ namespace Modules_Lobby
         private Text _rewardLabel;
         private GameObject _fromeAnimNode;
         private Transform _itemTransform;
+        private string _boundImg;
 
         public Transform transform
         {
@@ -52,6 +53,7 @@ namespace Modules_Lobby
             // Task rewards never show the special-effect node, so the node is switched off to undo
             // any state left from a lottery bind.
             this._fromeAnimNode.SetActive(false);
+            this._boundImg = null;
             this._rewardLabel.text = DummyWorld.StringUtils.ToString(agr.count);
             this._rewardIcon.sprite = agr.GetIcon();
         }
@@ -61,9 +63,11 @@ namespace Modules_Lobby
             this._rewardLabel.text = DummyWorld.StringUtils.ToString(agr.name);
             // Any nonzero specialEffect turns the effect node on.
             this._fromeAnimNode.SetActive(agr.specialEffect != 0);
+            this._boundImg = agr.img;
 
             if (Singleton<TaskInfo>.Instance.IsUseLocalSpite(agr.type))
             {
+                this._boundImg = null;
                 this._rewardIcon.sprite = Singleton<TaskInfo>.Instance.GetLocalSpiteByType(agr.type);
             }
             else
@@ -71,7 +75,7 @@ namespace Modules_Lobby
                 {
                     // The url check keeps a late-arriving image from replacing the icon of a prize
                     // bound after it.
-                    if (url == agr.img && this._rewardIcon != null)
+                    if (url == this._boundImg && this._rewardIcon != null)
                         this._rewardIcon.sprite = sprite;
                 }, null);
         }
