@@ -54,11 +54,16 @@ namespace Modules_Lobby
             _jackpotText.text = Utils.FormatThousands(data.currentJackpot.ToString().PadLeft(10,'0'));
             _partitionPotText.text = $"{data.jackpotPercent}%";
             _dataList = data.logs;
-            // With an empty log list the list view keeps its previous count and items; a shown
-            // window is refilled only when there is at least one entry.
+            // With an empty log list the list view is cleared; otherwise it is refilled with
+            // the new entries.
             if (_dataList.Count > 0)
             {
                 _playerList.SetListItemCount(_dataList.Count);
+                _playerList.ResetListView();
+            }
+            else
+            {
+                _playerList.SetListItemCount(0);
                 _playerList.ResetListView();
             }
         }
@@ -66,7 +71,7 @@ namespace Modules_Lobby
         
         private LoopListViewItem2 OnGetItemByIndex(LoopListView2 listView, int index)
         {
-            if (index < 0 || index > _dataList.Count)
+            if (index < 0 || index >= _dataList.Count)
             {
                 return null;
             }
