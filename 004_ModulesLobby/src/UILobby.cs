@@ -466,6 +466,7 @@ namespace Modules_Lobby
         private void CreateSlideShowList()
         {
             ClearSlideShowItem();          
+            StopUpdateSlideshow();
             var list = LobbyMgr.Instance.GetSlideshowData();
             if (list.Count <= 0) {
                 return;
