@@ -26,6 +26,7 @@ public class UILuckChargeReward : UISingletonWindow<UILuckChargeReward>
     SkeletonGraphic _rewardAnim;
 
     List<LuckyChargeMyRecordData> _data;
+    LuckyChargeMyRecordData _goodsRecord;
 
 	List<RewardItem> _rewardItems = new List<RewardItem>();
 	List<GoodsRewardItem> _allRewards = new List<GoodsRewardItem>();
@@ -90,6 +91,7 @@ public class UILuckChargeReward : UISingletonWindow<UILuckChargeReward>
 
                 if(!rewardItem.IsGameProp()){
                     _goodsItems.Add(rewardItem);
+                    _goodsRecord = recordData;
                 }
             }
         }
@@ -169,9 +171,8 @@ public class UILuckChargeReward : UISingletonWindow<UILuckChargeReward>
         // prizes send the player to the records list instead.
         if(_goodsItems.Count == 1){
             GoodsRewardItem item = _goodsItems[0];
-            // The delivery state comes from the first entry, which holds for a lone physical prize
-            // only if that entry is the one that gave it.
-            LuckyChargeMyRecordData recordData = _data[0];
+            // The delivery state comes from the entry that gave the lone physical prize.
+            LuckyChargeMyRecordData recordData = _goodsRecord;
             if(item.typ == (int)GoodsRewardType.card){
                 _pinNode.gameObject.SetActive(true);
                 _pinNo.text = item.cardPin;
@@ -217,7 +218,7 @@ public class UILuckChargeReward : UISingletonWindow<UILuckChargeReward>
 		if (_goodsItems.Count == 1)
 		{
 			GoodsRewardItem goods = _goodsItems[0];
-            LuckyChargeMyRecordData recordData = _data[0];
+            LuckyChargeMyRecordData recordData = _goodsRecord;
 
             UIGoodsDeliverData data = new UIGoodsDeliverData();
             data.reward = goods;
