@@ -42,6 +42,7 @@ namespace Modules_Lobby
             // With no URL and no default sprite, the image and its visibility are left unchanged.
             if (string.IsNullOrEmpty(url))
             {
+                _url = "";
                 if (_defaultSprite != null)
                 {
                     _image.sprite = _defaultSprite;
