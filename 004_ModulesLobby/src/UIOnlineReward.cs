@@ -74,8 +74,8 @@ namespace Modules_Lobby
             _restProgressLabel= transform.Find("rest_progress_label").GetComponent<Text>();
 
             _slotRollNodeList.Clear();
-            // Exactly five reels; PlaySlotRollAnim pads rewards to this width, so a value with
-            // more than five digits would index past the list.
+            // Exactly five reels; PlaySlotRollAnim pads rewards to this width, and a value with
+            // more than five digits shows only its last five.
             for(int i=0; i < 5; i++ )
             {
                 _slotRollNodeList.Add(transform.Find(string.Format("RollNode/slot_roll_{0}",i)).GetComponent<RectTransform>());
@@ -229,6 +229,10 @@ namespace Modules_Lobby
                 var value = StringUtils.ToInt(number);
                 moveTargetVauleList.Add(value);
             }
+            if( moveTargetVauleList.Count > _slotRollNodeList.Count )
+            {
+                moveTargetVauleList.RemoveRange(0, moveTargetVauleList.Count - _slotRollNodeList.Count);
+            }
             foreach( var rectTr in _slotRollNodeList)
             {
                 rectTr.AnchoredPositionY(_rollHeight);
@@ -371,7 +375,7 @@ namespace Modules_Lobby
                     chipsValue = reward.count;
                 }
             }
-            // Without chips no roll plays, so the buttons stay as the earlier call left them.
+            // Without chips no roll plays, so the buttons and reward window are handled directly.
             if(chipsValue > 0 )
             {
                 CDebug.Log(DebugType.System, "[OnlineRewardPanel OnRockerClick] chipsValue = {0}" , chipsValue); 
@@ -379,6 +383,11 @@ namespace Modules_Lobby
                 _rockerAnim.AnimationState.SetAnimation(0, "OnlineRewardRockerAnim1", false).Complete += UIOnlineRewardRockerComplete;
                 PlaySlotRollAnim(chipsValue);
             }  
+            else
+            {
+                UpdateRockerBtnStatus();
+                UIReward.Show(_rewards , null);
+            }
             // The red dots are cleared once none are waiting; they are not set again here when
             // some remain.
             if(_restCount <= 0)
