@@ -167,9 +167,13 @@ namespace Modules_Lobby {
 
             //商品列表
             _miniLoading.PlayLoadingAnim();
-            // Requests the chips list directly instead of through the toggle, so the chips tab is
+            // Selects the chips toggle, requesting directly when it is already on, so the chips tab is
             // always the one loaded first on each show.
-            OnChipsToggleChanged(true);
+            if (_chipsToggle.isOn) {
+                OnChipsToggleChanged(true);
+            } else {
+                _chipsToggle.isOn = true;
+            }
             // 获取充值渠道列表
             if (Global.user.enableLocalPay > 0) {
                 Singleton<PaymentInfo>.Instance.GetPaymentChannelData(OnPaymentChannelSucceCallback);
@@ -273,7 +277,7 @@ namespace Modules_Lobby {
                 }
 
                 GameObject obj = UnityEngine.Object.Instantiate(_paymentChannelPrefab);
-                _paymentChannelPrefab.SetActive(true);
+                obj.SetActive(true);
 
                 PaymentChannelBtn item = new PaymentChannelBtn(obj.transform);
                 item.transform.SetParent(_paymentChannelNode, false);
