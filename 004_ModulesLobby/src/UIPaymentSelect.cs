@@ -319,7 +319,7 @@ namespace Modules_Lobby
 			{
 				Close();
 			}
-			else if (_nonBankPayments.Count == 1)
+			else if (_nonBankPayments.Count == 1 && _nonBankPayments[0].channel != IBANKING)
 			{
 				// A single choice skips the picker and starts that payment directly.
 				OnPayItemClick(_nonBankPayments[0]);
