@@ -71,10 +71,12 @@ namespace Modules_Lobby
 
             // param must be a UIPromoterBindInviteShowData. A null param leaves the window as it
             // was last shown.
-            _data = (UIPromoterBindInviteShowData)param;
+            var data = (UIPromoterBindInviteShowData)param;
 
-            if (_data == null)
+            if (data == null)
                 return;
+
+            _data = data;
 
             _currType = _data.type;
 
