@@ -77,6 +77,7 @@ namespace Modules_Lobby
             // OnStart may run again on a reused window; clearing avoids duplicate-key errors from
             // Add below.
             _redDotList.Clear();
+            _panels.Clear();
             _returnBtn = transform.Find("TopNode/returnBtn").GetComponent<Button>();
             _shopBtn = transform.Find("").GetComponent<Button>();
             _chipsValue = transform.Find("TopNode/ChipNode/Text").GetComponent<Text>();
