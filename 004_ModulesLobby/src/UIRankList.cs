@@ -177,7 +177,7 @@ namespace Modules_Lobby
             var rankNo = myRankData.rankNo + 1;
             // A rank of 0 or less after the +1 shows "1000+".
             var rankNoStr = rankNo > 0 ? rankNo + "" : "1000+";
-            rankNoStr = "<size=24><color=FFFFFF>" + rankNoStr + "</color></size>";
+            rankNoStr = "<size=24><color=#FFFFFF>" + rankNoStr + "</color></size>";
             string rankNoStr1 = rankNo > 0 && rankNo <= MAX_RANK_LIST_COUNT ? Language.GetText("RankList.myRankList",rankNo) : Language.GetText("RankList.notOnRankList",true);
 
             _myRank.text = Language.GetText("RankList.myRank", rankNoStr);

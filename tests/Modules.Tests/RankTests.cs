@@ -31,7 +31,7 @@ namespace Modules.Tests
             screen = app.WaitFor(Rows + "0/winChips/winChipsValue \"3M\"");
             Assert.Contains(Rows + "0/rewardChips/rewardChipsValue \"500K\"", screen);
             Assert.Contains(Rows + "4/userInfo/userName \"Guest 10001\"", screen);
-            Assert.Contains(Self + "myRank \"My rank: <size=24><color=FFFFFF>5</color></size>\"", screen);
+            Assert.Contains(Self + "myRank \"My rank: <size=24><color=#FFFFFF>5</color></size>\"", screen);
             Assert.Contains(Self + "myWinChips/myWinChipsValue \"120K\"", screen);
 
             app.Click(Self + "helpBtn");
