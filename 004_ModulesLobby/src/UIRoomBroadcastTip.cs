@@ -272,7 +272,8 @@ namespace Modules_Lobby
         /// </summary>
         public static void Show(string message, bool isHitPot = false, UnityEngine.Events.UnityAction clickCallBack = null, float staytime = 0, bool autoHide = true)
         {
-            _clickCallBack = clickCallBack;
+            if (_queue.Count == 0)
+                _clickCallBack = clickCallBack;
             ShowTip(message, isHitPot, staytime, autoHide, clickCallBack);
         }
 
