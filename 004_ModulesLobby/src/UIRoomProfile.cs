@@ -149,20 +149,20 @@ namespace Modules_Lobby
 
             //处理params
             _openData = (RoomProfileOpenData)param;
-            // A null param falls back to the local user and class 0. The lines after this still
-            // dereference _openData, so a null param throws there.
+            // A null param falls back to the local user, class 0 and game type 0.
             var uid = _openData != null ? _openData.uid.ToLong() : Global.user.uid;
             var classId = _openData != null ? _openData.classId.ToInt() : 0;
+            var type = _openData != null ? _openData.type : (byte)0;
 
             CDebug.Log(DebugType.Normal, "[UIRoomProfile OnShow] uid = {0}", uid);
-            if (_gameNameConfig.ContainsKey(_openData.type))
+            if (_gameNameConfig.ContainsKey(type))
             {
-                _gameNameLabel.text = _gameNameConfig[_openData.type];
+                _gameNameLabel.text = _gameNameConfig[type];
             }
 
             _miniLoading.PlayLoadingAnim();
             //请求个人信息数据
-            ProfileInfo.Instance.GetRoomProfile(uid, _openData.type, classId, OnRepuestProfileDataSucceCallback);
+            ProfileInfo.Instance.GetRoomProfile(uid, type, classId, OnRepuestProfileDataSucceCallback);
         }
 
         /// <summary>
