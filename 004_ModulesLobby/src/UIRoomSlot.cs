@@ -378,6 +378,7 @@ namespace Modules_Lobby
             PlayRollAnim(_rightRollRect, 0.5f);
 
             yield return new WaitUntil(() => { return _rollingCnt == 0; });
+            Coroutine selfHandler = _rollSlotCoroutineHandler;
             //左中右list
             for(int i = 0; i < 3; i++)
             {
@@ -405,7 +406,8 @@ namespace Modules_Lobby
             else
                 _potText.text = rollData.pot.FormatThousands();
 
-            _rollSlotCoroutineHandler = null;
+            if (_rollSlotCoroutineHandler == selfHandler)
+                _rollSlotCoroutineHandler = null;
         }
 
         IEnumerator PlayWinAnim(RoomSlotRollData rollData)
@@ -413,6 +415,8 @@ namespace Modules_Lobby
             PlayAudio("CommonAudios/room_slot_win.ogg");
             if(IsShow)
                 yield return PlayWinAnimWhenSlotShow(rollData);
+            else
+                CommonFuncInfo.ReqeustSyncChips();
         }
 
         IEnumerator PlayPotTextRollAnim(long target)
