@@ -102,8 +102,8 @@ namespace Modules_Lobby
         }
 
         /// <summary>
-        /// Row factory for the winner list. Row objects are cached per index, so a recycled view at
-        /// the same index reuses its earlier wrapper and only has its data refreshed.
+        /// Row factory for the winner list. Row objects are cached per pooled view, so a recycled view
+        /// reuses its own wrapper and only has its data refreshed.
         /// </summary>
         private LoopListViewItem2 OnGetItemByIndex(LoopListView2 listView, int index)
         {
@@ -119,14 +119,15 @@ namespace Modules_Lobby
                 return null;
             LoopListViewItem2 item = listView.NewListViewItem("HitSlotPotPlayerListItem");
             HitSlotPotPlayerListItem rankItem = null;
-            if (_itemList.ContainsKey(index))
+            int itemKey = item.GetInstanceID();
+            if (_itemList.ContainsKey(itemKey))
             {
-                rankItem = _itemList[index];
+                rankItem = _itemList[itemKey];
             }
             else
             {
                 rankItem = new HitSlotPotPlayerListItem(item.transform, index, _slotImgCache);
-                _itemList.Add(index, rankItem);
+                _itemList.Add(itemKey, rankItem);
             }
             if (item.IsInitHandlerCalled == false)
             {
@@ -171,10 +172,10 @@ namespace Modules_Lobby
             UpdatePotInfo(_midImgList, _midPercent, data.potInfo[1]);
             UpdatePotInfo(_smallImgList, _smallPercent, data.potInfo[2]);
             _dataList = data.list;
-            // With an empty winner list the view keeps its previous row count.
+            // The row count always follows the winner list, including when it is empty.
+            _playerList.SetListItemCount(_dataList.Count);
             if (_dataList.Count > 0)
             {
-                _playerList.SetListItemCount(_dataList.Count);
                 _playerList.ResetListView();
             }
         }
