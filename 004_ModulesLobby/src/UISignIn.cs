@@ -224,9 +224,9 @@ namespace Modules_Lobby
             }
             
             float targetPositionX = 0;
-            // Before or at the first milestone, e.g. 3 of 7 days with the chest at x 140 gives x
+            // Before the first milestone, e.g. 3 of 7 days with the chest at x 140 gives x
             // 60, then divided by the slider width.
-            if (cloesedIndex == 0)
+            if (totalDay < rewardConfigs[0].dayIndex)
             {
                 var number = rewardConfigs[0].dayIndex;
                 float fraction = (float) totalDay / number;
