@@ -131,10 +131,12 @@ namespace Modules_Lobby
 
         private IEnumerator HideInternal()
         {
+            var data = _data;
             while (_tweening)
             {
                 yield return 0;
             }
+            if (data != _data) yield break;
             _tweening = true;
             _contentNode.DOPause();
             Tween tween = _contentNode.DOAnchorPos(new Vector2(0, 100), TWEEN_DURATION);
@@ -143,7 +145,7 @@ namespace Modules_Lobby
             _tweening = false;
             // Only the head entry advances the queue, so a second hide of the same notice does not
             // drop the next one.
-            if (_queue.Count != 0 && _queue.Peek() == _data)
+            if (_queue.Count != 0 && _queue.Peek() == data)
             {
                 _queue.Dequeue();
                 ShowNext();
@@ -170,9 +172,9 @@ namespace Modules_Lobby
         private static UnityAction _clickCallBack = null;
         public static void Show(string message, UnityAction clickCallBack = null, float staytime = 2.0f, bool autoHide = true)
         {
-            // Static so the callback is kept between queued notices; it is overwritten again from
-            // the data in OnShow.
-            _clickCallBack = clickCallBack;
+            // Set only when no notice is on screen; it is overwritten again from the data in
+            // OnShow.
+            if (_queue.Count == 0) _clickCallBack = clickCallBack;
 
             ShowTopTip(message, staytime, autoHide, clickCallBack);
         }
