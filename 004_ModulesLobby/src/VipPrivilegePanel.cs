@@ -162,6 +162,7 @@ namespace Modules_Lobby
             {
                 index = VipInfo.GetUnReceiveIndex(vipData.curLevel+1);
             }
+            _unReceiveLoopList.SetListItemCount(-1, false);
             _unReceiveLoopList.MovePanelToItemIndex(index, 0);
 
             _previousBtn.gameObject.SetActive(true);
