@@ -203,6 +203,11 @@ namespace Modules_Lobby
                     _curVipDarwRewardData = data;
                     RunTurntable(index);
                 }
+                else
+                {
+                    isTurning = false;
+                    VipInfo.ShowShopRward(data);
+                }
                 ShowBaseInfo();
                 info.curCrystal = data.curCrystal;
             },()=> {
