@@ -317,6 +317,25 @@ namespace Modules.Tests
         }
 
         [Fact]
+        public void A_result_without_an_earlier_rounds_player_shows_the_slot_as_an_empty_seat()
+        {
+            using var run = new DummyRun(DummyRun.Playing(9, 76));
+            run.App.WaitFor(DummyRun.Buttons + "left_btn");
+            run.Push(System.IO.File.ReadAllText(System.IO.Path.Combine(run.Data, "tcp/0x841c/4c.json")).Replace('"', '\''));
+            run.Push("dummy-over");
+            const string brief = "UIDummyResult/content_mask/MainResultPanel/result_brief_list/DummyResultBriefItem(Clone)#0/";
+            Assert.Contains(brief + "player_info_node/name_label \"Somchai\"", run.App.WaitFor("== UIDummyResult =="));
+            run.Click("UIDummyResult/start_btn", 2);
+            run.App.WaitFor("name_label \"Malee\"");
+
+            run.Push("dummy-deal");
+            run.Push(DummyRun.Even(15));
+            var screen = run.App.WaitFor("== UIDummyResult ==");
+            Assert.DoesNotContain(brief + "player_info_node", screen);
+            Assert.Contains(brief + "null_avatar_icon", screen);
+        }
+
+        [Fact]
         public void The_result_count_down_plays_on_at_another_table_and_Return_leaves_to_the_table_list()
         {
             using var run = new DummyRun();
