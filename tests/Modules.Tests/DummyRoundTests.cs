@@ -290,6 +290,23 @@ namespace Modules.Tests
         }
 
         [Fact]
+        public void An_auto_complete_offer_left_until_the_round_ends_leaves_no_preview_card_in_the_next_hand()
+        {
+            using var run = new DummyRun();
+            run.Push("dummy-deal");
+            run.Push("[{'cmd':'0x9412','fields':[['u32',10001],['u8',3],['u8',37],['u8',1],['u8',55],['u8',0],['u8',1],['u8',7],"
+                + "['u8',34],['u8',76],['u8',53],['u8',54],['u8',25],['u8',41],['u8',73],['u8',15],['u8',1],"
+                + "['u8',2],['u8',53],['u8',54],['u8',1],['u8',55],['u8',1],['u8',55],['u8',1],['u8',3],['u8',25],['u8',41],['u8',73],['u8',0],['u8',76]]}]");
+            run.App.WaitFor(DummyRun.Buttons + "middle_btn [button] \"Dummy.contentWin\"");
+            Assert.Equal(8, run.HandCount()); // the preview adds the pile's ♥7
+            run.Push(DummyRun.Even(1));
+            run.App.WaitFor("name_label \"Malee\"");
+            run.Push("dummy-deal");
+            run.App.Wait(2);
+            Assert.Equal(7, run.HandCount());
+        }
+
+        [Fact]
         public void The_round_end_plays_the_awards_and_opens_the_result_self_first_and_Start_plays_on_at_another_table()
         {
             using var run = new DummyRun(DummyRun.Playing(9, 76));
