@@ -1821,6 +1821,7 @@ namespace Modules_Pokdeng
 			_menuPanel = null;
 			_controlPanel = null;
 			_seatMgr = null;
+			_preemptBankerMgr.OnDestroy();
 			_preemptBankerMgr = null;
 			_chatMgr = null;
 			_giftPackBtn = null;
