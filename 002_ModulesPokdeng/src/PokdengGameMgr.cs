@@ -275,6 +275,7 @@ namespace Modules_Pokdeng
             // A payload of the wrong type gives null here, and the next line then throws.
             this.loginResponseData = recvData as PokdengLoginResponseData;
             CDebug.Log("[OnLoginSuccess] gameStatus = {0}", this.loginResponseData.gameStatus);
+            EventCenter.RemoveListener(PokdengEvent.LogoutSuccess, OnLogoutSuccess);
             EventCenter.AddListener(PokdengEvent.LogoutSuccess, OnLogoutSuccess);
 
             _enterReqData = null;
