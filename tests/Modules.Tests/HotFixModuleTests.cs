@@ -91,6 +91,23 @@ namespace Modules.Tests
             app.WaitFor(RoomList, 20);
         }
 
+        [Fact]
+        public void A_module_file_that_never_comes_gives_the_tile_its_download_icon_back_and_the_game_is_not_entered()
+        {
+            var data = ServerData.Copy();
+            PokdengOnCdn(data, ("assets/modules_pokdeng/pokdeng.ab", new byte[2048]), ("assets/modules_pokdeng/pokdengaudios", new byte[2048]));
+            File.Delete(Path.Combine(data, "cdn/Upload/1.0.0", ServerData.Bundles, "assets/modules_pokdeng/pokdeng.ab"));
+            using var server = StandInServer.Start(data);
+            using var app = LogIn(server);
+            app.Click(Tile);
+            app.WaitUntil(() => app.Screen().Contains(Tile + "/download_panel/icon") || app.Screen().Contains(RoomList), 60, "the download to end");
+            app.Wait(3);
+            var screen = app.Screen();
+            Assert.DoesNotContain(RoomList, screen);
+            Assert.Contains(Tile + "/download_panel/icon", screen);
+            Assert.False(File.Exists(Path.Combine(app.Persistent, Module)), "no manifest marks the module as installed");
+        }
+
         /// <summary>Pushes a broadcast (0x600C) of type 19, the updater's notice, to the lobby.</summary>
         static void PushHotFixNotice(StandInServer server, HostRunner app, JsonObject notice)
         {
