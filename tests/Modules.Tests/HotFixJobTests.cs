@@ -120,6 +120,24 @@ namespace Modules.Tests
         }
 
         [Fact]
+        public void Cancelling_the_repair_question_after_an_MD5_error_closes_it_and_does_not_quit()
+        {
+            var data = ServerData.Copy();
+            var served = Path.Combine(ServerData.Offer(data, "1.0.1", ("lobby/lobby.ab", Bytes(3000, 3))), ServerData.Bundles, "lobby/lobby.ab");
+            File.WriteAllBytes(served, Bytes(3000, 4));
+            using var server = StandInServer.Start(data);
+            using var app = new HostRunner(server.HttpBase + "/");
+            while (!app.WaitUntil(() => Regex.IsMatch(app.Screen(), "An update of|HotFix.cleanCacheTips"), 60, "a dialog").Contains("HotFix.cleanCacheTips"))
+                ClickConfirm(app);
+            app.Click("UIHotFix/clearHotFixBtn");
+            app.WaitFor("\"HotFix.autoRepairTip\"");
+            app.Click("UIHotFix/content/btns/cancelBtn");
+            app.Wait(1);
+            Assert.DoesNotContain("[Application] Quit", app.Log);
+            Assert.DoesNotContain("HotFix.autoRepairTip", app.Screen());
+        }
+
+        [Fact]
         public void Failures_are_reported_with_hall_upload_once_per_kind()
         {
             var data = ServerData.Copy();
