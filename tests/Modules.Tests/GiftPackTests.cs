@@ -139,6 +139,27 @@ namespace Modules.Tests
         }
 
         [Fact]
+        public void Packs_that_come_back_after_a_centre_without_packs_show_again()
+        {
+            using var server = Server(new[] { "pkgCenter" });
+            var center = Path.Combine(server.DataDir, "http/giftpkg/center.json");
+            var packs = File.ReadAllText(center);
+            using var app = Open(server, "BottomNode/Layout/GiftPackBtn");
+            app.WaitFor(Tabs + "2/unCheckText \"GiftPackCenter.packName_JoyPlay\"");
+            app.Click("UIGiftPackCenter/content/closeBtn");
+            app.WaitUntil(() => !app.Screen().Contains("== UIGiftPackCenter =="), 10, "the centre to close");
+
+            Change(server, "giftpkg/center", info => info["list"] = new JsonArray());
+            app.Click("UILobby/content/BottomNode/Layout/GiftPackBtn");
+            app.WaitFor("UITopTip/Text \"GiftPackCenter.withoutGiftPack\"");
+            app.WaitUntil(() => !app.Screen().Contains("== UIGiftPackCenter =="), 10, "the centre to close");
+
+            File.WriteAllText(center, packs);
+            app.Click("UILobby/content/BottomNode/Layout/GiftPackBtn");
+            app.WaitFor(Tabs + "2/unCheckText \"GiftPackCenter.packName_JoyPlay\"", 10);
+        }
+
+        [Fact]
         public void The_payment_choice_opens_the_bank_list_under_iBanking_and_a_bank_pays_on_its_web_page()
         {
             using var server = Server(new[] { "firstTopUp" });
