@@ -159,9 +159,10 @@ namespace Modules_Lobby
 
             LoopListViewItem2 item = listView.NewListViewItem("TaskLotteryRewardRecoreItem");
 
-            // A new wrapper is made on each fetch; binding writes into the pooled item's
-            // transform.
-            TaskLotteryRewardRecoreItem bItem = new TaskLotteryRewardRecoreItem(item.transform);
+            // One wrapper is kept for each pooled item, so a late icon load can see that the
+            // item was bound again.
+            if (item.UserObjectData == null) item.UserObjectData = new TaskLotteryRewardRecoreItem(item.transform);
+            TaskLotteryRewardRecoreItem bItem = (TaskLotteryRewardRecoreItem)item.UserObjectData;
             bItem.BindData(data);
 
             return item;
