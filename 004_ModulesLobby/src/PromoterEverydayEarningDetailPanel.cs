@@ -96,14 +96,18 @@ namespace Modules_Lobby
             // its idle form.
             _scrllTipsCtrl.OnDataSourceLoadMoreFinished();
 
-            // With no data the list count is left as it was, so rows from an earlier non-empty
-            // date may stay until the no-data node covers them.
+            // With no data the list count is set to 0, so no rows from an earlier non-empty date
+            // stay.
             if (_taskDataList.Count > 0)
             {
                 // One extra slot past the data holds the page-loading tip; for 20 loaded rows the
                 // list has 21 items, index 20 being the tip.
                 _scrollList.SetListItemCount(_taskDataList.Count + 1, false);
                 _scrollList.RefreshAllShownItem();
+            }
+            else
+            {
+                _scrollList.SetListItemCount(0, false);
             }
         }
 
