@@ -70,13 +70,16 @@ namespace Modules_Lobby
 
             _topTitleNode.SetActive(_everydayHistoryDataList.Count > 0);
             _notDataNode.SetActive(_everydayHistoryDataList.Count <= 0);
-            // An empty result keeps the previous item count, and the no-data node is shown over
-            // it.
+            // An empty result sets the item count to 0, and the no-data node is shown.
             if (_everydayHistoryDataList.Count > 0)
             {
                 // The +1 reserves the last slot for the page-loading tip row.
                 _scrollList.SetListItemCount(_everydayHistoryDataList.Count + 1, false);
                 _scrollList.RefreshAllShownItem();
+            }
+            else
+            {
+                _scrollList.SetListItemCount(0, false);
             }
 
         }
