@@ -78,6 +78,10 @@ namespace Modules_Lobby
                 _scrollList.SetListItemCount(_everydayEarningDataList.Count + 1, false);
                 _scrollList.RefreshAllShownItem();
             }
+            else
+            {
+                _scrollList.SetListItemCount(0, false);
+            }
         }
 
         private void OnEverydayEarningListDraging()
