@@ -92,12 +92,16 @@ namespace Modules_Lobby
             _notDataNode.SetActive(_totalInivetHistoryDataList.Count <= 0);
 
 
-            // When the list is empty the list count is left as it was.
+            // When the list is empty the list count is set to 0.
             if (_totalInivetHistoryDataList.Count > 0)
             {
                 // Count plus one adds the trailing page-loading row; 10 entries give 11 slots.
                 _scrollList.SetListItemCount(_totalInivetHistoryDataList.Count + 1, false);
                 _scrollList.RefreshAllShownItem();
+            }
+            else
+            {
+                _scrollList.SetListItemCount(0, false);
             }
 
 
