@@ -112,7 +112,11 @@ namespace Modules_Lobby
             _eachEarningDataList = Singleton<PromoterCenterInfo>.Instance.GetEachEarningListByType(_currEarningType);
             _notDataNode.SetActive(_eachEarningDataList.Count <= 0);
             _scrllTipsCtrl.OnDataSourceLoadMoreFinished();
-            if (_eachEarningDataList.Count <= 0) return;
+            if (_eachEarningDataList.Count <= 0)
+            {
+                _scrollList.SetListItemCount(0, false);
+                return;
+            }
             _scrollList.SetListItemCount(_eachEarningDataList.Count+1, false);
             _scrollList.RefreshAllShownItem();
         }
