@@ -51,6 +51,31 @@ namespace Modules.Tests
         }
 
         [Fact]
+        public void Yesterday_s_list_shows_its_rows_again_after_switching_account()
+        {
+            using var server = LoginTests.Server();
+            using var app = LoginTests.LogIn(server);
+            for (int login = 1; login <= 2; login++)
+            {
+                app.WaitFor("Layout/RankBtn [button]");
+                app.Click("UILobby/content/BottomNode/Layout/RankBtn");
+                app.WaitFor(Rows + "0/winChips/winChipsValue \"98M\"");
+                app.Click("UIRankList/content/tabs/yesterdayTab");
+                if (app.Screen().Contains("UIRankList/content/tabs/yesterdayTab [toggle off]")) app.Click("UIRankList/content/tabs/yesterdayTab"); // still on from the first login
+                app.WaitFor(Rows + "0/winChips/winChipsValue \"5M\"", 5);
+                if (login == 2) break;
+                app.WaitFor("UIRankList/content/closeBtn [button]", 5);
+                app.Click("UIRankList/content/closeBtn");
+                app.Click("UILobby/content/BottomNode/Layout/SettingBtn");
+                app.WaitFor("UISetting/content/switchAccountBtn [button]");
+                app.Click("UISetting/content/switchAccountBtn");
+                app.WaitFor(LoginTests.Button("login_guest_btn") + " [button]");
+                app.Wait(0.5);
+                app.Click(LoginTests.Button("login_guest_btn"));
+            }
+        }
+
+        [Fact]
         public void A_champion_reward_shows_its_notice_over_the_rank_list_which_claims_it_and_leads_to_the_mail_box()
         {
             using var server = LoginTests.Server();
