@@ -108,6 +108,26 @@ namespace Modules.Tests
         }
 
         [Fact]
+        public void A_novice_day_without_chips_shows_its_prize_once_each_time_the_tab_opens()
+        {
+            using var server = LoginTests.Server();
+            NoviceOn(server);
+            Change(server, "novice/get_reward_info.json", json => json["info"]["DayInfo"][2]["Reward"] = "{\"gem\":{\"id\":2,\"name\":\"Gem\",\"count\":2,\"icon\":\"\"}}");
+            using var app = OpenWelfareCenter(server);
+            for (int open = 1; open <= 2; open++)
+            {
+                app.WaitFor(Tabs + "LeftTab(Clone)#0/OffText \"NoviceReward.noviceReward\"");
+                app.Click(Tabs + "LeftTab(Clone)#0");
+                app.WaitUntil(() => server.HttpRequests.Count(r => r.Path == "novice/get_reward_info") >= open, 10, "the novice days");
+                app.WaitForAnswers("novice/get_reward_info");
+                Assert.Contains(Novice + "Day3/PrizeText \"<quadType=image id=0 assetId=LuckyCardIcon assetType=globalAssets scale=0.6/>0 + 2 Gems\"", app.WaitFor(Novice + "Day3/PrizeText", 5));
+                app.Click("UIWelfareCenter/Content/CloseBtn");
+                app.WaitUntil(() => !app.Screen().Contains("== UIWelfareCenter =="), 5, "the welfare centre to close");
+                app.Click("UILobby/content/BottomNode/Layout/WelfareCenterBtn");
+            }
+        }
+
+        [Fact]
         public void The_online_reward_spins_the_reels_to_the_claimed_chips_ignores_clicks_meanwhile_and_counts_down_to_the_next()
         {
             using var server = LoginTests.Server();
