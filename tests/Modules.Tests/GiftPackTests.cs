@@ -195,6 +195,28 @@ namespace Modules.Tests
         }
 
         [Fact]
+        public void A_pack_paid_by_banks_only_offers_iBanking_whose_bank_list_pays()
+        {
+            using var server = Server(new[] { "firstTopUp" });
+            var path = Path.Combine(server.DataDir, "http/giftpkg/detail/type=2.json");
+            var json = JsonNode.Parse(File.ReadAllText(path));
+            var list = json["info"]["paymentList"].AsArray();
+            var banks = new[] { list[3].DeepClone(), list[4].DeepClone() };
+            list.Clear();
+            foreach (var bank in banks) list.Add(bank);
+            File.WriteAllText(path, json.ToJsonString());
+            using var app = Open(server, "TopNode/TopRightBtns/FirstChargeBtn");
+            app.WaitFor(First + "buyBtn [button] \"35THB\"");
+            app.Click(First + "buyBtn");
+            app.WaitFor("UIPaymentSelect/content/list/Viewport/Content/PayItem(Clone)/arrow", 5);
+            app.Click("UIPaymentSelect/content/list/Viewport/Content/PayItem(Clone)");
+            app.WaitFor("UIPaymentSelect/content/bankList/BankItem(Clone)#1 [button]", 5);
+            app.Click("UIPaymentSelect/content/bankList/BankItem(Clone)#1");
+            app.WaitUntil(() => app.Log.Contains("[UniWebView stand-in] Load https://pay.example.com/bank?order=1002"), 10, "the bank's page");
+            Assert.Equal("pkg102-kbank", server.HttpRequests.Single(r => r.Path == "pay/recharge_mol_bank").Form["paymentId"]);
+        }
+
+        [Fact]
         public void A_delivery_closes_the_pack_and_shows_the_reward()
         {
             using var server = Server(new[] { "firstTopUp" });
