@@ -149,6 +149,23 @@ namespace Modules.Tests
         }
 
         [Fact]
+        public void An_online_reward_of_more_than_five_digits_spins_the_reels_and_shows_the_reward()
+        {
+            using var server = LoginTests.Server();
+            var path = Path.Combine(server.DataDir, "http/online_reward/receive.json");
+            File.WriteAllText(path, File.ReadAllText(path).Replace("3500", "123456"));
+            using var app = OpenWelfareCenter(server);
+            app.WaitFor(Tabs + "LeftTab(Clone)#1/OffText \"OnlineReward.onlineReward\"");
+            app.Click(Tabs + "LeftTab(Clone)#1");
+            app.WaitFor(Online + "rest_progress_label \"2/5\"");
+
+            app.Click(Online + "CommonSmallBtn");
+            var screen = app.WaitFor("UIReward/content/rewards/Item(Clone)/RewardItem/count \"123.45K\"", 10);
+            Assert.DoesNotContain("== UILogWin ==", screen);
+            app.WaitFor(Online + "CommonSmallBtn/Text \"OnlineReward.residueTime0", 5);
+        }
+
+        [Fact]
         public void A_count_down_that_ends_asks_for_the_online_reward_info_again()
         {
             using var server = LoginTests.Server();
