@@ -128,8 +128,8 @@ namespace Modules_Lobby
         }
 
         /// <summary>
-        /// Going back from the detail view returns to the per-day tab; if it was already on, no
-        /// toggle event reopens its panel.
+        /// Going back from the detail view returns to the per-day tab; IsOn runs the tab's handler
+        /// even when it was already on, so its panel reopens.
         /// </summary>
         void OnEverydayEarningDetailReturn(object agr)
         {
