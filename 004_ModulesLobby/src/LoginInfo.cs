@@ -242,7 +242,7 @@ namespace Modules_Lobby
             CDebug.Log(DebugType.Temp, "[LoginMgr Login] loginType = {0}", loginType);
 
             // 游客登录
-            if (loginType == (int)LoginType.Guest)
+            if (loginType == LoginType.Guest)
             {
                 ExecuteLoginProgress();
                 return;
@@ -261,20 +261,20 @@ namespace Modules_Lobby
             switch (loginType)
             {
                 // Fb
-                case (int)LoginType.Facebook:
+                case LoginType.Facebook:
                     FbManager.FBLogin(OnPlatformLoginSuccess, OnPlatformLoginFail);
                     break;
                 // Line
-                case (int)LoginType.Line:
+                case LoginType.Line:
                     var scopes = new[] { "profile" };
                     LineSDK.Instance.Login(scopes, OnLineLoginCallback);
                     break;
                 // Google
-                case (int)LoginType.Google:
+                case LoginType.Google:
                     GoogleLoginManager.GoogleLogin(true, OnGoogleLoginCallback);
                     break;
                 // iOS Apple登录
-                case (int)LoginType.Apple:
+                case LoginType.Apple:
                     AppleLoginManager.AppleLogin(OnAppleGetTokenCallback);
                     break;
             }
@@ -290,7 +290,7 @@ namespace Modules_Lobby
             if (errorCode == 0 && userId.Length > 2)
             {
                 WriteCacheFbOrLineAccessToken(userId);
-                AutoLoginType = (int)LoginType.Apple;
+                AutoLoginType = LoginType.Apple;
                 ExecuteLoginProgress();
             }
             else
@@ -314,7 +314,7 @@ namespace Modules_Lobby
                     WriteCacheFbOrLineAccessToken(LineSDK.Instance.CurrentAccessToken.Value);
                     // Auto-login is stored only after a successful platform login, so a cancelled
                     // or failed attempt does not become the default next launch.
-                    AutoLoginType = (int)LoginType.Line;
+                    AutoLoginType = LoginType.Line;
                     ExecuteLoginProgress();
                 },
                 (error) => {
@@ -335,7 +335,7 @@ namespace Modules_Lobby
             CDebug.Log(DebugType.Temp, "[LoginMgr OnPlatformLoginSuccess] hasToken = {0}", !string.IsNullOrEmpty(token));
             WriteCacheFbOrLineAccessToken(token);
             ExecuteLoginProgress();
-            AutoLoginType = (int)LoginType.Facebook;
+            AutoLoginType = LoginType.Facebook;
         }
 
         /// <summary>
@@ -363,7 +363,7 @@ namespace Modules_Lobby
                 return;
             }
             WriteCacheFbOrLineAccessToken(token);
-            AutoLoginType = (int)LoginType.Google;
+            AutoLoginType = LoginType.Google;
             ExecuteLoginProgress();
         }
 
@@ -419,19 +419,19 @@ namespace Modules_Lobby
                 if (Global.user.isNewUser == 1)
                 {
                     UnityEngine.Debug.Log("Global.loginType======="+ Global.loginType);
-                    if (Global.loginType == (int)LoginType.Facebook)
+                    if (Global.loginType == LoginType.Facebook)
                     {
                         AdjustSDK.TrackEvent(AdjustSDK.FacebookRegister);
                     }
-                    else if (Global.loginType == (int)LoginType.Line)
+                    else if (Global.loginType == LoginType.Line)
                     {
                         AdjustSDK.TrackEvent(AdjustSDK.LineRegister);
                     }
-                    else if (Global.loginType == (int)LoginType.Google)
+                    else if (Global.loginType == LoginType.Google)
                     {
                         AdjustSDK.TrackEvent(AdjustSDK.GoogleRegister);
                     }
-                    else if (Global.loginType == (int)LoginType.Apple)
+                    else if (Global.loginType == LoginType.Apple)
                     {
                         AdjustSDK.TrackEvent(AdjustSDK.AppleRegister);
                     }
@@ -555,7 +555,7 @@ namespace Modules_Lobby
             }
 
             // 发送Fb/Line信息
-            if (Global.loginType != (int)LoginType.Guest)
+            if (Global.loginType != LoginType.Guest)
             {
                 var token = ReadCacheFbOrLineAccessToken();
                 var cacheId = ReadCacheFbOrLineId();
@@ -767,16 +767,16 @@ namespace Modules_Lobby
             string key = "";
             switch (Global.loginType)
             {
-                case (int)LoginType.Facebook:
+                case LoginType.Facebook:
                     key = "FbIdCache";
                     break;
-                case (int)LoginType.Line:
+                case LoginType.Line:
                     key = "LineIdCache";
                     break;
-                case (int)LoginType.Google:
+                case LoginType.Google:
                     key = "GoogleIdCache";
                     break;
-                case (int)LoginType.Apple:
+                case LoginType.Apple:
                     key = "AppleIdCache";
                     break;
             }
@@ -799,16 +799,16 @@ namespace Modules_Lobby
             string key = "";
             switch (Global.loginType)
             {
-                case (int)LoginType.Facebook:
+                case LoginType.Facebook:
                     key = "FbAccessTokenCache";
                     break;
-                case (int)LoginType.Line:
+                case LoginType.Line:
                     key = "LineAccessTokenCache";
                     break;
-                case (int)LoginType.Google:
+                case LoginType.Google:
                     key = "GoogleAccessTokenCache";
                     break;
-                case (int)LoginType.Apple:
+                case LoginType.Apple:
                     key = "AppleAccessTokenCache";
                     break;
             }
@@ -828,16 +828,16 @@ namespace Modules_Lobby
             string key = "";
             switch (Global.loginType)
             {
-                case (int)LoginType.Facebook:
+                case LoginType.Facebook:
                     key = "FbIdCache";
                     break;
-                case (int)LoginType.Line:
+                case LoginType.Line:
                     key = "LineIdCache";
                     break;
-                case (int)LoginType.Google:
+                case LoginType.Google:
                     key = "GoogleIdCache";
                     break;
-                case (int)LoginType.Apple:
+                case LoginType.Apple:
                     key = "AppleIdCache";
                     break;
             }
@@ -862,16 +862,16 @@ namespace Modules_Lobby
             string key = "";
             switch (Global.loginType)
             {
-                case (int)LoginType.Facebook:
+                case LoginType.Facebook:
                     key = "FbAccessTokenCache";
                     break;
-                case (int)LoginType.Line:
+                case LoginType.Line:
                     key = "LineAccessTokenCache";
                     break;
-                case (int)LoginType.Google:
+                case LoginType.Google:
                     key = "GoogleAccessTokenCache";
                     break;
-                case (int)LoginType.Apple:
+                case LoginType.Apple:
                     key = "AppleAccessTokenCache";
                     break;
             }
@@ -894,25 +894,25 @@ namespace Modules_Lobby
         public void ClecnFBAndLineTokenCache()
         {
             CDebug.Log(DebugType.Temp, "[LoginInfo ClecnFBAndLineTokenCache] _lastLoginType = {0}", _lastLoginType);
-            if (_lastLoginType == (int)LoginType.Facebook)
+            if (_lastLoginType == LoginType.Facebook)
             {
                 FbManager.FBLogout();
                 PlayerPrefs.SetString("FbAccessTokenCache", "");
                 PlayerPrefs.SetString("FbIdCache", "");
             }
-            else if (_lastLoginType == (int)LoginType.Line)
+            else if (_lastLoginType == LoginType.Line)
             {
                 LineSDK.Instance.Logout(LineLogoutCallback);
                 PlayerPrefs.SetString("LineAccessTokenCache", "");
                 PlayerPrefs.SetString("LineIdCache", "");
             }
-            else if (_lastLoginType == (int)LoginType.Google)
+            else if (_lastLoginType == LoginType.Google)
             {
                 GoogleLoginManager.GoogleLogout();
                 PlayerPrefs.SetString("GoogleAccessTokenCache", "");
                 PlayerPrefs.SetString("GoogleIdCache", "");
             }
-            else if (_lastLoginType == (int)LoginType.Apple)
+            else if (_lastLoginType == LoginType.Apple)
             {
                 PlayerPrefs.SetString("AppleAccessTokenCache", "");
                 PlayerPrefs.SetString("AppleIdCache", "");
