@@ -253,7 +253,7 @@ namespace Modules_Dummy
             _endCountTime = DummyWorld.DateTimeUtils.GetTimeStamp(true) + _countTime;
             _curCountTime = DummyWorld.DateTimeUtils.GetTimeStamp(true) - _startCountTime;
 
-            SetProgressTimerPercentage((float)lt / (float)_countTime);
+            SetProgressTimerPercentage((float)lt / _countTime);
 
             _seatCountdownHandle = UIDummy.StartCoroutine(UpdateProgress());
         }

@@ -182,7 +182,7 @@ namespace Modules_Dummy
                     score = packet.ReadInt(),
                     dummyCount = packet.ReadUByte()
                 };
-                data.dummys = new List<DummyCardListData>((int)data.dummyCount);
+                data.dummys = new List<DummyCardListData>(data.dummyCount);
                 for (int j = 0; j < data.dummyCount; j++)
                 {
                     DummyCardListData dummyCardList = new DummyCardListData();
@@ -273,7 +273,7 @@ namespace Modules_Dummy
             direction = packet.ReadUByte();
             playerCount = packet.ReadUByte();
             // The capacity is taken from the count byte, so it is at most 255.
-            players = new List<PlayerData>((int)playerCount);
+            players = new List<PlayerData>(playerCount);
             for (int i = 0; i < playerCount; i++)
             {
                 PlayerData player = new PlayerData()
@@ -310,7 +310,7 @@ namespace Modules_Dummy
             bankerSeatId = packet.ReadUByte();
             direction = packet.ReadUByte();
             playerCount = packet.ReadUByte();
-            players = new List<PlayerData>((int)playerCount);
+            players = new List<PlayerData>(playerCount);
             for (int i = 0; i < playerCount; i++)
             {
                  PlayerData player = new PlayerData()
@@ -329,7 +329,7 @@ namespace Modules_Dummy
             // cardCount is still read.
             if (isSelf == 1)
             {
-                cards = new int[(int)cardCount];
+                cards = new int[cardCount];
                 for (int i = 0; i < cardCount; i++)
                 {
                     cards[i] = packet.ReadUByte();
@@ -367,13 +367,13 @@ namespace Modules_Dummy
             heapLeftCount = packet.ReadUByte();
             publicCardCount = packet.ReadUByte();
             // Public cards are always present here, unlike in the login response.
-            publicCards = new int[(int)publicCardCount];
+            publicCards = new int[publicCardCount];
             for (int i = 0; i < publicCardCount; i++)
             {
                 publicCards[i] = packet.ReadUByte();
             }
             playerCount = packet.ReadUByte();
-            players = new List<PlayerData>((int)playerCount);
+            players = new List<PlayerData>(playerCount);
             for (int i = 0; i < playerCount; i++)
             {
                 PlayerData player = new PlayerData()
@@ -414,7 +414,7 @@ namespace Modules_Dummy
             if (isSelf == 1)
             {
                 privateCardCount = packet.ReadUByte();
-                privateCards = new int[(int)privateCardCount];
+                privateCards = new int[privateCardCount];
                 for (int j = 0; j < privateCardCount; j++)
                 {
                     privateCards[j] = packet.ReadUByte();

@@ -1198,7 +1198,7 @@ namespace Modules_Dummy
                 if (playerStatus >= DummyPlayerStatus.SpeakFirstPhrase && playerStatus < DummyPlayerStatus.SpeakLastPhrase)
                 {
                     CDebug.Log(DebugType.Info, "[SetSelfStatusAfterReconnect] playerStatus = {0} {1} {2} {3}", playerStatus, tempSeat.GetSeatUid(), _speakTime, leftTime);
-                    tempSeat.RunTimer((int)_speakTime, (int)leftTime);
+                    tempSeat.RunTimer(_speakTime, (int)leftTime);
                 }
                 if (IsSelfUid(tempSeat.GetSeatUid()))
                 {
@@ -1257,7 +1257,7 @@ namespace Modules_Dummy
             // A negative remaining time is clamped to 0.
             int time = data.leftTime > 0 ? data.leftTime : 0;
 
-            _alarmClock.StartCount((int)time);
+            _alarmClock.StartCount(time);
             _tableTipLabel.gameObject.SetActive(false);
             if (!_alreadyFastStart)
             {
@@ -2363,7 +2363,7 @@ namespace Modules_Dummy
             }
             if(!_sitDownPlayers.ContainsKey((int)uid))
             {
-                _sitDownPlayers.Add((int)uid, (int)seatId);
+                _sitDownPlayers.Add((int)uid, seatId);
             }
         }
 
