@@ -908,9 +908,8 @@ namespace Modules_Pokdeng
         public override void Decode(Packet packet)
         {
             rank = packet.ReadUInt();
-            // Read as raw ints and cast; the cast keeps the same bits.
-            left = (int)packet.ReadInt();
-            total = (int)packet.ReadInt();
+            left = packet.ReadInt();
+            total = packet.ReadInt();
         }
     }
 
@@ -924,7 +923,7 @@ namespace Modules_Pokdeng
         {
             minBet = packet.ReadLong();
             nextBet = packet.ReadLong();
-            time = (int)packet.ReadInt();
+            time = packet.ReadInt();
         }
     }
 

@@ -66,7 +66,7 @@ namespace Modules_Pokdeng
             // strings with an empty fallback.
             targetUid = StringUtils.ToString(PokdengConfig.SysBankerUid, "");
             targetSeatId = StringUtils.ToString(PokdengConfig.sysBankerSeatId, "");
-            RequestUseMagic(GameProtocol.POKDENG, (int)UIPokdeng.Instance.PlayerSelf.SeatId, targetUid, targetSeatId, magicId, () =>
+            RequestUseMagic(GameProtocol.POKDENG, UIPokdeng.Instance.PlayerSelf.SeatId, targetUid, targetSeatId, magicId, () =>
             {
                 // The panel closes only on success; on failure it stays open.
                 Hide();

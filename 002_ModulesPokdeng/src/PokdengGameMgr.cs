@@ -92,7 +92,7 @@ namespace Modules_Pokdeng
                     if (_online != null)
                     {
                         CDebug.Log("[PokdengGameMgr OnEnterPokdeng]online.ip = {0} online.port = {1}", _online.ip, _online.port);
-                        this._enterReqData.tid = (uint)_online.tid;
+                        this._enterReqData.tid = _online.tid;
                         this._enterReqData.svrInfo = new NetWorkEndPoint(_online.ip, _online.port);
                     }
                 }

@@ -72,7 +72,7 @@ namespace Modules_Pokdeng
             // With newVersion 1, an extra trailing byte with value 15 is sent.
             if (this.newVersion == 1)
             {
-                packet.WriteUByte((byte)15);
+                packet.WriteUByte(15);
             }
 
             return packet;

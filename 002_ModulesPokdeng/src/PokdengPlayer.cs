@@ -98,9 +98,9 @@ namespace Modules_Pokdeng
         {
             get
             {
-                // Compares as long because Global.user.uid may have a different type; needs
+                // The uint uid and the int Global.user.uid compare as long; needs
                 // PlayerData to be set first.
-                if ((long)_playerData.uid == Global.user.uid)
+                if (_playerData.uid == Global.user.uid)
                     return true;
                 else
                     return false;

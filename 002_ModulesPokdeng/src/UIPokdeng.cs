@@ -205,7 +205,7 @@ namespace Modules_Pokdeng
 			Dictionary<int, int> dictionary = new Dictionary<int, int>();
 			foreach (KeyValuePair<uint, PokdengPlayer> item in _playerDicInGame)
 			{
-				dictionary.Add((int)item.Key, (int)item.Value.SeatId);
+				dictionary.Add((int)item.Key, item.Value.SeatId);
 			}
 			return dictionary;
 		}
@@ -974,7 +974,7 @@ namespace Modules_Pokdeng
 			// Total span of the deal animation: the last card is dealt at index (players - 1) +
 			// (cards - 1) * players. Example: 4 players and 2 cards give 0.3 + (3 + 4) * 0.08 =
 			// 0.86 seconds.
-			float allDelayTime = startDelay + (float)(dealPlayerList.Count - 1 + (dealData.dealCardCount - 1) * dealPlayerList.Count) * interval;
+			float allDelayTime = startDelay + (dealPlayerList.Count - 1 + (dealData.dealCardCount - 1) * dealPlayerList.Count) * interval;
 			for (int i = 0; i < dealData.dealCardCount; i++)
 			{
 				for (int j = 0; j < dealPlayerList.Count; j++)
@@ -984,7 +984,7 @@ namespace Modules_Pokdeng
 						// Cards go out round by round, one per player in list order, each 0.08s
 						// after the previous one. With 4 players, card 1 of player 2 starts at 0.3
 						// + (2 + 4) * 0.08 = 0.78 seconds.
-						delay = startDelay + (float)(j + i * dealPlayerList.Count) * interval;
+						delay = startDelay + (j + i * dealPlayerList.Count) * interval;
 						// Copies of the loop variables for the callback, so each closure keeps its
 						// own round and delay.
 						int cardRound = i;
