@@ -157,7 +157,7 @@ namespace Modules_Lobby
             if (_itemList.ContainsKey(hash))
             {
                 //已经存在
-                item =                    _itemList[hash] as ExchangeGoodsItem;
+                item =                    _itemList[hash];
             }
             else
             {

@@ -837,7 +837,7 @@ namespace Modules_Lobby
             {
                 // The zero-based index of the last loaded page. With 25 rows and a page size of
                 // 10, ceil(2.5) - 1 = 2.
-                return Mathf.CeilToInt((float)rankList.Count / (float)rankPageSize) - 1;   //统计页数
+                return Mathf.CeilToInt((float)rankList.Count / rankPageSize) - 1;   //统计页数
             }
             // An empty or missing list counts as page 0.
             return 0;   

@@ -91,7 +91,7 @@ namespace Modules_Lobby
             if (_itemList.ContainsKey(hash))
             {
                 //已经存在
-                item =                    _itemList[hash] as LuckyCardRecordItem;
+                item =                    _itemList[hash];
             }
             else
             {

@@ -313,7 +313,7 @@ namespace Modules_Lobby
                 // 0.25 segment adds 0.15.
                 if (activation < curActivation)
                 {
-                    pro += ((float)activation / (float)curActivation) * needRate;
+                    pro += ((float)activation / curActivation) * needRate;
                 }
                 else
                 {

@@ -41,7 +41,7 @@ namespace Modules_Lobby
 				this.link = this.ReadUByte();
 				this.bodyLen = this.ReadShort();
 				this.gameApp = this.ReadUByte();
-				this.stream.Position = (long)Packet.HEAD_LEN;
+				this.stream.Position = Packet.HEAD_LEN;
 			}
 			else
 			{
@@ -255,13 +255,13 @@ namespace Modules_Lobby
 				return null;
 			}
 			short num = this.ReadShort();
-			if (this.reader.BaseStream.Position > this.reader.BaseStream.Length - (long)num)
+			if (this.reader.BaseStream.Position > this.reader.BaseStream.Length - num)
 			{
 				CDebug.Log(DebugType.APP, "[Packet] ReadString Error", new object[0]);
 				return null;
 			}
-			byte[] array = new byte[(int)num];
-			array = this.reader.ReadBytes((int)num);
+			byte[] array = new byte[num];
+			array = this.reader.ReadBytes(num);
 			return Encoding.UTF8.GetString(array).Replace("\0", "");
 		}
 		public byte[] ReadBytes()

@@ -246,7 +246,7 @@ namespace Modules_Lobby
             {
                 // Zero-based index of the last loaded page: 25 rows with pageSize 10 gives
                 // ceil(2.5) - 1 = 2.
-                return Mathf.CeilToInt((float)rankList.Count / (float)pageSize) - 1;
+                return Mathf.CeilToInt((float)rankList.Count / pageSize) - 1;
             }
             else return 0;
         }

@@ -79,7 +79,7 @@ namespace Modules_Lobby
                 _rankIcon.sprite = _spriteCache.Get("rankList_trophy" + rankIndex);
                 _rankIcon.gameObject.SetActive(true);
                 _rankNum.gameObject.SetActive(false);
-                _userName.color = new Color32((byte)255, (byte)255, (byte)255, (byte)255);
+                _userName.color = new Color32(255, 255, 255, 255);
                 _winChipsValue.color = new Color32(0xd7, 0xf0, 0x39, 0xff);
             }
             else

@@ -140,7 +140,7 @@ namespace Modules_Lobby
                 foreach (ProxyData proxyData in Global.user.proxy)
                 {
                     LogWriter.WriteDebugLog($"[SocketMgr ReConnectProxy] proxy  =  {proxyData.ip} {proxyData.port}");
-                    NetWorkEndPoint networkEndPoint = new NetWorkEndPoint((string) proxyData.ip, (ushort) proxyData.port);
+                    NetWorkEndPoint networkEndPoint = new NetWorkEndPoint(proxyData.ip, proxyData.port);
                     ConnectProxy(networkEndPoint);
                 }
             }

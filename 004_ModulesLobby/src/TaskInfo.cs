@@ -374,7 +374,7 @@ namespace Modules_Lobby
             {
                 // Pages already loaded, rounded up: 23 rows with pageSize 10 gives 3. An empty
                 // list still counts as page 1.
-                return Mathf.CeilToInt((float)_lastWeekLotteryList.Count / (float)pageSize);
+                return Mathf.CeilToInt((float)_lastWeekLotteryList.Count / pageSize);
             }
             return 1;
         }
@@ -383,7 +383,7 @@ namespace Modules_Lobby
         {
             if (_thisWeekLotteryList != null && _thisWeekLotteryList.Count > 0)
             {
-                return Mathf.CeilToInt((float)_thisWeekLotteryList.Count / (float)pageSize);
+                return Mathf.CeilToInt((float)_thisWeekLotteryList.Count / pageSize);
             }
             return 1;
         }
@@ -392,7 +392,7 @@ namespace Modules_Lobby
         {
             if (_selfHistoryLotteryList != null && _selfHistoryLotteryList.Count > 0)
             {
-                return Mathf.CeilToInt((float)_selfHistoryLotteryList.Count / (float)pageSize);
+                return Mathf.CeilToInt((float)_selfHistoryLotteryList.Count / pageSize);
             }
             return 1;
         }

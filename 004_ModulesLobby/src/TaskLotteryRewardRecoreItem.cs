@@ -150,9 +150,9 @@ namespace Modules_Lobby
                 // Type 5 opens the address editor and type 4 opens the phone editor. Any other
                 // type does nothing on this branch.
                 if (goodsReward.typ == 5)
-                    UISingletonWindow<UIDeliverEditAddress>.Instance.Open((object)data1);
+                    UISingletonWindow<UIDeliverEditAddress>.Instance.Open(data1);
                 else if (goodsReward.typ == 4)
-                    UISingletonWindow<UIDeliverEditPhone>.Instance.Open((object)data1);
+                    UISingletonWindow<UIDeliverEditPhone>.Instance.Open(data1);
             }
             else if (GoodsDeliverInfo.CanLookUp(this._recoreDate.status))
             {
@@ -163,7 +163,7 @@ namespace Modules_Lobby
                 // The look-up screen receives the delivery id as orderId, while the edit screens
                 // above receive it as deliverId.
                 data.orderId = this._recoreDate.deliverID;
-                UISingletonWindow<UIGoodsDeliver>.Instance.Open((object)data);
+                UISingletonWindow<UIGoodsDeliver>.Instance.Open(data);
             }
         }
     }

@@ -81,7 +81,7 @@ namespace Modules_Lobby
             this._taskLabel.text = this._itemData.name;
             // The slider value is progress divided by goal, for example 3/5 gives 0.6. A goal of 0
             // gives Infinity or NaN instead of throwing.
-            this._taskProgress.value = (float)this._itemData.progress / (float)this._itemData.goal;
+            this._taskProgress.value = (float)this._itemData.progress / this._itemData.goal;
             this._taskProgressLabel.text = string.Concat(this._itemData.progress, "/", this._itemData.goal);
             // Reward icons are rebuilt on every bind, so old children are cleared first to avoid
             // duplicates.

@@ -1014,7 +1014,7 @@ namespace Modules_Lobby
             var width = _resolutionWidths[index];
             // Keeps the current aspect ratio. For example, 1344 wide from 1920x1080 gives 1080 *
             // 1344 / 1920 = 756. The product is computed in int.
-            var height = (int)(currentHeight * width / currentWidth);
+            var height = currentHeight * width / currentWidth;
             // The third argument requests fullscreen mode.
             Screen.SetResolution(width, height, true);
             CDebug.Log(DebugType.Normal, "[UILobby OnUpdateLobbyAnimFreezeStatus] width = {0} height = {1} currentWidth = {2} currentHeight = {3} UILobby.Instance.IsOpened = {4}",

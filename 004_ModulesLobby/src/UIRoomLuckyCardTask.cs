@@ -281,7 +281,7 @@ namespace Modules_Lobby
 			RewardDatas _rewardDatas = _curTaskData.GetRewardDatas();
 			_extendTaskLuckyCardValue.text = _rewardDatas.Foca.FormatBigInt();
 			// totalProcess is assumed to be non-zero; for example, 3 of 10 sets the slider to 0.3.
-			_processSlider.value = (float)_curTaskData.currentProcess / (float)_curTaskData.totalProcess;
+			_processSlider.value = (float)_curTaskData.currentProcess / _curTaskData.totalProcess;
 			_processText.text = _curTaskData.currentProcess.FormatThousands() + "/" + _curTaskData.totalProcess.FormatThousands();
 
 			//领取任务信息

@@ -81,7 +81,7 @@ namespace Modules_Lobby {
         }
 
         private IEnumerator CheckTimeoutClose (int timeout) {
-            yield return Yielders.GetWaitForSeconds ((float) timeout);
+            yield return Yielders.GetWaitForSeconds (timeout);
             Close ();
         }
 

@@ -75,7 +75,7 @@ namespace Modules_Lobby
 			var rectSize = _image.rectTransform.sizeDelta;
 			// Picks the smaller ratio so the picture fits both limits and keeps its aspect; e.g.
 			// 2172x607 gives 0.5 and 1086x303.5.
-			float scale = _maxWidth / rectSize.x < _maxHeight / rectSize.y ? _maxWidth / (float)rectSize.x : _maxHeight / (float)rectSize.y;
+			float scale = _maxWidth / rectSize.x < _maxHeight / rectSize.y ? _maxWidth / rectSize.x : _maxHeight / rectSize.y;
 			_image.rectTransform.sizeDelta = new Vector2(rectSize.x * scale, rectSize.y * scale);
 		}
 	}

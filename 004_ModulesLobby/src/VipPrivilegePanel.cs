@@ -125,7 +125,7 @@ namespace Modules_Lobby
             _progressLight.SetActive(vipData.curPoints > 0);
             // The ratio of points to the next level. For example, 250/1000 fills a quarter of the
             // slider.
-            _levelSlider.value = (float)vipData.curPoints / (float)vipData.totalPoints;
+            _levelSlider.value = (float)vipData.curPoints / vipData.totalPoints;
             _vipPoints.text = vipData.curPoints+"/"+vipData.totalPoints;
             // Level 0 has no perks of its own, so a non-VIP sees the perks of level 1.
             _currentPrivilege.Show(VipInfo.GetVipPrivilegeByLevel(vipData.curLevel == 0 ? 1 : vipData.curLevel));
