@@ -238,12 +238,10 @@ namespace Modules_Dummy
         {
             // Recomputes spacing because SaveCard adds a card before asking for positions.
             UpdateCardSpacing();
-            Vector3 pos = new Vector3();
             // With more than 6 cards, every card after the first is shifted 5 units right, opening
             // a gap after the first card.
             float x = (index != 0 && _pokers.Count > 6) ? index * _pokerSpacing + 5f : index * _pokerSpacing;
-            pos = new Vector3(x, isSaveCard ? -18f : 0, 0);
-            return pos;
+            return new Vector3(x, isSaveCard ? -18f : 0, 0);
         }
 
         /// <summary> 显示牌背/遮罩 </summary>

@@ -82,7 +82,6 @@ namespace Modules_Dummy
 
         private void UpdateDownPanelStatus(bool status)
         {
-            var fromVal = status == true ? _downPanelMoveY : -_downPanelMoveY;
             var toVal = status == true ? -_downPanelMoveY : _downPanelMoveY;
             if (_moveTweener != null)
             {

@@ -387,8 +387,6 @@ namespace Modules_Dummy
             int pokerIdx = GetPokerByValue(value);
             if (pokerIdx < 0)
                 return;
-            DummyPoker poker = _pokers[pokerIdx].poker;
-            Vector2 oldPos = (Vector2)poker.transform.localPosition;
             float newY = select ? _selectPokerY : 0;
             
             SetPokerSelected(value, select);

@@ -108,7 +108,6 @@ namespace Modules_Dummy
         IEnumerator PlayRuleSelectStatusAnim()
         {
             var targetHeight = _isExpand ? _contentBgExpandHeight + _contentBgExtraHeight : _contentBgExtraHeight;  //bg目标高度
-            var moveHeight = targetHeight - _contentBg.sizeDelta.y;    // bg需要移动的距离
             bool moveEnd = _contentBg.sizeDelta.y == targetHeight;     // 是否移动结束
             // Each step moves 15 units. For example, 200 units of text need 14 steps, about 0.22
             // s, and the last one overshoots.

@@ -24,8 +24,7 @@ namespace Modules_Dummy
         {
             get
             {
-                uint self = Convert.ToUInt32(Global.user.uid);
-                return self;
+                return Convert.ToUInt32(Global.user.uid);
             }
         }
 
@@ -509,7 +508,6 @@ namespace Modules_Dummy
             UpdateRegionControllersCurrentStatusSave(true);
             _alreadyShowRecommendPoker = DummyControlRecommendStatus.RecommendSave;
             _currentOperatePhrase = DummyControlPhraseStatus.SaveCardPhrase;
-            byte[] selfPokers = _selfSeatPoker.GetSelectedPokers();
             List<int> selfPokerList = _selfSeatPoker.GetPokerValueList();
             List<DummySavePokerData> result = Singleton<DummyPokerRecommend>.Instance.CalSavePokerRecommend(GetAllRegionDummysCard(), selfPokerList);
             ShowCanSaveCardDummy();
@@ -816,7 +814,6 @@ namespace Modules_Dummy
         {
             byte[] selfPokers = _selfSeatPoker.GetSelectedPokers();
             List<int> selfPokerList = _selfSeatPoker.GetPokerValueList();
-            byte[] publicPokers = _publicCardController.GetSelectedPokers();
             if (selfPokerList.Count == selfPokers.Length && _publicCardController.IsLastCardSelected())
             {
                 _controlPanel.SetConfirmBtnEnable(false);
@@ -984,7 +981,6 @@ namespace Modules_Dummy
                 _controlPanel.PlayShowAnim(DummyControlPanelStart.CompleteHand);
                 return;
             }
-            byte[] selfPokers = _selfSeatPoker.GetSelectedPokers();
             List<int> selfPokerList = _selfSeatPoker.GetPokerValueList();
             List<DummySavePokerData> cards = Singleton<DummyPokerRecommend>.Instance.CalSavePokerRecommend(GetAllRegionDummysCard(), selfPokerList);
             List<List<DummyPokerSuitData>> validPokerList = Singleton<DummyPokerRecommend>.Instance.CalLayPokerRecommend(selfPokerList);
@@ -1173,7 +1169,6 @@ namespace Modules_Dummy
         private void UpdatePlayerStatusAfterReconnect(int seatId, DummyPlayerStatus playerStatus, uint leftTime, DummyPlayerData player)
         {
             DummySeat tempSeat = _seats[seatId - 1];
-            int tempId = tempSeat.GetVirtualSeatId();
             if (playerStatus == DummyPlayerStatus.NotPlayerStart)
             {
                 tempSeat.HideCardStack();
@@ -1232,7 +1227,6 @@ namespace Modules_Dummy
             {
                 _controlPanel.PlayShowAnim(DummyControlPanelStart.Operate);
                 _selfSeatPoker.SetCurrentStatus(DummyControlPanelStart.Operate);
-                byte[] selfPokers = _selfSeatPoker.GetSelectedPokers();
                 List<int> selfPokerList = _selfSeatPoker.GetPokerValueList();
                 List<DummySavePokerData> saveCardLists = Singleton<DummyPokerRecommend>.Instance.CalSavePokerRecommend(GetAllRegionDummysCard(), selfPokerList);
                 List<List<DummyPokerSuitData>> layCardList = Singleton<DummyPokerRecommend>.Instance.CalLayPokerRecommend(selfPokerList);
@@ -1255,9 +1249,7 @@ namespace Modules_Dummy
             DummyFastStartCountDownResponseData data = (DummyFastStartCountDownResponseData)agr;
             CDebug.Log(DebugType.Info, "[UIDummy OnFastStartCountdown] PlayClockAnim");
             // A negative remaining time is clamped to 0.
-            int time = data.leftTime > 0 ? data.leftTime : 0;
-
-            _alarmClock.StartCount(time);
+            _alarmClock.StartCount(data.leftTime > 0 ? data.leftTime : 0);
             _tableTipLabel.gameObject.SetActive(false);
             if (!_alreadyFastStart)
             {
@@ -1719,7 +1711,6 @@ namespace Modules_Dummy
         {
             DummyShow2QResponseData data = (DummyShow2QResponseData)agr;
             DummySeat seat = _seats[data.seatId - 1];
-            int tid = seat.GetVirtualSeatId();
             // A show with 2Q is scored as a Show2Q award through the normal award path.
             if (data.isShow == 1U)
             {
