@@ -11,8 +11,7 @@ namespace Modules_Pokdeng
 
 		public virtual Packet Encode()
 		{
-			Packet packet = new Packet();
-			return packet;
+			return new Packet();
 		}
 
 		public virtual void Decode(Packet packet)

@@ -142,8 +142,7 @@ namespace Modules_Pokdeng
         {
             // A card value packs the suit in the high bits and the rank in the low 4 bits. For
             // example, 0x3C gives suit 3 (heart) and rank 12.
-            int suit = value >> 4;
-            return suit;
+            return value >> 4;
         }
 
         public static int GetPokerNum(int value)

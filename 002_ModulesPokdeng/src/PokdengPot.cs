@@ -41,8 +41,7 @@ namespace Modules_Pokdeng
                     spriteName = "pd_chip_" + (i + 1);
                 }
             }
-            Sprite target = _objectCache.GetAltasSprite("Pokdeng_Chip", spriteName);
-            return target;
+            return _objectCache.GetAltasSprite("Pokdeng_Chip", spriteName);
         }
 
         public void SetChips(ulong chips)

@@ -207,19 +207,11 @@ namespace Modules_Pokdeng
             var coefY = 0.98f;
             var point2 = new Vector3((endPos.x - startPos.x) * coefX + startPos.x, (endPos.y - startPos.y) * coefY + startPos.y);
             var raiseOffset = new Vector3(-30, 100);
-            var fallOffset = new Vector3(5, 10);
             Vector3[] path1 =
             {
                 startPos,
                 new Vector3((startPos.x + point2.x) / 2.0f + raiseOffset.x, (startPos.y + point2.y) / 2.0f + raiseOffset.y),
                 point2
-            };
-
-            Vector3[] path2 =
-            {
-                point2,
-                new Vector3((point2.x + endPos.x) / 2.0f + fallOffset.x, (point2.y + endPos.y) / 2.0f + fallOffset.y),
-                endPos
             };
 
             Sequence s = DOTween.Sequence();
@@ -255,7 +247,6 @@ namespace Modules_Pokdeng
 
         public void MoveToTable(Vector3 startPos, Vector3 endPos, PokdengPot pot)
         {
-            var coef = new Vector3((endPos.x - startPos.x) * 0.6f + startPos.x, (endPos.y - startPos.y) * 0.6f + startPos.y);
             float speedCoef = (endPos - startPos).magnitude;
             Vector3[] path2 =
             {

@@ -70,7 +70,6 @@ namespace Modules_Pokdeng
                     break;
                 }
                 _curTime = DateTimeUtils.GetTimeStamp();
-                float leftTime = _endTime - _curTime;
                 float goneTime = _curTime - _startTime;
                 // If _speakTime is 0 (no time was ever set), this divides by zero.
                 float timePercentage = goneTime / _speakTime;

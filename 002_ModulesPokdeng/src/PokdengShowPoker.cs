@@ -252,7 +252,6 @@ namespace Modules_Pokdeng
         {
             if (handPoker == null)
                 return;
-            int deng = handPoker.deng;
             int taem = handPoker.taem;
             // Already showing: return so the intro animation does not restart on repeat calls.
             if (_specialCardType.gameObject.activeSelf)
