@@ -71,7 +71,6 @@ namespace Modules_HotFix
         public static List<ABMD5Base> GetDiffMD5File(ABMD5 originABMD5, ABMD5 localABMD5)
         {
             List<ABMD5Base> diffMd5FileList = new List<ABMD5Base>();
-            string newBundleVersion = originABMD5.BundleVersion;
             // A file is listed when the local list lacks its path or holds a different MD5 for it;
             // files only present locally are ignored.
             foreach (var originMd5f in originABMD5.ABMD5FileList)
