@@ -33,8 +33,7 @@ namespace Modules_Lobby {
         public Sprite GetCacheAvatarSprite(string name)
         {
             // Throws if the name is absent; callers check CheckAvatarSpriteIsExist first.
-            Sprite s = _avatarSpriteCache[name];
-            return s;
+            return _avatarSpriteCache[name];
         }
 
         public bool CheckAvatarSpriteIsExist(string name)

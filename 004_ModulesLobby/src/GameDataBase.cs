@@ -7,8 +7,7 @@ namespace Modules_Lobby
         private JsonWriter write = new JsonWriter();
         public virtual Packet Encode()
         {
-            Packet packet = new Packet();
-            return packet;
+            return new Packet();
         }
         public virtual void Decode(Packet packet)
         {

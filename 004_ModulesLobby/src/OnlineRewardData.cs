@@ -13,8 +13,7 @@ namespace Modules_Lobby
         public RewardDatas GetRewardDatas()
         {
             // Builds a new RewardDatas from reward on every call, with no caching.
-            RewardDatas rewardData = new RewardDatas(reward);
-            return rewardData;
+            return new RewardDatas(reward);
         }
 
     }

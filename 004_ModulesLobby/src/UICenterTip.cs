@@ -74,9 +74,6 @@ namespace Modules_Lobby
             _contentNode.anchoredPosition = new Vector2(0, -81);
             Tween tween = _contentNode.DOAnchorPos(Vector2.zero, TweenDuration);
             
-            var  textWidth  = _contentText.preferredWidth;
-            var  textHeight = _contentText.preferredHeight;
-            
             yield return tween.WaitForCompletion();
 
             // With autoHide false the window stays open until closed elsewhere.

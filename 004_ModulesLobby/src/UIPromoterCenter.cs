@@ -503,8 +503,7 @@ namespace Modules_Lobby
             camera.targetTexture = null;
             RenderTexture.active = null;
             GameObject.Destroy(render);
-            byte[] bytes = screenShot.EncodeToJPG();
-            return bytes;
+            return screenShot.EncodeToJPG();
         }
 
         void UploadAvatarCallback(JsonData agr)

@@ -193,9 +193,6 @@ namespace Modules_Lobby
         private void UpdateExtraItemStatus()
         {
             _dayText.text = _data.totalLoginDays.ToString();
-            var rewardConfigs = _data.signRewardConfig.totalSignReward;
-            // This ratio is computed but not used.
-            float day = (float)_data.totalLoginDays / rewardConfigs[rewardConfigs.Count - 1].dayIndex;
             UpdateSliderValue();
         }
 
