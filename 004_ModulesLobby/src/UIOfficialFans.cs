@@ -58,13 +58,13 @@ namespace Modules_Lobby
         protected override void AddEventListeners()
         {
             base.AddEventListeners();
-            MonoSingleton<AppManager>.Instance.AddGameFocusEvent(OnGamePauseEvent);
+            MonoSingleton<AppManager>.Instance.AddGameFocusEvent(OnGameFocusEvent);
         }
 
         protected override void RemoveEventListeners()
         {
             base.RemoveEventListeners();
-            MonoSingleton<AppManager>.Instance.RemoveGameFocusEvent(OnGamePauseEvent);
+            MonoSingleton<AppManager>.Instance.RemoveGameFocusEvent(OnGameFocusEvent);
         }
 
         void RequestOfficialFansInfoSucceCallback(List<OfficialFansItemData> agr, bool isCache)
@@ -118,12 +118,12 @@ namespace Modules_Lobby
         }
 
         /// <summary>
-        /// Despite the name, false marks the moment focus is lost and true marks its return. The
+        /// False marks the moment focus is lost and true marks its return. The
         /// gap between the two is in the units of GetCurrentStamp.
         /// </summary>
-        void OnGamePauseEvent(bool isOnPause)
+        void OnGameFocusEvent(bool hasFocus)
         {
-            if (isOnPause == false)
+            if (hasFocus == false)
             {
                 _onPauseTimeStamp = DateTimeUtils.GetCurrentStamp();
             }
@@ -141,7 +141,7 @@ namespace Modules_Lobby
                         OfficialFansInfo.RequestGetReward(_goToType, RequestRewardSucceCallback);
                 }
             }
-            CDebug.Log(DebugType.Info, "[UIOfficialFans OnGamePauseEvent] _goToType  =  {0}", _goToType);
+            CDebug.Log(DebugType.Info, "[UIOfficialFans OnGameFocusEvent] _goToType  =  {0}", _goToType);
         }
 
         void RequestRewardSucceCallback(RewardDatas agr)

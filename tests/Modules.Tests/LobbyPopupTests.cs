@@ -58,7 +58,7 @@ namespace Modules.Tests
             app.Click(Fans + "#0/CommonBtn");
             app.Run("away 1");
             app.Click("UIOfficialFans/content/close_btn");
-            int Heard() => app.Log.Split("[UIOfficialFans OnGamePauseEvent]").Length;
+            int Heard() => app.Log.Split("[UIOfficialFans OnGameFocusEvent]").Length;
             var heard = Heard();
             app.Run("away 5.5");
             app.Wait(1);
