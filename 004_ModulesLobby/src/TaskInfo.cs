@@ -570,25 +570,25 @@ namespace Modules_Lobby
         public string FormatTaskDownCount(long date)
         {
 
-            // Despite the MS suffix these are seconds: the input is a remaining time in seconds.
-            long dayMS = 24 * 3600;
-            long hourMS = 3600;
+            // These are seconds: the input is a remaining time in seconds.
+            long daySeconds = 24 * 3600;
+            long hourSeconds = 3600;
 
             long leaveTime = date;
             string countDownStr = "";
 
             // Worked example: 90061 s gives 1 day, 1 hour, 1 minute, 1 second.
-            var leaveD = (int)Math.Floor((float)(leaveTime / dayMS));//天
-            var lestH = (int)Math.Floor((leaveTime - dayMS * leaveD) / (float)3600); //小时
-            var lestM = (int)Math.Floor((leaveTime - (dayMS * leaveD + lestH * hourMS)) / (float)60);//分钟
+            var leaveD = (int)Math.Floor((float)(leaveTime / daySeconds));//天
+            var lestH = (int)Math.Floor((leaveTime - daySeconds * leaveD) / (float)3600); //小时
+            var lestM = (int)Math.Floor((leaveTime - (daySeconds * leaveD + lestH * hourSeconds)) / (float)60);//分钟
 
-            var lestS = leaveTime - (dayMS * leaveD + lestH * hourMS + lestM * 60); //秒
+            var lestS = leaveTime - (daySeconds * leaveD + lestH * hourSeconds + lestM * 60); //秒
             // A negative input can leave a negative second count; it is clamped to 0 here, though
             // hours and minutes are not.
             lestS = lestS < 0 ? 0 : lestS;
             // Over one day shows days and hours through the Task.time text; exactly one day or
             // less shows HH:MM:SS, e.g. 3725 s gives 01:02:05.
-            if (date > dayMS)
+            if (date > daySeconds)
             {//显示开启时间
                 countDownStr = Language.GetText("Task.time", StringUtils.ToString(leaveD), StringUtils.ToString(lestH));
             }

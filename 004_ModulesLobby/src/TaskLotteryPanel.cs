@@ -181,17 +181,16 @@ namespace Modules_Lobby {
         }
 
         /// <summary>
-        /// Formats seconds into HH:MM. The flag argument is not used. The variable holds seconds
-        /// per hour, not per day. For example, 34200 becomes 9 h and (34200-32400)/60 = 30 min,
-        /// giving "09:30". Values of 24 h or more give hours above 23.
+        /// Formats seconds into HH:MM. The flag argument is not used. For example, 34200 becomes
+        /// 9 h and (34200-32400)/60 = 30 min, giving "09:30". Values of 24 h or more give hours above 23.
         /// </summary>
         public string FormatTaskTime (long date, string flag = "") {
             //日期不足一天处理
-            long dayHour = 3600;
+            long hourSeconds = 3600;
             long temp = date;
             string str = "";
-            int hour = (int) Math.Floor (temp / (float) dayHour);
-            int min = (int) Math.Floor ((temp - hour * dayHour) / (float) 60);
+            int hour = (int) Math.Floor (temp / (float) hourSeconds);
+            int min = (int) Math.Floor ((temp - hour * hourSeconds) / (float) 60);
             str = hour < 10 ? "0" + hour : "" + hour;
             str += min < 10 ? ":0" + min : ":" + min;
             return str;
