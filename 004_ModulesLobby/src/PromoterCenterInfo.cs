@@ -549,29 +549,25 @@ namespace Modules_Lobby
             }
         }
 
-        /// <summary>
-        /// Despite the parameter name, type is the same date key used by
-        /// RequestEverydayEarningDetailData.
-        /// </summary>
-        public List<PromoterEverydayEarningDetailItemData> GetEverydayEarningDetailList(string type)
+        public List<PromoterEverydayEarningDetailItemData> GetEverydayEarningDetailList(string date)
         {
-            if (!_everydayEarningDetailList.ContainsKey(type))
+            if (!_everydayEarningDetailList.ContainsKey(date))
                 return new List<PromoterEverydayEarningDetailItemData>();
-            _everydayEarningDetailList[type].Sort(delegate (PromoterEverydayEarningDetailItemData ca, PromoterEverydayEarningDetailItemData cb)
+            _everydayEarningDetailList[date].Sort(delegate (PromoterEverydayEarningDetailItemData ca, PromoterEverydayEarningDetailItemData cb)
             {
                 if (ca.id > cb.id)
                     return -1;
                 return 1;
             });
-            return _everydayEarningDetailList[type];
+            return _everydayEarningDetailList[date];
         }
 
-        public int GetEverydayEarningDetailByListCount(string type)
+        public int GetEverydayEarningDetailByListCount(string date)
         {
-            if (_everydayEarningDetailList.ContainsKey(type) && _everydayEarningDetailList[type].Count > 0)
+            if (_everydayEarningDetailList.ContainsKey(date) && _everydayEarningDetailList[date].Count > 0)
             {
                 // Page count for one date: for example, 10 items gives 1 page and 11 gives 2.
-                return Mathf.CeilToInt((float)_everydayEarningDetailList[type].Count / pageSize);
+                return Mathf.CeilToInt((float)_everydayEarningDetailList[date].Count / pageSize);
             }
             return 1;
         }
