@@ -25,7 +25,7 @@ namespace Modules_Pokdeng
 
         private Action _hideCallback;
         /// <summary>
-        /// The distance in anchored y between the shown and hidden positions: +218 for shown, -218
+        /// The magnitude of the anchored y of the shown and hidden positions: -218 for shown, +218
         /// for hidden.
         /// </summary>
         private float _downPanelMoveY = 218f;
@@ -82,12 +82,11 @@ namespace Modules_Pokdeng
 
         private void UpdateDownPanelStatus(bool status)
         {
-            // Passing true moves the panel to +218 and passing false moves it to -218. DOKill
+            // Passing true moves the panel to -218 and passing false moves it to +218. DOKill
             // cancels any slide already running.
-            float shownPosY = status ? _downPanelMoveY : -_downPanelMoveY ;
-            float hiddenPosY = status ? -_downPanelMoveY : _downPanelMoveY;
+            float targetPosY = status ? -_downPanelMoveY : _downPanelMoveY;
             _transform.DOKill();
-            _transform.GetComponent<RectTransform>().DOAnchorPosY(hiddenPosY, 0.2f);
+            _transform.GetComponent<RectTransform>().DOAnchorPosY(targetPosY, 0.2f);
         }
 
         private void OnClickReturnBtn()
