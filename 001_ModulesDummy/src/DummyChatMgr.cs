@@ -67,7 +67,7 @@ namespace Modules_Dummy
             var message = recvData as RoomChatMessage;
             // Messages whose gameType is not 24 are dropped. Every message this class builds or
             // sends is tagged 24.
-            if (message.gameType != 24)
+            if (message.gameType != GameProtocol.DUMMY)
                 return;
             var seatId = UIDummy.Instance.GetSeatVirtualIdByUid(message.uid);
             // -1 means the sender has no seat at this table; such a message is neither bubbled nor
@@ -91,7 +91,7 @@ namespace Modules_Dummy
 
             var sysBroadcast = new RoomChatMessage
             {
-                gameType = 24,
+                gameType = GameProtocol.DUMMY,
                 uid = DummyWorld.StringUtils.ToUint(message.uid, 0u),
                 name = message.uid,
                 pic = message.image,
@@ -123,7 +123,7 @@ namespace Modules_Dummy
             var message = agr as Message;
             var recvData = new RoomChatMessage
             {
-                gameType = 24,
+                gameType = GameProtocol.DUMMY,
                 uid = DummyWorld.StringUtils.ToUint(message.uid, 0u),
                 name = message.uid,
                 pic = message.image,
@@ -175,7 +175,7 @@ namespace Modules_Dummy
             chatMsg.gender = Global.user.gender;
             chatMsg.timeStamp = DummyWorld.DateTimeUtils.GetCurrentStamp();
             chatMsg.seatId = virId;
-            chatMsg.gameType = 24;
+            chatMsg.gameType = GameProtocol.DUMMY;
             chatMsg.vipLevel = Global.user.vipLevel;
 
             var reqData = new DummyUserTableBroadcastReqData();

@@ -2688,7 +2688,7 @@ namespace Modules_Dummy
             CDebug.Log(DebugType.Info, "[UIDummy OnBroadcastMagicUse] data.message = {0}", bCast1.message);
             PlayMagicMessage magicMsg = JsonMapper.ToObject<PlayMagicMessage>(bCast1.message);
             // Only messages with game type 24 are handled here.
-            if(24 != magicMsg.gameType.ToInt())
+            if(GameProtocol.DUMMY != magicMsg.gameType.ToInt())
             {
                 return;
             }
@@ -2727,7 +2727,7 @@ namespace Modules_Dummy
         {
             RoomChatMessage message = (RoomChatMessage)agr;
             // Emotes for other game types are ignored.
-            if(message.gameType != 24)
+            if(message.gameType != GameProtocol.DUMMY)
             {
                 return;
             }

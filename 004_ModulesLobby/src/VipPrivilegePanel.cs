@@ -130,7 +130,7 @@ namespace Modules_Lobby
             // Level 0 has no perks of its own, so a non-VIP sees the perks of level 1.
             _currentPrivilege.Show(VipInfo.GetVipPrivilegeByLevel(vipData.curLevel == 0 ? 1 : vipData.curLevel));
             // Level 30 is treated as the top level, with no remaining amount to show.
-            if (vipData.curLevel == 30)
+            if (vipData.curLevel == VipInfo.MAX_VIP_LEVEL)
             {
                 _nextLevelRemainTips.text = DummyWorld.Language.GetText("Vip.alreadyMaxLevel", true);
             }
