@@ -70,7 +70,7 @@ namespace Modules_Lobby
         /// -1 means no login type has been chosen in this session. LoginByType sets it, and
         /// ClecnFBAndLineTokenCache uses it to decide which cache to clear.
         /// </summary>
-        private int _lastLoginType = -1;
+        private int _lastLoginType = LoginType.None;
         /// <summary>
         /// When true, the stored auto-login type is ignored on the first pass, so the player has to
         /// pick a login method.
@@ -86,7 +86,7 @@ namespace Modules_Lobby
         /// <summary>
         /// 自动登录类型
         /// </summary>
-        private int _autoLoginType = -1;
+        private int _autoLoginType = LoginType.None;
         /// <summary>
         /// Persisted login type used for auto-login on the next launch. -1 means none is stored.
         /// The PlayerPrefs value is read once and then kept in memory; setting it writes straight
@@ -96,11 +96,11 @@ namespace Modules_Lobby
         {
             get
             {
-                if (_autoLoginType != -1)
+                if (_autoLoginType != LoginType.None)
                 {
                     return _autoLoginType;
                 }
-                _autoLoginType = PlayerPrefs.GetInt("AutoLoginType", -1);
+                _autoLoginType = PlayerPrefs.GetInt("AutoLoginType", LoginType.None);
                 return _autoLoginType;
             }
             set
@@ -146,11 +146,11 @@ namespace Modules_Lobby
             CDebug.Log(DebugType.Temp, "[LoginMgr PlatformAuth] _isFirstLogin = {0} AutoLoginType = {1} IsOnlyShowLoginUI = {2}",
                 _isFirstLogin, AutoLoginType, IsOnlyShowLoginUI);
             // 第一次登录, 且存储有自动登录类型, 执行自动登录
-            if (_isFirstLogin && AutoLoginType != -1 && !IsOnlyShowLoginUI)
+            if (_isFirstLogin && AutoLoginType != LoginType.None && !IsOnlyShowLoginUI)
             {
                 LoginByType(AutoLoginType);
             }
-            else if (_lastLoginType != -1)
+            else if (_lastLoginType != LoginType.None)
             {
                 // A type already chosen in this session (for example, after a failed server login)
                 // moves straight on to the server login.
@@ -918,7 +918,7 @@ namespace Modules_Lobby
                 PlayerPrefs.SetString("AppleIdCache", "");
             }
 
-            AutoLoginType = -1;
+            AutoLoginType = LoginType.None;
         }
 
         /// <summary>
