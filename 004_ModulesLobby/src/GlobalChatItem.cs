@@ -75,7 +75,7 @@ namespace Modules_Lobby
                                 _tipMsg.SetText(GetTipsMsg());
                                 // Code 1000 (not enough send times) is drawn in the warning
                                 // colour; every other tip uses the normal colour.
-                                _tipMsg.color = _itemData.ret == 1000? _notEnoughTipColor : _normalTipColor;
+                                _tipMsg.color = _itemData.ret == (int)ChatRetCode.SpeakTimeNotEnough? _notEnoughTipColor : _normalTipColor;
                         }
                         else if(_itemData.type == 100)//systemMsg Trumpet
                         {
@@ -101,13 +101,13 @@ namespace Modules_Lobby
                 {
                         string tipMsg = "";
                         // Unknown codes give an empty tip text.
-                        if (_itemData.ret == 1002)
+                        if (_itemData.ret == (int)ChatRetCode.SpeakTimeLowerThanFive)
                         {
                                 tipMsg = Language.GetText("Chat.speakTimeLowerThanFive");
-                        }else if (_itemData.ret == 1001)
+                        }else if (_itemData.ret == (int)ChatRetCode.SpeakTooQuick)
                         {
                                 tipMsg = Language.GetText("Chat.sendMsgTooQuick");
-                        }else if(_itemData.ret == 1000)
+                        }else if(_itemData.ret == (int)ChatRetCode.SpeakTimeNotEnough)
                         {
                                 tipMsg = Language.GetText("Chat.sendMsgTimesNotEnough");
                         }
