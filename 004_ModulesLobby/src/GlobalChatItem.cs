@@ -77,7 +77,7 @@ namespace Modules_Lobby
                                 // colour; every other tip uses the normal colour.
                                 _tipMsg.color = _itemData.ret == (int)ChatRetCode.SpeakTimeNotEnough? _notEnoughTipColor : _normalTipColor;
                         }
-                        else if(_itemData.type == 100)//systemMsg Trumpet
+                        else if(_itemData.type == (int)MessageType.TypeSystemTrumpet)//systemMsg Trumpet
                         {
                                 _systemChatItem.Show(_itemData,_chatItemRect,_emojiCache);
                         }

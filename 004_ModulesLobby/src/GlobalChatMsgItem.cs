@@ -123,7 +123,7 @@ namespace Modules_Lobby
                        _emojiBg.gameObject.SetActive(false);
                        _contentBg.gameObject.SetActive(false);
                        _trumpetBg.gameObject.SetActive(false);
-                       if (_itemData.type == 10)
+                       if (_itemData.type == (int)MessageType.TypeUserTrumpet)
                        {
                                _trumpetBg.gameObject.SetActive(true);
                                // Trumpet icons are shown only for non-system trumpet messages.
@@ -185,7 +185,7 @@ namespace Modules_Lobby
                         // Trumpet and system types reserve 20 extra height, and a further 20 is
                         // always added; for example a 40-high label with time shown gives
                         // 40+46+30+20+20 = 156.
-                        float trumpet = (_itemData.type == 10 || _itemData.type == 100) ? 20f : 0f;
+                        float trumpet = (_itemData.type == (int)MessageType.TypeUserTrumpet || _itemData.type == (int)MessageType.TypeSystemTrumpet) ? 20f : 0f;
                         timeHeight += trumpet;
                         timeHeight += 20;//--安卓上文案大于两行会导致排版错误
                         CDebug.Log($"[GlobalChatMsgItem UpdateChatSize]labelRect.sizeDelta.y = {labelRect.sizeDelta.y} fixHeight = {timeHeight}");

@@ -90,7 +90,7 @@ namespace Modules_Lobby
                         float timeHeight = (_itemData.showTime ? _timeLabelHeight : 0);
                         // Type 10 adds 10 more height; for example a 40-high label with time shown
                         // gives 40+70+30+10 = 150.
-                        timeHeight += _itemData.type == 10 ? 10 : 0;
+                        timeHeight += _itemData.type == (int)MessageType.TypeUserTrumpet ? 10 : 0;
                         Utils.SetRectTransformSize(_chatItemRect,new Vector2(460f,labelRect.sizeDelta.y + _chatItemOffsetHeight + timeHeight));
                         gameObject.GetComponent<RectTransform>().AnchoredPositionY(_itemData.showTime ? _chatMagItemShowTimeY : _chatMagItemNormalY);
                 }

@@ -230,8 +230,8 @@ namespace Modules_Lobby
             }
             if (string.IsNullOrEmpty(msg.to))
             {
-                AddWorldMsg(msg, msg.type == 10 ? LobbyEventNames.GLOBAL_CHAT_NEW_TRUMPET_MSG : LobbyEventNames.GLOBAL_CHAT_NEW_MSG);
-                if (msg.type == 10) EventCenter.Invoke(RoomBeanEvent.EvtSvrTrumpet, msg);
+                AddWorldMsg(msg, msg.type == (int)MessageType.TypeUserTrumpet ? LobbyEventNames.GLOBAL_CHAT_NEW_TRUMPET_MSG : LobbyEventNames.GLOBAL_CHAT_NEW_MSG);
+                if (msg.type == (int)MessageType.TypeUserTrumpet) EventCenter.Invoke(RoomBeanEvent.EvtSvrTrumpet, msg);
                 return;
             }
             if (msg.uid != Global.user.UidStr && msg.to != Global.user.UidStr) return; // between two other players
