@@ -187,8 +187,8 @@ namespace Modules_Lobby {
         /// must change together.
         /// </summary>
         public static bool IsGameProp(int typ) {
-            return typ == 1 || typ == 2 || typ == 7
-                || typ == 6 || typ == 10 || typ == 8;
+            return typ == (int)GoodsRewardType.chips || typ == (int)GoodsRewardType.gem || typ == (int)GoodsRewardType.foca
+                || typ == (int)GoodsRewardType.magic || typ == (int)GoodsRewardType.luckyStar || typ == (int)GoodsRewardType.crystal;
         }
 
         /// <summary>
@@ -196,11 +196,11 @@ namespace Modules_Lobby {
         /// type opens nothing.
         /// </summary>
         public static void GetGoodsRewardOpenWindow(UIGoodsDeliverData data) {
-          if (data.reward.typ == 4) {
+          if (data.reward.typ == (int)GoodsRewardType.phoneCard) {
                 UIDeliverEditPhone.Instance.Open(data);
-            } else if (data.reward.typ == 5) {
+            } else if (data.reward.typ == (int)GoodsRewardType.goods) {
                 UIDeliverEditAddress.Instance.Open(data);
-            } else if (data.reward.typ == 3) {
+            } else if (data.reward.typ == (int)GoodsRewardType.card) {
                 UIGoodsDeliver.Instance.Open(data);
             }
         }

@@ -32,7 +32,7 @@ namespace Modules_Lobby
 
         public bool IsGameProp()
         {
-            return typ == 1 || typ == 2 || typ == 7 || typ == 6 || typ == 10 || typ == 8;
+            return typ == (int)GoodsRewardType.chips || typ == (int)GoodsRewardType.gem || typ == (int)GoodsRewardType.foca || typ == (int)GoodsRewardType.magic || typ == (int)GoodsRewardType.luckyStar || typ == (int)GoodsRewardType.crystal;
         }
 
         /// <summary>
@@ -41,27 +41,27 @@ namespace Modules_Lobby
         public RewardData ToCommonRewardData()
         {
             RewardData reward = new RewardData();
-            if (typ == 1)
+            if (typ == (int)GoodsRewardType.chips)
             {
                 reward.rewardType = RewardItemType.chips;
             }
-            else if (typ == 2)
+            else if (typ == (int)GoodsRewardType.gem)
             {
                 reward.rewardType = RewardItemType.gem;
             }
-            else if (typ == 7)
+            else if (typ == (int)GoodsRewardType.foca)
             {
                 reward.rewardType = RewardItemType.foca;
             }
-            else if (typ == 6)
+            else if (typ == (int)GoodsRewardType.magic)
             {
                 reward.rewardType = RewardItemType.magicEmoji;
             }
-            else if (typ == 10)
+            else if (typ == (int)GoodsRewardType.luckyStar)
             {
                 reward.rewardType = RewardItemType.luckyStar;
             }
-            else if (typ == 8)
+            else if (typ == (int)GoodsRewardType.crystal)
             {
                 reward.rewardType = RewardItemType.crystal;
             }
@@ -95,11 +95,11 @@ namespace Modules_Lobby
         public bool ShowLimit()
         {
 
-            if (typ == 7)
+            if (typ == (int)GoodsRewardType.foca)
             {
                 return !LobbyMgr.Instance.IsShowLuckyCardFunc();
             }
-            else if (typ == 3 || typ == 4 || typ == 5)
+            else if (typ == (int)GoodsRewardType.card || typ == (int)GoodsRewardType.phoneCard || typ == (int)GoodsRewardType.goods)
             {
                 return !LobbyMgr.Instance.IsLocalPayAndUnReview();
             }

@@ -94,7 +94,7 @@ namespace Modules_Lobby {
             // not linger.
             if (_data.orderSrc == GoodsDeliverOrderSrc.foca
                 && LuckyCardInfo.CurExchangeGuideStep == LuckyCardExchangeGuideStep.guideStep_4_2
-                && _data.reward.typ == 3) {
+                && _data.reward.typ == (int)GoodsRewardType.card) {
                 ExchangeGuideTipsItemData guideTipsItemData = 
                     new ExchangeGuideTipsItemData(Language.GetText("LuckyCard.guideTipsStep_4_2", true), false);
                 guideTipsItemData.showMask = false;

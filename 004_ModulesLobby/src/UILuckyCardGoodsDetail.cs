@@ -128,15 +128,15 @@ namespace Modules_Lobby
                     if (isGuide)
                     {
                         GoodsRewardItem item = _data.GetRewardItem();
-                        if (item.typ == 4)
+                        if (item.typ == (int)GoodsRewardType.phoneCard)
                         {
                             LuckyCardInfo.CurExchangeGuideStep = LuckyCardExchangeGuideStep.guideStep_4_1;
                         }
-                        else if (item.typ == 3)
+                        else if (item.typ == (int)GoodsRewardType.card)
                         {
                             LuckyCardInfo.CurExchangeGuideStep = LuckyCardExchangeGuideStep.guideStep_4_2;
                         }
-                        else if (item.typ == 5)
+                        else if (item.typ == (int)GoodsRewardType.goods)
                         {
                             LuckyCardInfo.CurExchangeGuideStep = LuckyCardExchangeGuideStep.guideStep_4_3;
                         }
