@@ -52,13 +52,13 @@ namespace Modules_Lobby
             chipTxt.text = record.chips.FormatToThousands();
             // The timestamp is shown as date and time on two lines.
             timeTxt.text = DateTimeUtils.ConvertTimestampToStr(record.time, "yyyy/MM/dd\nHH:mm:ss");
-            if (record.status == 0) {
+            if (record.status == (int)DonateInfo.DonateRecordStatus.UnGet) {
                 getBtn.gameObject.SetActive(true);
                 getedItem.SetActive(false);
             } else {
                 getBtn.gameObject.SetActive(false);
                 getedItem.SetActive(true);
-                if (record.status == 1) {
+                if (record.status == (int)DonateInfo.DonateRecordStatus.Geted) {
                     getedText.text = Language.GetText("Common.hadGet");
                 } else {
                     getedText.text = Language.GetText("Common.hadExpired");
