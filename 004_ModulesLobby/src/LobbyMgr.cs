@@ -754,11 +754,11 @@ namespace Modules_Lobby
             // A type missing from the popUp map gives 0, so no popup is shown.
             int popUpFrequency = GetPopUpFrequency(popUpType);
             //    popUpFrequency   0为不弹窗   1为每天第一次进入大厅   2为每次进入大厅弹窗
-            if (popUpFrequency == 1)
+            if (popUpFrequency == (int)PopUpFrequencyType.FirstLogin)
             {
                 return IsTodayFirstLogin();
             }
-            else if (popUpFrequency == 2)
+            else if (popUpFrequency == (int)PopUpFrequencyType.Login)
             {
                 return true;
             }
