@@ -579,7 +579,7 @@ namespace Modules_Lobby
 
             // Worked example: 90061 s gives 1 day, 1 hour, 1 minute, 1 second.
             var leaveD = (int)Math.Floor((float)(leaveTime / daySeconds));//天
-            var lestH = (int)Math.Floor((leaveTime - daySeconds * leaveD) / (float)3600); //小时
+            var lestH = (int)Math.Floor((leaveTime - daySeconds * leaveD) / (float)hourSeconds); //小时
             var lestM = (int)Math.Floor((leaveTime - (daySeconds * leaveD + lestH * hourSeconds)) / (float)60);//分钟
 
             var lestS = leaveTime - (daySeconds * leaveD + lestH * hourSeconds + lestM * 60); //秒
