@@ -574,15 +574,14 @@ namespace Modules_Lobby
             long daySeconds = 24 * 3600;
             long hourSeconds = 3600;
 
-            long leaveTime = date;
             string countDownStr = "";
 
             // Worked example: 90061 s gives 1 day, 1 hour, 1 minute, 1 second.
-            var leaveD = (int)Math.Floor((float)(leaveTime / daySeconds));//天
-            var lestH = (int)Math.Floor((leaveTime - daySeconds * leaveD) / (float)hourSeconds); //小时
-            var lestM = (int)Math.Floor((leaveTime - (daySeconds * leaveD + lestH * hourSeconds)) / (float)60);//分钟
+            var leaveD = (int)Math.Floor((float)(date / daySeconds));//天
+            var lestH = (int)Math.Floor((date - daySeconds * leaveD) / (float)hourSeconds); //小时
+            var lestM = (int)Math.Floor((date - (daySeconds * leaveD + lestH * hourSeconds)) / (float)60);//分钟
 
-            var lestS = leaveTime - (daySeconds * leaveD + lestH * hourSeconds + lestM * 60); //秒
+            var lestS = date - (daySeconds * leaveD + lestH * hourSeconds + lestM * 60); //秒
             // A negative input can leave a negative second count; it is clamped to 0 here, though
             // hours and minutes are not.
             lestS = lestS < 0 ? 0 : lestS;

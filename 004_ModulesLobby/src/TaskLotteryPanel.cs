@@ -187,10 +187,9 @@ namespace Modules_Lobby {
         public string FormatTaskTime (long date, string flag = "") {
             //日期不足一天处理
             long hourSeconds = 3600;
-            long temp = date;
             string str = "";
-            int hour = (int) Math.Floor (temp / (float) hourSeconds);
-            int min = (int) Math.Floor ((temp - hour * hourSeconds) / (float) 60);
+            int hour = (int) Math.Floor (date / (float) hourSeconds);
+            int min = (int) Math.Floor ((date - hour * hourSeconds) / (float) 60);
             str = hour < 10 ? "0" + hour : "" + hour;
             str += min < 10 ? ":0" + min : ":" + min;
             return str;
