@@ -140,11 +140,17 @@ namespace Modules_Lobby
 						Global.user.enableLocalPay = StringUtils.ToInt(agr["enableLocalPay"]);
 						EventCenter.Invoke("LobbyEventNames.EvtRefreshLobbyBtns");
 					}
+					if (goodsType == PaymentGoodsType.Chips) {
+						// The load time is set on every successful reply, and it drives the today
+						// check in GetPaymentGoodsListByChannelTypeAndGoodsType.
+						chipsGoodsLoadTime = DateTimeUtils.GetTimeStamp();
+					}
+					else if (goodsType == PaymentGoodsType.Gem) {
+						gemGoodsLoadTime = DateTimeUtils.GetTimeStamp();
+					}
 					// Same "infos" text as the last reply for this goods type: nothing is
-					// re-parsed, the load time is renewed, and the cached entry is returned.
+					// re-parsed, and the cached entry is returned.
 					if (_paymentCacheStringList.ContainsKey(goodsType) && _paymentCacheStringList[goodsType] == StringUtils.ToString(agr["infos"])) {
-						if (goodsType == PaymentGoodsType.Chips) chipsGoodsLoadTime = DateTimeUtils.GetTimeStamp();
-						else if (goodsType == PaymentGoodsType.Gem) gemGoodsLoadTime = DateTimeUtils.GetTimeStamp();
 						var cachedDic = goodsType == PaymentGoodsType.Chips ? _PaymentChannelGoodsChipsList : _PaymentChannelGoodsGemList;
 						succeCallback?.Invoke(cachedDic.ContainsKey(channelType) ? cachedDic[channelType] : null);
 						return;
@@ -158,14 +164,6 @@ namespace Modules_Lobby
 						_paymentCacheStringList.Add(goodsType, StringUtils.ToString(agr["infos"]));
 					}
 
-					if (goodsType == PaymentGoodsType.Chips) {
-						// The load time is set on every successful reply, and it drives the today
-						// check in GetPaymentGoodsListByChannelTypeAndGoodsType.
-						chipsGoodsLoadTime = DateTimeUtils.GetTimeStamp();
-					}
-					else if (goodsType == PaymentGoodsType.Gem) {
-						gemGoodsLoadTime = DateTimeUtils.GetTimeStamp();
-					}
 					List<PaymentChannelGoodsInfo> infoList = JsonMapper.ToObject<List<PaymentChannelGoodsInfo>>(StringUtils.ToString(agr["infos"]));
 					PaymentChannelGoodsInfo goodsData = CachePaymentGoodsInfoByChannel(infoList, channelType, goodsType);
 					succeCallback?.Invoke(goodsData);
