@@ -54,18 +54,9 @@ namespace Modules_Lobby
             _jackpotText.text = Utils.FormatThousands(data.currentJackpot.ToString().PadLeft(10,'0'));
             _partitionPotText.text = $"{data.jackpotPercent}%";
             _dataList = data.logs;
-            // With an empty log list the list view is cleared; otherwise it is refilled with
-            // the new entries.
-            if (_dataList.Count > 0)
-            {
-                _playerList.SetListItemCount(_dataList.Count);
-                _playerList.ResetListView();
-            }
-            else
-            {
-                _playerList.SetListItemCount(0);
-                _playerList.ResetListView();
-            }
+            // The list view is refilled with the new entries, and cleared when there are none.
+            _playerList.SetListItemCount(_dataList.Count);
+            _playerList.ResetListView();
         }
         
         
