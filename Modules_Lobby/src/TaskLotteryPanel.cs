@@ -41,11 +41,6 @@ namespace Modules_Lobby {
         private List<TaskWoldLotteryRecoreItemData> _lastLotteryRecoreDataList, _thisLotteryRecoreDataList;
         private List<TaskLotteryReward> _lotteryRewardData = new List<TaskLotteryReward> ();
         private Dictionary<string, UnityAction<object>> _events = new Dictionary<string, UnityAction<object>> ();
-        /// <summary>
-        /// 0 means this week and 1 means last week. Both record lists share one item callback,
-        /// which chooses its data and loading tip by the list it is called for.
-        /// </summary>
-        private int _curLotteryRecoreType = 0;
         private float _loadingTipItemHeight = 70f;
         private string _openTimeStr;
         public TaskLotteryPanel (Transform parent) : base (parent) { }
@@ -203,6 +198,8 @@ namespace Modules_Lobby {
         private LoopListViewItem2 OnGetLotteryRecoreItemByIndex (LoopListView2 listView, int index) {
             // The extra index at agr.Count is the paging tip row. That is why the history
             // callbacks set the count to list count + 1.
+            // Both week lists share this callback; the list it is called for picks the data and
+            // the loading tip.
             List<TaskWoldLotteryRecoreItemData> agr = listView == _thisLotteryRecoreList ? _thisLotteryRecoreDataList : _lastLotteryRecoreDataList;
             PageLoadingTipsCtrl pageLoadingTipsCtrl = listView == _thisLotteryRecoreList ? _thisWeekLoadingTipsCtrl : _lastWeekLoadingTipsCtrl;
             if (index < 0) {
@@ -255,13 +252,11 @@ namespace Modules_Lobby {
         //切换记录
         private void OnLastWeekToggleChange (bool isOn) {
             if (!isOn) return;
-            _curLotteryRecoreType = 1;
             _lastWeekToggleLabel.color = _selectColor;
             _thisWeekToggleLabel.color = _unselectColor;
             _lastLotteryRecoreList.gameObject.SetActive (true);
             _thisLotteryRecoreList.gameObject.SetActive (false);
-            // Type 0 asks for last week and 1 for this week. That is the opposite of
-            // _curLotteryRecoreType's encoding.
+            // Type 0 asks for last week and 1 for this week.
             Singleton<TaskInfo>.Instance.RequestTaskWoldLotteryHistory (0, TaskInfo.s_lastWeekCurrentPage, RequestLastWeekHustory);
         }
         private void OnLastWeekListDraging () {
@@ -297,7 +292,6 @@ namespace Modules_Lobby {
 
         private void OnThisWeekToggleChange (bool isOn) {
             if (!isOn) return;
-            _curLotteryRecoreType = 0;
             _thisWeekToggleLabel.color = _selectColor;
             _lastWeekToggleLabel.color = _unselectColor;
             _lastLotteryRecoreList.gameObject.SetActive (false);
