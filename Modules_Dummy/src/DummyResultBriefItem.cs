@@ -84,6 +84,15 @@ namespace Modules_Dummy
         }
 
         /// <summary>
+        /// Shows the empty seat, as a new item does, until BindData fills the slot again.
+        /// </summary>
+        public void ShowEmptySeat()
+        {
+            _nullSeatAvatar.SetActive(true);
+            _playerInfoNode.gameObject.SetActive(false);
+        }
+
+        /// <summary>
         /// The rank must be 1 to 4. Both chip labels are written so that only the label matching
         /// the sign of deltaChips is shown.
         /// </summary>

@@ -103,6 +103,15 @@ namespace Modules_Dummy
         }
 
         /// <summary>
+        /// Shows the empty seat, as a new item does, until BindData fills the slot again.
+        /// </summary>
+        public void ShowEmptySeat()
+        {
+            _nullSeatAvatar.SetActive(true);
+            _playerInfoNode.gameObject.SetActive(false);
+        }
+
+        /// <summary>
         /// The rank must be 1 to 4. isMainView widens the meld layout and is passed on to each meld
         /// item.
         /// </summary>

@@ -159,10 +159,8 @@ namespace Modules_Dummy{
             {
                 _mainBriefItemList[i].gameObject.SetActive(true);
                 _infoDetailedItemList[i].gameObject.SetActive(true);
-                _mainBriefItemList[i].transform.Find("null_avatar_icon").gameObject.SetActive(true);
-                _mainBriefItemList[i].transform.Find("player_info_node").gameObject.SetActive(false);
-                _infoDetailedItemList[i].transform.Find("null_avatar_icon").gameObject.SetActive(true);
-                _infoDetailedItemList[i].transform.Find("palyer_info_node").gameObject.SetActive(false);
+                _mainBriefItemList[i].ShowEmptySeat();
+                _infoDetailedItemList[i].ShowEmptySeat();
             }
             // Walks backwards and moves each item to the front. After the loop the slots sit in
             // data order, entry 1 first. Entry 0 is skipped, since it is shown in the main item.
