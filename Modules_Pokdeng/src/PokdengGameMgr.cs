@@ -178,7 +178,9 @@ namespace Modules_Pokdeng
             CDebug.Log("[PokdengGameMgr LoginTable] _loginReqData = {0}", _loginReqData);
 
             // Listeners are added on every login attempt. Each handler removes itself when it
-            // fires, but the one that did not fire stays registered.
+            // fires, and the one that did not fire is removed here before it is added again.
+            EventCenter.RemoveListener(PokdengEvent.LoginFail, OnLoginFail);
+            EventCenter.RemoveListener(PokdengEvent.LoginSuccess, OnLoginSuccess);
             EventCenter.AddListener(PokdengEvent.LoginFail, OnLoginFail);
             EventCenter.AddListener(PokdengEvent.LoginSuccess, OnLoginSuccess);
 

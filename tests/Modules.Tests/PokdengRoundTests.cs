@@ -389,6 +389,17 @@ namespace Modules.Tests
         }
 
         [Fact]
+        public void A_login_refused_after_a_reconnect_is_handled_once()
+        {
+            using var run = AtTable();
+            ServerData.Write(run.Data, "tcp/0x8000.json", Encoding.UTF8.GetBytes(PokdengRun.Packet("0x9001", "u16", 1, "str", "refused")));
+            Assert.Equal(1, run.Server.CloseGame());
+            run.App.WaitFor(Tip + "\"Common.loginTableFail\"");
+            run.App.Wait(1);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(run.App.Log, @"\[PokdengGameMgr OnLoginFail\]"));
+        }
+
+        [Fact]
         public void The_rules_window_switches_its_tabs_and_the_room_list_opens_the_help()
         {
             using var run = new PokdengRun();
