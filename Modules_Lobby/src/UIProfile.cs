@@ -259,8 +259,8 @@ namespace Modules_Lobby
                 _userSignatureEdit.text = "";
             }
 
-            // An empty birthday leaves the date fields and cached strings as they were before, so
-            // values from an earlier profile can remain.
+            // An empty birthday clears the date fields and cached strings, so no values from an
+            // earlier profile remain.
             if (!string.IsNullOrEmpty(_data.birthday))
             {
                 // Birthday is stored as day/month/year; the split assumes at least three parts and
@@ -275,6 +275,11 @@ namespace Modules_Lobby
                 _yearStr = _yearEdit.text;
                 _monthStr = _monthEdit.text;
                 _dayStr = _dayEdit.text;
+            }
+            else
+            {
+                _dayEdit.text = _monthEdit.text = _yearEdit.text = "";
+                _dayStr = _monthStr = _yearStr = "";
             }
 
             //更新一下全局的玩家数据

@@ -111,6 +111,33 @@ namespace Modules.Tests
         }
 
         [Fact]
+        public void An_own_profile_without_a_birthday_sends_none_after_another_players_birthday_was_shown()
+        {
+            var data = ServerData.Copy();
+            foreach (var (file, from, to) in new[] { ("getProfileInfoV2.json", "05/03/1990", ""), ("getProfileInfoV2/target=10002.json", "\"birthday\":\"\"", "\"birthday\":\"12/08/1985\"") })
+            {
+                var path = System.IO.Path.Combine(data, "http/user", file);
+                System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path).Replace(from, to));
+            }
+            using var server = GameServer.StandInServer.Start(data);
+            using var app = LoginTests.LogIn(server);
+            app.WaitFor("TopRightBtns/SendChipBtn [button]");
+            app.Click("UILobby/content/TopNode/TopRightBtns/SendChipBtn");
+            app.WaitFor(DonateTests.Row + "#1/Name \"Somchai\"");
+            app.Click(DonateTests.Row + "#1/Avatar");
+            app.WaitFor(Left + "user_id_label \"ID:10002\"");
+            app.Click("UIProfile/close_btn");
+            app.WaitUntil(() => !app.Screen().Contains("== UIProfile =="), 5, "the profile to close");
+            app.Click("UIDonate/Top/CloseButton");
+            app.Click("UILobby/content/TopNode/AvatarBtn");
+            app.WaitFor(Left + "user_id_label \"ID:10001\"");
+            app.Click("UIProfile/close_btn");
+
+            app.WaitUntil(() => server.HttpRequests.Any(r => r.Path == "user/modifyProfileInfo"), 5, "the edits to be sent");
+            Assert.Equal("", server.HttpRequests.Single(r => r.Path == "user/modifyProfileInfo").Form["birthday"]);
+        }
+
+        [Fact]
         public void Binding_a_phone_counts_down_from_the_code_request_and_shows_the_reward()
         {
             using var server = LoginTests.Server();
