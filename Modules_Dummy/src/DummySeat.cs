@@ -227,15 +227,14 @@ namespace Modules_Dummy
             CDebug.Log(DebugType.Normal, "[Seat RunTimer] time = {0} {1}", time, _isTimerWorking);
 
             _progressTimerImage.gameObject.SetActive(true);
-            _alreadyPlayCountSound = false;
-            StopCountDownSound();
-            // The sound flag is reset and the coroutine is stopped before this early return. A
-            // second call while a timer is running therefore leaves the ring frozen at its last
-            // fill, because it does not restart the countdown.
+            // A second call while a timer is running returns before anything is reset, so the
+            // running countdown goes on.
             if (_isTimerWorking)
             {
                 return;
             }
+            _alreadyPlayCountSound = false;
+            StopCountDownSound();
 
             _isTimerWorking = true;
 
@@ -351,8 +350,7 @@ namespace Modules_Dummy
 
         private void StopCountDownSound()
         {
-            // Zeroing the times here, before the early return in RunTimer, is what makes a running
-            // UpdateProgress loop condition fail.
+            // Zeroing the times here is what makes a running UpdateProgress loop condition fail.
             _startCountTime = 0;
             _endCountTime = 0;
             _curCountTime = 0;
