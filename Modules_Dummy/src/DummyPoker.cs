@@ -750,8 +750,8 @@ namespace Modules_Dummy
                 this._frontBg.transform.localRotation = new Quaternion(0f, 180.0f, 0f, 0);
                 this.transform.DOLocalRotate(new Vector3(0, -180, 0), animTime * 0.5f, RotateMode.Fast).OnComplete(() =>
                 {
-                    this._frontBg.transform.localRotation = new Quaternion(0f, 0, 0, 0);
-                    this.transform.localRotation = new Quaternion(0f, 0, 0, 0);
+                    this._frontBg.transform.localRotation = Quaternion.identity;
+                    this.transform.localRotation = Quaternion.identity;
                     this.transform.GetComponent<RectTransform>().pivot = new Vector2(0.5f, 0.5f);
                     this.transform.localPosition = targetPos;
                     this.transform.SetSiblingIndex(0);
